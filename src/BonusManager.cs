@@ -1409,7 +1409,7 @@ public class BonusManager
                 ProfileAvatarManager avManager = GraphicsManager.Instance.avatars;
                 List<ProfileAvatar> lockedLegendaryAvatars =
                     avManager.GetAvatarsForCategory(
-                        ProfileAvatar.Category.LegendaryChest, onlyLocked: true);
+                        ProfileAvatar.Category.LegendaryChest, lockedOnly: true);
 
                 // With none left, inventoryItemId stays null and bonusNumber 0. NewLegendaryChest
                 // switches to Object before reaching this.
@@ -1527,7 +1527,7 @@ public class BonusManager
                 var avManager = GraphicsManager.Instance.avatars;
                 List<ProfileAvatar> lockedLegendaryAvatars =
                     avManager.GetAvatarsForCategory(
-                        ProfileAvatar.Category.LegendaryChest, onlyLocked: true);
+                        ProfileAvatar.Category.LegendaryChest, lockedOnly: true);
                 if (lockedLegendaryAvatars.Count == 0)
                     chestDrop = BonusType.Object;
             }

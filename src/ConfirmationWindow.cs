@@ -105,7 +105,7 @@ public class ConfirmationWindow : ModalWindow
 
 	}
 
-	public void ShowWithTitle(string title, string message, bool infoOnly, System.Action<bool> handler)
+	public void ShowWithTitle(string title, string message, bool infoOnly = true, System.Action<bool> handler = null)
 	{
 		textTitle.text = title;
 		textContents.text = message;

@@ -272,9 +272,9 @@ public class NewsManager : MonoBehaviour
 
 					// remove the previously marked objects
 					localToRemove.ForEach(x => {
-						// Each dropped id is passed to GraphicsManager before the item leaves the
+						// Each dropped item's cached image is deleted before the item leaves the
 						// list.
-						GraphicsManager.Instance.SaveLocalNewsfeedImage(x.id);
+						GraphicsManager.Instance.SaveLocalNewsfeedImage(x.textureAddress, null);
 						news.Remove(x);
 					});
 

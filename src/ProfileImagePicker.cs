@@ -86,7 +86,7 @@ public class ProfileImagePicker : ModalWindow {
         selected = newThumb;
         
         if (newThumb != null) {
-            currentAvatar.Populate(newThumb.item);
+            currentAvatar.Populate(newThumb.item, null, false);
             selected.SetSelected(true);
             selectedAvatarId = newThumb.item.GetID();
         }

@@ -38,14 +38,14 @@ namespace DLC {
 				DLCEntry oldEntry = owner.entries.Find(y => (y.packName == newEntry.packName));
 				
 				if (oldEntry == null) { // Newly added dlc pack
-					yield return newEntry.Download(owner.dlcFolderRef);
+					yield return newEntry.Download(owner.dlcFolderRef, null);
 					owner.OnPackLoaded(newEntry);
 				}
 				else if (oldEntry.ShouldUpdate(newEntry)) { // Sync with new update
 					oldEntry.UpdateFrom(newEntry);
 				}
 				else if (!oldEntry.isAvailable) { // Re-download packs that no longer exists locally
-					yield return oldEntry.Download(owner.dlcFolderRef);
+					yield return oldEntry.Download(owner.dlcFolderRef, null);
 				}
 				// Every listed pack is added, including updated or existing ones, so the orphan
 				// check keeps all of them.

@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a boss hunt.
+/// </summary>
+public enum BossHuntStatus
+{
+	Upcoming,
+	Active,
+	Won
+}

@@ -1,0 +1,24 @@
+global using GuildRole = GuildMember.Role;
+
+/// <summary>
+/// One member of a guild (or one player asking to join it).
+/// </summary>
+public class GuildMember
+{
+	/// <summary>
+	/// Ordered: every role above Member may manage the guild.
+	/// </summary>
+	public enum Role
+	{
+		Member,
+		Leader,
+		member = Member
+	}
+
+	public string id;
+	public string userID;
+	public string nickname;
+	public string armorId;
+	public Role role;
+	public int maxLevel;
+}

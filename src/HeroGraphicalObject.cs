@@ -1,0 +1,6 @@
+/// <summary>
+/// One of the hero's skeletons (weapons are attachments of its "GUN" slot).
+/// </summary>
+public class HeroGraphicalObject : SpineGraphicalObject
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Anything shown in the guild chat.
+/// </summary>
+public interface IChatElement
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The kinds of object kept by ObjectPoolManager.
+/// </summary>
+public enum PoolId
+{
+	DamageText
+}

@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.UI.ContentSizeFitter (the Unity engine is not available here).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class ContentSizeFitter : UIBehaviour
+	{
+		public enum FitMode
+		{
+			Unconstrained,
+			MinSize,
+			PreferredSize
+		}
+
+		public FitMode horizontalFit { get; set; }
+		public FitMode verticalFit { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Texture (the Unity engine is not available here): a blank named asset.
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+	}
+}
