@@ -1,10 +1,15 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// One arena world: its exclusive items, won one after the other, and the player's wins there.
+/// One arena world (a row of GameDesign/Arena/arenaTiers): the arena points that open it, the
+/// energy multiplier of the chests won there, its exclusive items, won one after the other, and
+/// the player's wins there.
 /// </summary>
 public class ArenaTier
 {
+	public string name;
+	public long arenaPoints;
+	public double energyMultiplier = 1;
 	public List<string> exclusiveItems = new List<string>();
 	public int nbWins;
 

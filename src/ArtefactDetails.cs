@@ -9,9 +9,19 @@ public class ArtefactDetails : MonoBehaviour
 	public Text nameLabel;
 	public Text descriptionLabel;
 	public Text valueLabel;
-	public GameObject upgradeButton;
+	public Button upgradeButton;
 
 	private Artefact artefact;
+
+	/// <summary>
+	/// The scene's wiring: the upgrade button, and the panel itself, whose tap closes it.
+	/// </summary>
+	void Awake()
+	{
+		upgradeButton.onClick.AddListener(OnUpgradeButton);
+		upgradeButton.transform.Find("Label").GetComponent<Text>().text = Locale.GetString("LEVELUP");
+		gameObject.AddComponent<Button>().onClick.AddListener(OnTap);
+	}
 
 	public void SetArtefact(Artefact artefact)
 	{
@@ -26,13 +36,22 @@ public class ArtefactDetails : MonoBehaviour
 	/// </summary>
 	public void Show(bool showUpgradeButton)
 	{
-		upgradeButton.SetActive(showUpgradeButton && artefact.IsUnlocked);
+		upgradeButton.gameObject.SetActive(showUpgradeButton && artefact.IsUnlocked);
 		gameObject.SetActive(true);
 	}
 
+	/// <summary>
+	/// Spends the energy of the next level; without enough energy only the error sound plays.
+	/// </summary>
 	public void OnUpgradeButton()
 	{
+		if (!artefact.IsUpgradePossible())
+		{
+			SoundManager.Instance.PlayInterfaceErrorSound();
+			return;
+		}
 		artefact.Upgrade();
+		SoundManager.Instance.PlayLevelUpSound();
 		SetArtefact(artefact);
 	}
 

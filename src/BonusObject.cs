@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// One reward: its type, amount, duration (minutes, timed bonuses) and inventory item id, with
 /// an optional graphical object that shows it on screen.
@@ -19,6 +17,9 @@ public class BonusObject
 
 	public BonusGraphicalObject GraphicalObject { get; set; }
 
+	private float timeOnScreen;
+	private bool collectLaunched;
+
 	/// <summary>
 	/// Links this bonus and its graphical object both ways.
 	/// </summary>
@@ -28,14 +29,41 @@ public class BonusObject
 		graphicalObject.bonusObject = this;
 	}
 
+	/// <summary>
+	/// Sends the bonus to its counter: its graphical object flies there and the bonus is collected
+	/// when it arrives (at once when it has none).
+	/// </summary>
 	public void LaunchCollect()
 	{
-		throw new NotImplementedException("stage");
+		if (collectLaunched || isCollected)
+		{
+			return;
+		}
+		collectLaunched = true;
+		if (GraphicalObject != null)
+		{
+			GraphicalObject.PlayAnimation("collect_animation");
+		}
+		else
+		{
+			BonusManager.Instance.Collect(this);
+		}
 	}
 
+	/// <summary>
+	/// A bonus dropped on the stage goes to its counter by itself after a moment.
+	/// </summary>
 	public void Update(float time)
 	{
-		throw new NotImplementedException("stage");
+		if (isStaticBonus || collectLaunched || isCollected)
+		{
+			return;
+		}
+		timeOnScreen += time;
+		if (timeOnScreen >= GameManager.Instance.BonusAutoCollectDelay)
+		{
+			LaunchCollect();
+		}
 	}
 
 	/// <summary>
@@ -45,6 +73,8 @@ public class BonusObject
 	{
 		BonusObject copy = (BonusObject)MemberwiseClone();
 		copy.GraphicalObject = null;
+		copy.timeOnScreen = 0;
+		copy.collectLaunched = false;
 		return copy;
 	}
 }

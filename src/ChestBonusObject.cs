@@ -1,12 +1,18 @@
-using System;
+using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// One reward shown in the open chest screen (prefab).
+/// One reward shown in the open chest screen (prefab): its icon and its name with the amount.
 /// </summary>
 public class ChestBonusObject : BonusGraphicalObject
 {
+	public Text label;
+	public RectTransform iconRoot;
+
 	public void SetBonusObject(BonusObject chestItem)
 	{
-		throw new NotImplementedException("store");
+		bonusObject = chestItem;
+		label.text = CommonUtils.GetBonusObjectNameLocalized(chestItem, true).ToUpper();
+		GraphicsManager.Instance.GetBonusSpriteForType(chestItem.bonusType, chestItem.inventoryItemId, iconRoot, true);
 	}
 }

@@ -58,8 +58,21 @@ public class DailyAdsManager
 		throw new NotImplementedException("store");
 	}
 
+	/// <summary>
+	/// A finished round of ads opens again at bonusActivateDate, and the bonus type changes at
+	/// bonusChangeDate; a date left at MinValue is not running.
+	/// </summary>
 	public void UpdateTimers()
 	{
-		throw new NotImplementedException("store");
+		DateTime now = DateTime.Now;
+		if (bonusActivateDate != DateTime.MinValue && now >= bonusActivateDate)
+		{
+			adsWatched = 0;
+			bonusActivateDate = DateTime.MinValue;
+		}
+		if (bonusChangeDate != DateTime.MinValue && now >= bonusChangeDate)
+		{
+			RefreshBonus();
+		}
 	}
 }

@@ -1,7 +1,8 @@
+using System.Collections.Generic;
 using LitJson;
 
 /// <summary>
-/// State of a league event's leaderboard.
+/// State of a league event's leaderboard, and its top entries.
 /// </summary>
 public class GameEventLeaderboard
 {
@@ -34,4 +35,26 @@ public class GameEventLeaderboard
 	}
 
 	public State state;
+	public List<Entry> entries = new List<Entry>();
+
+	/// <summary>
+	/// {state: "available" | "final" | "not-available" | "rebuilding" | "waiting", top: [entry]}.
+	/// </summary>
+	public static GameEventLeaderboard FromJSON(JsonData data)
+	{
+		GameEventLeaderboard leaderboard = new GameEventLeaderboard();
+		switch ((string)data["state"])
+		{
+			case "available": leaderboard.state = State.Available; break;
+			case "final": leaderboard.state = State.Final; break;
+			case "rebuilding": leaderboard.state = State.Rebuilding; break;
+			case "waiting": leaderboard.state = State.WaitingForLeaderboards; break;
+			default: leaderboard.state = State.NotAvailable; break;
+		}
+		for (int i = 0; data.Keys.Contains("top") && i < data["top"].Count; i++)
+		{
+			leaderboard.entries.Add(Entry.FromJSON(data["top"][i]));
+		}
+		return leaderboard;
+	}
 }

@@ -62,6 +62,11 @@ public class GameManager
 	/// rows.
 	/// </summary>
 	public List<CSVData> allMonsterParameters = new List<CSVData>();
+	/// <summary>
+	/// Rows of the location table (locationName, backgroundImage, bossIndex, numberOfMonsters
+	/// with the boss), in the order the stages go through them.
+	/// </summary>
+	public List<CSVData> allLocations = new List<CSVData>();
 
 	/// <summary>
 	/// The level shown to the player for the current bounty level and stage.
@@ -75,7 +80,10 @@ public class GameManager
 	// START TUTORIAL AND MINION MESSAGES
 	//=================================================
 
-	public Tutorial startGameTutorial;
+	/// <summary>
+	/// The intro of a new game (null once done: the save says so).
+	/// </summary>
+	public Tutorial startGameTutorial = new Tutorial();
 
 	public bool StartGameTutorialInProgress
 	{
@@ -140,12 +148,28 @@ public class GameManager
 	//=================================================
 
 	/// <summary>
-	/// Current hero stats, in percent (chances) or as multipliers.
+	/// Current hero stats from the skills, capped: critical chance and regeneration (life per
+	/// second) in percent, the critical damage multiplier, the hero's auto attacks per second.
 	/// </summary>
-	public double currentCriticalChance;
-	public double currentCriticalDamageMultiplier = 1.0;
-	public double currentRegenPercentIncrease;
-	public double currentHeroAutoAttackPerSecond;
+	public double currentCriticalChance
+	{
+		get { return Math.Min(GetSkillValue("critChance"), statCaps["crit"]); }
+	}
+
+	public double currentCriticalDamageMultiplier
+	{
+		get { return CriticalDamageBase * GetSkillValue("critDamage", 1); }
+	}
+
+	public double currentRegenPercentIncrease
+	{
+		get { return Math.Min(GetSkillValue("regeneration"), statCaps["regeneration"]); }
+	}
+
+	public double currentHeroAutoAttackPerSecond
+	{
+		get { return Math.Min(GetSkillValue("heroAutoAttack"), statCaps["heroAutoAttack"]); }
+	}
 
 	/// <summary>
 	/// Highest value of each stat, in the unit the stat is shown in.
@@ -165,31 +189,191 @@ public class GameManager
 	/// </summary>
 	public double CurrentAutoAttackBonus
 	{
-		get { throw new NotImplementedException("stage"); }
+		get { return Math.Min(GetSkillValue("autoAttackSpeed"), statCaps["minionAutoAttack"]); }
 	}
 
 	/// <summary>
-	/// Gold multiplier of skills, artefacts and boosts, without the level part.
+	/// Gold multiplier of skills, artefacts and boosts, without the level part: the gold skill
+	/// (percent), the 2x and 4x gold boosts and the timed gold boost.
 	/// </summary>
 	public double GoldBonusNoLevel
 	{
-		get { throw new NotImplementedException("stage"); }
+		get
+		{
+			double bonus = 1 + GetSkillValue("pocketMoney") / 100;
+			if (InventoryManager.Instance.goldBoostExpiryDate > DateTime.Now)
+			{
+				bonus *= 2;
+			}
+			if (InventoryManager.Instance.goldBoost4ExpiryDate > DateTime.Now)
+			{
+				bonus *= 4;
+			}
+			return bonus * (1 + GetTimedBonusPercent(BonusType.GoldBoostTimed) / 100);
+		}
 	}
 
 	/// <summary>
-	/// Multiplier of the gold dropped by monsters.
+	/// Multiplier of the gold dropped by monsters: the monster gold skill (percent) and the timed
+	/// monster gold boost.
 	/// </summary>
 	public double MonsterGoldBonus
 	{
-		get { throw new NotImplementedException("stage"); }
+		get { return (1 + GetSkillValue("monsterGold") / 100) * (1 + GetTimedBonusPercent(BonusType.MonsterGoldTimed) / 100); }
 	}
 
 	/// <summary>
-	/// Multiplier of all gold at the current level.
+	/// Multiplier of all gold at the current level: the gold grows by GoldLevelMultiplier a bounty
+	/// level, times GoldBonusNoLevel.
 	/// </summary>
 	public double CurrentGoldMultiplier
 	{
-		get { throw new NotImplementedException("stage"); }
+		get { return Math.Pow(1 + GoldLevelMultiplier, BountyLevel - 1) * GoldBonusNoLevel; }
+	}
+
+	/// <summary>
+	/// The value of a skill (0, or the given value for a skill that is missing).
+	/// </summary>
+	public double GetSkillValue(string skillId, double missing = 0)
+	{
+		Skill skill;
+		if (!InventoryManager.Instance.allSkills.TryGetValue(skillId, out skill) || skill == null)
+		{
+			return missing;
+		}
+		return skill.value;
+	}
+
+	/// <summary>
+	/// Percent of a running timed bonus, 0 when it does not run.
+	/// </summary>
+	private double GetTimedBonusPercent(BonusType bonusType)
+	{
+		double percent;
+		if (!BonusManager.Instance.IsTimedBonusActive(bonusType) || BonusManager.Instance.timedBonusValues == null || !BonusManager.Instance.timedBonusValues.TryGetValue(bonusType, out percent))
+		{
+			return 0;
+		}
+		return percent;
+	}
+
+	//=================================================
+	// STAGE (game design)
+	//=================================================
+
+	/// <summary>
+	/// Life of a monster of level 1, its growth a monster level, and the factors of elites and
+	/// bosses.
+	/// </summary>
+	public double MonsterLifeInitial = 5;
+	public double MonsterLifeLevelMultiplier = 0.15;
+	public double EliteLifeMultiplier = 3;
+	public double BossLifeMultiplier = 10;
+
+	/// <summary>
+	/// Damage of a monster shot at level 1, its growth a monster level, the factors of elites and
+	/// bosses, and the seconds between two shots.
+	/// </summary>
+	public double MonsterDamageInitial = 0.5;
+	public double MonsterDamageLevelMultiplier = 0.12;
+	public double EliteDamageMultiplier = 2;
+	public double BossDamageMultiplier = 3;
+	public float MonsterAttackInterval = 2f;
+
+	/// <summary>
+	/// Gold a minion drops at bounty level 1 (before the bonuses), its growth a bounty level, and
+	/// the factors of elites and bosses.
+	/// </summary>
+	public double GoldPerMonsterInitial = 2;
+	public double GoldLevelMultiplier = 0.12;
+	public double EliteGoldMultiplier = 3;
+	public double BossGoldMultiplier = 10;
+
+	/// <summary>
+	/// A critical hit does this many times the damage (times the critDamage skill).
+	/// </summary>
+	public double CriticalDamageBase = 2;
+
+	/// <summary>
+	/// Abilities: Nuke does this many shots' damage, Rage multiplies the damage, Focus adds this
+	/// critical chance (percent), Overdrive fires this many shots a second.
+	/// </summary>
+	public double NukeDamageMultiplier = 50;
+	public double RageDamageMultiplier = 2;
+	public double FocusCriticalChance = 50;
+	public double OverdriveShotsPerSecond = 10;
+
+	/// <summary>
+	/// Seconds a hero or pet shot flies, and a monster shot.
+	/// </summary>
+	public float HeroShotFlightTime = 0.1f;
+	public float MonsterShotFlightTime = 0.5f;
+
+	/// <summary>
+	/// Seconds the bonus monster stays, and how near its middle a shot must land to hit it.
+	/// </summary>
+	public float BonusMonsterStayTime = 10f;
+	public float BonusMonsterHitRadius = 150f;
+
+	/// <summary>
+	/// Seconds a drop stays on the stage before it flies to its counter.
+	/// </summary>
+	public float BonusAutoCollectDelay = 1f;
+
+	/// <summary>
+	/// Seconds the minions take to kill a monster while the game is not played (idle gold).
+	/// </summary>
+	public double IdleSecondsPerMonster = 20;
+
+	/// <summary>
+	/// Seconds the stage failed message shows before the stage starts again.
+	/// </summary>
+	public float LevelFailedDelay = 2f;
+
+	public double GetMonsterLife(int monsterLevel, MonsterType monsterType)
+	{
+		// Arena: the tournament's monsters, measured against the player when joining.
+		double life = currentGameMode == GameMode.Tournament ? MultiplayerManager.Instance.GetArenaMonsterLife() : MonsterLifeInitial * Math.Pow(1 + MonsterLifeLevelMultiplier, monsterLevel - 1);
+		if (monsterType == MonsterType.Elite)
+		{
+			life *= EliteLifeMultiplier;
+		}
+		else if (monsterType == MonsterType.Boss)
+		{
+			life *= BossLifeMultiplier;
+		}
+		return life;
+	}
+
+	public double GetMonsterDamage(int monsterLevel, MonsterType monsterType)
+	{
+		double damage = currentGameMode == GameMode.Tournament ? MultiplayerManager.Instance.GetArenaMonsterDamage() : MonsterDamageInitial * Math.Pow(1 + MonsterDamageLevelMultiplier, monsterLevel - 1);
+		if (monsterType == MonsterType.Elite)
+		{
+			damage *= EliteDamageMultiplier;
+		}
+		else if (monsterType == MonsterType.Boss)
+		{
+			damage *= BossDamageMultiplier;
+		}
+		return damage;
+	}
+
+	/// <summary>
+	/// Gold dropped by a monster of the current level.
+	/// </summary>
+	public double GetGoldForMonster(MonsterType monsterType)
+	{
+		double gold = GoldPerMonsterInitial * CurrentGoldMultiplier * MonsterGoldBonus;
+		if (monsterType == MonsterType.Elite)
+		{
+			gold *= EliteGoldMultiplier;
+		}
+		else if (monsterType == MonsterType.Boss)
+		{
+			gold *= BossGoldMultiplier;
+		}
+		return Math.Round(gold);
 	}
 
 	//=================================================
@@ -210,6 +394,11 @@ public class GameManager
 	public double MinionDamageLevelMultiplier = 0.1;
 	public double ArmorLifeInitial = 10;
 	public double ArmorLifeLevelMultiplier = 0.1;
+
+	/// <summary>
+	/// Gold that one credit buys when an upgrade lacks gold.
+	/// </summary>
+	public double goldPerCredit = 20;
 
 	/// <summary>
 	/// Fractions added to 1: legendary items, element matching the bounty boss, arena element
@@ -244,6 +433,15 @@ public class GameManager
 	public int bountyChestIndex;
 	public int arenaChestIndex;
 
+	/// <summary>
+	/// Reads the monster and location tables (GameDesign/monsters, GameDesign/locations).
+	/// </summary>
+	public void LoadGameDesignData()
+	{
+		allMonsterParameters = CSVLoader.LoadMultiple("GameDesign/monsters");
+		allLocations = CSVLoader.LoadMultiple("GameDesign/locations");
+	}
+
 	//=================================================
 	// FEATURE UNLOCKS
 	//=================================================
@@ -251,7 +449,8 @@ public class GameManager
 	private Dictionary<string, int> featureUnlockLevels;
 
 	/// <summary>
-	/// Level at which a feature opens, from GameDesign/featureUnlocks.
+	/// Level at which a feature opens, from GameDesign/featureUnlocks, or for a feature that a
+	/// mission unlocks (column "Feature" of GameDesign/missions), the level of that mission.
 	/// </summary>
 	public int GetFeatureUnlockLevel(string feature)
 	{
@@ -261,6 +460,13 @@ public class GameManager
 			foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/featureUnlocks"))
 			{
 				featureUnlockLevels[row["feature"]] = row.IntValue("level");
+			}
+			foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/missions"))
+			{
+				if (!string.IsNullOrEmpty(row["Feature"]))
+				{
+					featureUnlockLevels[row["Feature"]] = row.IntValue("Level");
+				}
 			}
 		}
 
@@ -285,7 +491,9 @@ public class GameManager
 	/// </summary>
 	public int GetDisplayLevelForBountyLevel(int bountyLevel, int stage = -1)
 	{
-		throw new NotImplementedException("stage");
+		// Each evolution stage counts its levels from 1 again: the level shown is the bounty level
+		// within its stage.
+		return bountyLevel;
 	}
 
 	/// <summary>
@@ -305,15 +513,190 @@ public class GameManager
 
 	/// <summary>
 	/// Leaves the finished level and starts the next one of the current mode.
+	/// In single player: the next bounty level, at the location of that level (saved at once). The
+	/// won fugitive fight pays the day's reward and ends; other modes go back to single player.
 	/// </summary>
 	public void GoToNextLevel()
 	{
-		throw new NotImplementedException("stage");
+		if (currentGameMode == GameMode.SpecialEvent)
+		{
+			FugitiveManager.Instance.OnTodaysFugitiveKilled();
+			return;
+		}
+		if (currentGameMode == GameMode.Tournament)
+		{
+			// Arena: a stage cleared is a point; the next stage comes with full life.
+			currentLevel.CleanupLevel();
+			MultiplayerManager.Instance.OnTournamentStageCleared();
+			InventoryManager.Instance.lifeRatioTournamentMode = 0;
+			StartLevel(currentTournamentLocation, 0);
+			return;
+		}
+		if (currentGameMode != GameMode.SinglePlayer)
+		{
+			PlaySinglePlayer();
+			return;
+		}
+
+		if (currentLevel != null)
+		{
+			currentLevel.CleanupLevel();
+		}
+		BountyLevel++;
+		maxBountyLevelReached = Math.Max(maxBountyLevelReached, BountyLevel);
+		bossReached = false;
+		monsterIndexSinglePlayer = 0;
+		InventoryManager.Instance.lifeRatioSinglePlayerMode = 0;
+		currentSinglePlayerLocation = CreateLocationForBountyLevel(BountyLevel);
+		StartLevel(currentSinglePlayerLocation, 0);
+		GameStateManager.Instance.SaveToFile();
 	}
 
+	/// <summary>
+	/// Plays the bounty: the level left for another mode if there is one, else the level of the
+	/// current bounty level, from its saved monster. During the intro the monster waits for its
+	/// step.
+	/// </summary>
 	public void PlaySinglePlayer()
 	{
-		throw new NotImplementedException("stage");
+		if (currentLevel != null && currentLevel != singlePlayerBountyInProgress)
+		{
+			currentLevel.CleanupLevel();
+		}
+		currentGameMode = GameMode.SinglePlayer;
+		LoadActors();
+
+		if (singlePlayerBountyInProgress != null)
+		{
+			currentLevel = singlePlayerBountyInProgress;
+			singlePlayerBountyInProgress = null;
+			currentLevel.levelInProgress = true;
+			NotificationCenter.PostNotification("newLevelStarted", currentLevel);
+			currentLevel.LoadCurrentMonster();
+			return;
+		}
+
+		if (currentSinglePlayerLocation == null)
+		{
+			currentSinglePlayerLocation = CreateLocationForBountyLevel(BountyLevel);
+		}
+		StartLevel(currentSinglePlayerLocation, monsterIndexSinglePlayer);
+	}
+
+	/// <summary>
+	/// After a death: the level starts again, with full life, from its saved monster (single
+	/// player and tournament); other modes go back to single player.
+	/// </summary>
+	public void RestartLevel()
+	{
+		if (currentLevel == null || (currentGameMode != GameMode.SinglePlayer && currentGameMode != GameMode.Tournament))
+		{
+			PlaySinglePlayer();
+			return;
+		}
+		Location location = currentLevel.location;
+		currentLevel.CleanupLevel();
+		StartLevel(location, currentGameMode == GameMode.SinglePlayer ? monsterIndexSinglePlayer : monsterIndexTournament);
+	}
+
+	/// <summary>
+	/// A new level at the location: loaded, started, at the given monster. Once the boss was
+	/// reached, a level left at its boss comes back to the monster before it: the boss then waits
+	/// for the fight-boss button.
+	/// </summary>
+	private void StartLevel(Location location, int monsterCursor)
+	{
+		Level level = new Level();
+		level.location = location;
+		level.Load();
+		currentLevel = level;
+		level.Start();
+
+		int last = level.numberOfMonsters - 1;
+		if (bossReached && currentGameMode == GameMode.SinglePlayer && monsterCursor >= last)
+		{
+			monsterCursor = last - 1;
+		}
+		level.monsterCursor = Math.Max(0, Math.Min(monsterCursor, last));
+		UpdateMonsterIndexForCurrentGameType(level.monsterCursor);
+		NotificationCenter.PostNotification("newLevelStarted", level);
+
+		if (StartGameTutorialInProgress)
+		{
+			GameplayScene.Instance.ShowTutorialMessage();
+		}
+		else
+		{
+			level.LoadCurrentMonster();
+		}
+	}
+
+	/// <summary>
+	/// The location of a bounty level: the locations follow each other level after level, with
+	/// monsters of that level; its boss leaves a bounty chest.
+	/// </summary>
+	public Location CreateLocationForBountyLevel(int bountyLevel)
+	{
+		CSVData row = allLocations[(bountyLevel - 1) % allLocations.Count];
+		Location location = new Location();
+		location.locationName = row["locationName"];
+		location.backgroundImage = row["backgroundImage"];
+		location.bossIndex = row["bossIndex"];
+		location.numberOfMonsters = row.IntValue("numberOfMonsters");
+		location.monsterLevel = bountyLevel;
+		location.locationReward = new BonusObject();
+		location.locationReward.bonusType = BonusType.BountyChest;
+		location.locationReward.bonusNumber = 1;
+		return location;
+	}
+
+	/// <summary>
+	/// The hero, the pet and the bonus monster, made once.
+	/// </summary>
+	private void LoadActors()
+	{
+		if (hero == null)
+		{
+			hero = new Hero();
+		}
+		hero.UpdateCurrentEquipment();
+		if (pet == null)
+		{
+			LoadPet();
+		}
+		if (bonusMonster == null)
+		{
+			bonusMonster = new BonusMonster();
+		}
+	}
+
+	/// <summary>
+	/// Plays the current tournament's stage at its model's location, from its saved monster. The
+	/// bounty level in progress is kept to come back to.
+	/// </summary>
+	public void PlayTournament()
+	{
+		if (currentLevel != null && currentGameMode == GameMode.SinglePlayer)
+		{
+			singlePlayerBountyInProgress = currentLevel;
+			Monster monster = currentLevel.GetCurrentMonster();
+			if (monster != null)
+			{
+				monster.CleanupMonster();
+			}
+			currentLevel.levelInProgress = false;
+		}
+		else if (currentLevel != null)
+		{
+			currentLevel.CleanupLevel();
+		}
+		currentGameMode = GameMode.Tournament;
+		LoadActors();
+		if (currentTournamentLocation == null)
+		{
+			currentTournamentLocation = MultiplayerManager.Instance.currentTournament.tournamentModel.CreateLocation();
+		}
+		StartLevel(currentTournamentLocation, monsterIndexTournament);
 	}
 
 	/// <summary>
@@ -325,19 +708,49 @@ public class GameManager
 	}
 
 	/// <summary>
-	/// Starts the fight against today's fugitive.
+	/// Starts the fight against today's fugitive, when it can be fought: a stage of the current
+	/// bounty's location with the fugitive alone, as its boss. The bounty waits at its monster.
 	/// </summary>
 	public void PlaySpecialEvent()
 	{
-		throw new NotImplementedException("missions");
+		Fugitive fugitive = FugitiveManager.Instance.GetCurrent();
+		if (fugitive == null || currentGameMode == GameMode.SpecialEvent || !FugitiveManager.Instance.CanPlay())
+		{
+			return;
+		}
+		if (currentGameMode == GameMode.SinglePlayer && currentLevel != null)
+		{
+			Monster monster = currentLevel.GetCurrentMonster();
+			if (monster != null)
+			{
+				monster.CleanupMonster();
+			}
+			currentLevel.levelInProgress = false;
+			singlePlayerBountyInProgress = currentLevel;
+		}
+		else if (currentLevel != null)
+		{
+			currentLevel.CleanupLevel();
+		}
+		currentGameMode = GameMode.SpecialEvent;
+		LoadActors();
+
+		Location location = CreateLocationForBountyLevel(BountyLevel);
+		location.bossIndex = fugitive.monsterID;
+		location.numberOfMonsters = 1;
+		location.locationReward = null;
+		StartLevel(location, 0);
 	}
 
 	/// <summary>
-	/// Ends the fugitive fight once the fugitive is killed.
+	/// Ends the fugitive fight: back to the bounty.
 	/// </summary>
 	public void ResetFugitive()
 	{
-		throw new NotImplementedException("missions");
+		if (currentGameMode == GameMode.SpecialEvent)
+		{
+			PlaySinglePlayer();
+		}
 	}
 
 	/// <summary>
@@ -345,7 +758,15 @@ public class GameManager
 	/// </summary>
 	public void LoadPet()
 	{
-		throw new NotImplementedException("stage");
+		if (pet != null && pet.GraphicalObject != null)
+		{
+			UnityEngine.Object.Destroy(pet.GraphicalObject.gameObject);
+		}
+		pet = new Pet();
+		Robot robot = InventoryManager.Instance.currentRobot;
+		UnityEngine.GameObject figure = new UnityEngine.GameObject(robot != null ? robot.modelName : "pet");
+		pet.GraphicalObject = figure.AddComponent<TBGraphicalObject>();
+		pet.GraphicalObject.PlayAnimation("idle");
 	}
 
 	//=================================================
@@ -357,7 +778,7 @@ public class GameManager
 	/// </summary>
 	public double GetIdleGoldBonus()
 	{
-		throw new NotImplementedException("stage");
+		return 1 + GetSkillValue("idleGold") / 100;
 	}
 
 	/// <summary>
@@ -365,7 +786,9 @@ public class GameManager
 	/// </summary>
 	public double GetBonusForMinimizedTime(DateTime since)
 	{
-		throw new NotImplementedException("stage");
+		// The minions keep killing minions of the current level, one every IdleSecondsPerMonster.
+		double seconds = Math.Max(0, (DateTime.Now - since).TotalSeconds);
+		return Math.Round(seconds / IdleSecondsPerMonster * GetGoldForMonster(MonsterType.Minion) * GetIdleGoldBonus());
 	}
 
 	/// <summary>
@@ -373,15 +796,21 @@ public class GameManager
 	/// </summary>
 	public double GetCreditsEquivalentForGoldAmount(double gold)
 	{
-		throw new NotImplementedException("inventory");
+		// Whole credits, rounded up: 50 missing gold at 20 gold a credit cost 3 credits.
+		return gold <= 0 ? 0 : Math.Ceiling(gold / goldPerCredit);
 	}
 
 	/// <summary>
-	/// Level of a tier-1 item that matches the given level of an item of the given tier.
+	/// Level of a tier-1 item that matches the given level of an item of the given tier: the
+	/// levels of the lower tiers come first, so level 1 of tier 2 is level 11 when tier 1 has 10.
 	/// </summary>
 	public int GetLevelEquivalentForTierAndLevel(int tier, int level)
 	{
-		throw new NotImplementedException("inventory");
+		for (int i = 0; i < tier - 1 && i < numberOfLevelsForItems.Length; i++)
+		{
+			level += numberOfLevelsForItems[i];
+		}
+		return level;
 	}
 
 	//=================================================

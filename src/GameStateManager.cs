@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Text;
+using LitJson;
+using UnityEngine;
 
 /// <summary>
 /// Writes the game state to the save file and reads it back. The file is encoded with EncodeData.
@@ -35,12 +39,55 @@ public class GameStateManager
 	private static readonly byte[] encodingKey = Encoding.ASCII.GetBytes("game-save:encoding-key");
 
 	/// <summary>
+	/// Identifies this device to the game server (LoginManager); made once and kept in the save.
+	/// </summary>
+	public string deviceId;
+
+	public static string SaveFilePath
+	{
+		get { return Path.Combine(Application.persistentDataPath, "gamestate.dat"); }
+	}
+
+	/// <summary>
 	/// Writes the whole game state to the save file; with uploadToCloud the save is also sent to
 	/// the cloud save when that is enabled.
 	/// </summary>
 	public void SaveToFile(bool uploadToCloud = true)
 	{
-		throw new NotImplementedException("start");
+		// Cloud: sent first, so that the file written next records the sent save as synced.
+		if (uploadToCloud)
+		{
+			CloudSaveManager.Instance.Upload();
+		}
+		File.WriteAllBytes(SaveFilePath, GetSaveData());
+	}
+
+	/// <summary>
+	/// Reads the save file into the game at start; a missing file leaves a new player's state.
+	/// </summary>
+	public void LoadFromFile()
+	{
+		if (File.Exists(SaveFilePath))
+		{
+			Apply(JsonMapper.ToObject(Encoding.UTF8.GetString(EncodeData(File.ReadAllBytes(SaveFilePath)))));
+		}
+		if (string.IsNullOrEmpty(deviceId))
+		{
+			deviceId = Guid.NewGuid().ToString("N");
+		}
+		// Guilds: a new player has joined no guild yet.
+		if (GuildManager.Instance.lastJoinDates == null)
+		{
+			GuildManager.Instance.lastJoinDates = new List<DateTime>();
+		}
+	}
+
+	/// <summary>
+	/// The save file's contents: the game state as JSON, encoded with EncodeData.
+	/// </summary>
+	public byte[] GetSaveData()
+	{
+		return EncodeData(Encoding.UTF8.GetBytes(Collect().ToJson()));
 	}
 
 	/// <summary>
@@ -63,7 +110,10 @@ public class GameStateManager
 	/// </summary>
 	public void OverrideAndLoadGameData(byte[] data)
 	{
-		throw new NotImplementedException("start");
+		InventoryManager.Instance.LoadItems();
+		Apply(JsonMapper.ToObject(Encoding.UTF8.GetString(EncodeData(data))));
+		RefreshInventoryLists();
+		SaveToFile(false);
 	}
 
 	/// <summary>
@@ -71,8 +121,466 @@ public class GameStateManager
 	/// </summary>
 	public void ResetGameState()
 	{
-		throw new NotImplementedException("start");
+		InventoryManager.Instance.LoadItems();
+		string device = deviceId;
+		Apply(new JsonData());
+		deviceId = device;
+		RefreshInventoryLists();
+		SaveToFile(false);
 	}
+
+	/// <summary>
+	/// Inventory: the inventory screen lists the items just loaded.
+	/// </summary>
+	private static void RefreshInventoryLists()
+	{
+		if (GameplayScene.Instance != null)
+		{
+			GameplayScene.Instance.RefreshInventoryLists();
+		}
+	}
+
+	#region State
+
+	private JsonData Collect()
+	{
+		GameManager game = GameManager.Instance;
+		InventoryManager inventory = InventoryManager.Instance;
+		JsonData save = new JsonData();
+		save["deviceId"] = deviceId ?? "";
+		save["gdprAccepted"] = gdprAccepted;
+		save["savedAt"] = DateTime.UtcNow.ToBinary().ToString();
+
+		save["bountyLevel"] = game.BountyLevel;
+		save["maxBountyLevelReached"] = game.maxBountyLevelReached;
+		save["evolutionStage"] = game.evolutionStage;
+		save["stageResetCount"] = game.stageResetCount;
+		save["monsterIndexSinglePlayer"] = game.monsterIndexSinglePlayer;
+		save["introDone"] = !game.StartGameTutorialInProgress;
+		save["nickname"] = game.nickname ?? "";
+		save["avatarId"] = game.avatarId ?? "";
+		save["soundVolume"] = game.soundVolume;
+		save["musicVolume"] = game.musicVolume;
+		save["autoContinue"] = game.autoContinue;
+		save["alienAdsEnabled"] = game.alienAdsEnabled;
+
+		save["gold"] = (double)inventory.totalGold;
+		save["credits"] = (double)inventory.totalCredits;
+		save["energy"] = inventory.TotalEnergy;
+		save["shards"] = inventory.TotalShards;
+		save["skillPoints"] = inventory.skillPoints;
+		save["skillPointsAssigned"] = IntList(inventory.skillPointsAssigned);
+		save["catalysts"] = IntList(inventory.totalCatalysts);
+		save["chests"] = IntList(new int[] {
+			(int)inventory.goldChestNumber, (int)inventory.bountyChestNumber, (int)inventory.arenaGoldChestNumber,
+			(int)inventory.arenaSilverChestNumber, (int)inventory.arenaBronzeChestNumber,
+			(int)inventory.mysteryChestNumber, (int)inventory.legendaryChestNumber });
+		save["lifeRatioSinglePlayer"] = inventory.lifeRatioSinglePlayerMode;
+		JsonData tutorialsDone = new JsonData();
+		tutorialsDone.SetJsonType(JsonType.Array);
+		foreach (string tutorial in TutorialManager.Instance.completedTutorials)
+		{
+			tutorialsDone.Add(tutorial);
+		}
+		save["tutorialsDone"] = tutorialsDone;
+		JsonData abilityCharges = new JsonData();
+		abilityCharges.SetJsonType(JsonType.Object);
+		foreach (Ability ability in inventory.abilities)
+		{
+			abilityCharges[ability.ItemId] = ability.charges;
+		}
+		save["abilityCharges"] = abilityCharges;
+
+		JsonData items = new JsonData();
+		items.SetJsonType(JsonType.Array);
+		foreach (InventoryObject item in inventory.allUpgradableObjectsArray)
+		{
+			UpgradableObject upgradable = (UpgradableObject)item;
+			JsonData entry = new JsonData();
+			entry["id"] = item.ItemId;
+			entry["unlocked"] = item.IsUnlocked;
+			entry["level"] = upgradable.GetRealCurrentLevel();
+			entry["duplicates"] = upgradable.duplicates;
+			entry["skillPointsToCollect"] = upgradable.skillPointsToCollect;
+			JsonData gems = new JsonData();
+			gems.SetJsonType(JsonType.Array);
+			foreach (Gem gem in upgradable.gemsNormalMode)
+			{
+				gems.Add(gem != null ? gem.ItemId : "");
+			}
+			entry["gems"] = gems;
+			items.Add(entry);
+		}
+		save["items"] = items;
+
+		JsonData artefacts = new JsonData();
+		foreach (Artefact artefact in inventory.artefacts)
+		{
+			artefacts[artefact.ItemId] = artefact.IsUnlocked ? artefact.level : 0;
+		}
+		save["artefacts"] = artefacts;
+		JsonData gemStacks = new JsonData();
+		foreach (Gem gem in inventory.gems)
+		{
+			gemStacks[gem.ItemId] = gem.stackSize;
+		}
+		save["gemStacks"] = gemStacks;
+		save["currentWeapon"] = inventory.currentWeapon != null ? inventory.currentWeapon.ItemId : "";
+		save["currentArmor"] = inventory.currentArmor != null ? inventory.currentArmor.ItemId : "";
+		save["currentRobot"] = inventory.currentRobot != null ? inventory.currentRobot.ItemId : "";
+
+		// Inventory: the gems left in the fuse slots (they are in no stack).
+		JsonData fuseGems = new JsonData();
+		fuseGems.SetJsonType(JsonType.Array);
+		foreach (Gem gem in inventory.gemsForFuse)
+		{
+			fuseGems.Add(gem != null ? gem.ItemId : "");
+		}
+		save["fuseGems"] = fuseGems;
+
+		// Cloud: settings, cloud save, and what the cloud save shows of this save.
+		save["notificationsEnabled"] = NotificationsManager.Instance.ApplicationNotificationsEnabled;
+		save["cloudSaveEnabled"] = CloudSaveManager.Instance.Enabled;
+		save["cloudSyncedAt"] = CloudSaveManager.Instance.SyncedSaveTime.ToBinary().ToString();
+		save["deviceName"] = DravaRio.TPDeviceInfo.DeviceModel;
+		save["version"] = Application.version;
+
+		// News: what the player did with each news item, and whether the settings hint was shown.
+		NewsManager news = NewsManager.Instance;
+		JsonData newsStates = new JsonData();
+		newsStates.SetJsonType(JsonType.Array);
+		foreach (NewsItem item in news.news)
+		{
+			JsonData entry = new JsonData();
+			entry["id"] = item.id;
+			entry["viewed"] = item.state.visualized;
+			entry["claimed"] = item.state.claimed;
+			newsStates.Add(entry);
+		}
+		save["newsStates"] = newsStates;
+		save["newsTipDisplayed"] = news.tipDisplayed;
+
+		// Guilds: when the player joined guilds (the daily join limit), and when they last read
+		// the guild chat.
+		GuildManager guilds = GuildManager.Instance;
+		JsonData joins = new JsonData();
+		joins.SetJsonType(JsonType.Array);
+		foreach (DateTime joined in guilds.lastJoinDates ?? new List<DateTime>())
+		{
+			joins.Add(joined.ToBinary().ToString());
+		}
+		save["guildJoinDates"] = joins;
+		save["guildChatSeenAt"] = guilds.lastMessageStamp.ToBinary().ToString();
+
+		// Store: the free chest timer, the timed boosts and the other boosts, VIP points, the
+		// monthly card, and whether a purchase was made.
+		BonusManager bonus = BonusManager.Instance;
+		StoreManager store = StoreManager.Instance;
+		save["freeChestAvailable"] = bonus.freeChestAvailable;
+		save["freeChestDate"] = bonus.freeChestDate.ToBinary().ToString();
+		JsonData timedBoosts = new JsonData();
+		timedBoosts.SetJsonType(JsonType.Object);
+		foreach (KeyValuePair<BonusType, DateTime> boost in bonus.timedBonusExpiryDates ?? new Dictionary<BonusType, DateTime>())
+		{
+			timedBoosts[boost.Key.ToString()] = boost.Value.ToBinary().ToString();
+		}
+		save["timedBoosts"] = timedBoosts;
+		JsonData boosts = new JsonData();
+		boosts.SetJsonType(JsonType.Array);
+		inventory.GetActiveBoosts().ForEach(name => boosts.Add(name));
+		save["boosts"] = boosts;
+		save["autoTapBoostExpiry"] = inventory.autoTapBoostExpiryDate.ToBinary().ToString();
+		save["goldBoostExpiry"] = inventory.goldBoostExpiryDate.ToBinary().ToString();
+		save["goldBoost4Expiry"] = inventory.goldBoost4ExpiryDate.ToBinary().ToString();
+		save["vipPoints"] = (double)VipManager.Instance.currentVipPoints;
+		save["monthlyCardDate"] = store.dateOfMonthlyCardPurchase.ToBinary().ToString();
+		save["freeCreditsDate"] = store.freeCreditsDate.ToBinary().ToString();
+		save["purchaseMade"] = store.atLeastOnePurchaseMade;
+
+		// Arena: arena points, the wins in each arena tier, the last tournament whose reward was
+		// collected and the last close date, the tournament joined (its score...), the league
+		// event medals and the last league event rewarded.
+		MultiplayerManager arena = MultiplayerManager.Instance;
+		save["arenaPoints"] = (double)arena.arenaPoints;
+		save["arenaWins"] = IntList(arena.arenaTiers.ConvertAll(x => x.nbWins).ToArray());
+		save["arenaLastCollected"] = arena.lastCollectedTournamentID ?? "";
+		save["arenaCloseDate"] = arena.lastestTournamentCloseDate.ToBinary().ToString();
+		save["arenaTournament"] = arena.SaveTournament();
+		JsonData medals = new JsonData();
+		medals.SetJsonType(JsonType.Object);
+		foreach (KeyValuePair<EventBadge, int> medal in inventory.medals)
+		{
+			medals[medal.Key.ToString()] = medal.Value;
+		}
+		save["medals"] = medals;
+		save["eventLastRewarded"] = GameEventsManager.Instance.lastRewardedEventID;
+
+		// Missions: the state of each mission (in table order), the fugitive's day and when it can
+		// be fought next.
+		JsonData missionStates = new JsonData();
+		missionStates.SetJsonType(JsonType.Array);
+		MissionManager.Instance.missions.ForEach(x => missionStates.Add((int)x.state));
+		save["missionStates"] = missionStates;
+		save["fugitiveDay"] = FugitiveManager.Instance.currentDay;
+		save["fugitiveNextDate"] = FugitiveManager.Instance.nextEventDate.ToBinary().ToString();
+		return save;
+	}
+
+	private void Apply(JsonData save)
+	{
+		GameManager game = GameManager.Instance;
+		InventoryManager inventory = InventoryManager.Instance;
+		deviceId = Read(save, "deviceId", "");
+		gdprAccepted = Read(save, "gdprAccepted", false);
+
+		game.BountyLevel = Read(save, "bountyLevel", 1);
+		game.maxBountyLevelReached = Read(save, "maxBountyLevelReached", 1);
+		game.evolutionStage = Read(save, "evolutionStage", 1);
+		game.stageResetCount = Read(save, "stageResetCount", 0);
+		game.monsterIndexSinglePlayer = Read(save, "monsterIndexSinglePlayer", 0);
+		game.startGameTutorial = Read(save, "introDone", false) ? null : new Tutorial();
+		game.nickname = Read(save, "nickname", "");
+		game.avatarId = Read(save, "avatarId", "");
+		game.soundVolume = Read(save, "soundVolume", 3);
+		game.musicVolume = Read(save, "musicVolume", 3);
+		game.autoContinue = Read(save, "autoContinue", false);
+		game.alienAdsEnabled = Read(save, "alienAdsEnabled", true);
+
+		inventory.totalGold = Read(save, "gold", 0.0);
+		inventory.totalCredits = Read(save, "credits", 0.0);
+		inventory.TotalEnergy = Read(save, "energy", 0.0);
+		inventory.TotalShards = Read(save, "shards", 0.0);
+		inventory.skillPoints = Read(save, "skillPoints", 0);
+		ReadInts(save, "skillPointsAssigned", inventory.skillPointsAssigned);
+		ReadInts(save, "catalysts", inventory.totalCatalysts);
+		int[] chests = new int[7];
+		ReadInts(save, "chests", chests);
+		inventory.goldChestNumber = chests[0];
+		inventory.bountyChestNumber = chests[1];
+		inventory.arenaGoldChestNumber = chests[2];
+		inventory.arenaSilverChestNumber = chests[3];
+		inventory.arenaBronzeChestNumber = chests[4];
+		inventory.mysteryChestNumber = chests[5];
+		inventory.legendaryChestNumber = chests[6];
+		inventory.lifeRatioSinglePlayerMode = Read(save, "lifeRatioSinglePlayer", 0.0);
+		TutorialManager.Instance.completedTutorials.Clear();
+		if (save.Keys.Contains("tutorialsDone"))
+		{
+			for (int i = 0; i < save["tutorialsDone"].Count; i++)
+			{
+				TutorialManager.Instance.completedTutorials.Add((string)save["tutorialsDone"][i]);
+			}
+		}
+		foreach (Ability ability in inventory.abilities)
+		{
+			ability.charges = save.Keys.Contains("abilityCharges") ? Read(save["abilityCharges"], ability.ItemId, 0) : 0;
+		}
+
+		if (save.Keys.Contains("gemStacks"))
+		{
+			foreach (Gem gem in inventory.gems)
+			{
+				gem.stackSize = Read(save["gemStacks"], gem.ItemId, 0);
+			}
+		}
+		if (save.Keys.Contains("artefacts"))
+		{
+			foreach (Artefact artefact in inventory.artefacts)
+			{
+				int level = Read(save["artefacts"], artefact.ItemId, 0);
+				artefact.IsUnlocked = level > 0;
+				artefact.level = Math.Max(1, level);
+			}
+		}
+		if (save.Keys.Contains("items"))
+		{
+			for (int i = 0; i < save["items"].Count; i++)
+			{
+				JsonData entry = save["items"][i];
+				UpgradableObject item = (UpgradableObject)inventory.allUpgradableObjectsArray.Find(x => x.ItemId == (string)entry["id"]);
+				if (item == null)
+				{
+					continue;
+				}
+				item.IsUnlocked = (bool)entry["unlocked"];
+				item.currentLevel = (int)entry["level"];
+				item.duplicates = (int)entry["duplicates"];
+				item.skillPointsToCollect = (int)entry["skillPointsToCollect"];
+				for (int slot = 0; slot < entry["gems"].Count && slot < item.gemsNormalMode.Count; slot++)
+				{
+					Gem gem = inventory.gems.Find(x => x.ItemId == (string)entry["gems"][slot]);
+					item.gemsNormalMode[slot] = gem;
+					item.gems[slot] = gem;
+				}
+				item.valueCached = false;
+			}
+		}
+		SetCurrent(inventory.weapons, Read(save, "currentWeapon", ""));
+		SetCurrent(inventory.armors, Read(save, "currentArmor", ""));
+		SetCurrent(inventory.robots, Read(save, "currentRobot", ""));
+
+		// Inventory
+		for (int i = 0; i < inventory.gemsForFuse.Length; i++)
+		{
+			string fuseGem = save.Keys.Contains("fuseGems") && i < save["fuseGems"].Count ? (string)save["fuseGems"][i] : "";
+			inventory.gemsForFuse[i] = inventory.gems.Find(x => x.ItemId == fuseGem);
+		}
+
+		// Cloud
+		CloudSaveManager.Instance.Enabled = Read(save, "cloudSaveEnabled", false);
+		CloudSaveManager.Instance.SyncedSaveTime = DateTime.FromBinary(long.Parse(Read(save, "cloudSyncedAt", "0")));
+		NotificationsManager.Instance.ApplicationNotificationsEnabled = Read(save, "notificationsEnabled", false);
+
+		// News
+		NewsManager news = NewsManager.Instance;
+		news.tipDisplayed = Read(save, "newsTipDisplayed", false);
+		news.states.Clear();
+		for (int i = 0; save.Keys.Contains("newsStates") && i < save["newsStates"].Count; i++)
+		{
+			JsonData entry = save["newsStates"][i];
+			NewsItemState newsState = new NewsItemState((string)entry["id"]);
+			newsState.visualized = (bool)entry["viewed"];
+			newsState.claimed = (bool)entry["claimed"];
+			news.states.Add(newsState);
+		}
+		news.news.ForEach(x => x.state = news.states.Find(y => y.id == x.id) ?? new NewsItemState(x.id));
+
+		// Guilds
+		GuildManager guilds = GuildManager.Instance;
+		guilds.lastJoinDates = new List<DateTime>();
+		for (int i = 0; save.Keys.Contains("guildJoinDates") && i < save["guildJoinDates"].Count; i++)
+		{
+			guilds.lastJoinDates.Add(DateTime.FromBinary(long.Parse((string)save["guildJoinDates"][i])));
+		}
+		guilds.lastMessageStamp = DateTime.FromBinary(long.Parse(Read(save, "guildChatSeenAt", "0")));
+
+		// Store
+		BonusManager bonus = BonusManager.Instance;
+		StoreManager store = StoreManager.Instance;
+		bonus.freeChestAvailable = Read(save, "freeChestAvailable", false);
+		bonus.freeChestDate = DateTime.FromBinary(long.Parse(Read(save, "freeChestDate", "0")));
+		bonus.timedBonusExpiryDates = new Dictionary<BonusType, DateTime>();
+		foreach (string boost in save.Keys.Contains("timedBoosts") ? save["timedBoosts"].Keys : new List<string>())
+		{
+			bonus.timedBonusExpiryDates[(BonusType)Enum.Parse(typeof(BonusType), boost)] = DateTime.FromBinary(long.Parse((string)save["timedBoosts"][boost]));
+		}
+		List<string> boosts = new List<string>();
+		for (int i = 0; save.Keys.Contains("boosts") && i < save["boosts"].Count; i++)
+		{
+			boosts.Add((string)save["boosts"][i]);
+		}
+		inventory.DamageBoostActive = boosts.Contains("DamageBoost");
+		inventory.DamageBoost4xActive = boosts.Contains("DamageBoost4x");
+		inventory.DamageBoost8xActive = boosts.Contains("DamageBoost8x");
+		inventory.PremiumDamageBoostActive = boosts.Contains("PremiumDamageBoost");
+		inventory.PremiumDamageBoostActive2 = boosts.Contains("PremiumDamageBoost2");
+		inventory.PremiumDamageBoostActive3 = boosts.Contains("PremiumDamageBoost3");
+		inventory.PremiumDamageBoostActive4 = boosts.Contains("PremiumDamageBoost4");
+		inventory.LifeBoost2xActive = boosts.Contains("LifeBoost2x");
+		inventory.LifeBoost4xActive = boosts.Contains("LifeBoost4x");
+		inventory.LifeBoost8xActive = boosts.Contains("LifeBoost8x");
+		inventory.autoTapBoostExpiryDate = DateTime.FromBinary(long.Parse(Read(save, "autoTapBoostExpiry", "0")));
+		inventory.goldBoostExpiryDate = DateTime.FromBinary(long.Parse(Read(save, "goldBoostExpiry", "0")));
+		inventory.goldBoost4ExpiryDate = DateTime.FromBinary(long.Parse(Read(save, "goldBoost4Expiry", "0")));
+		VipManager.Instance.currentVipPoints = (long)Read(save, "vipPoints", 0.0);
+		store.dateOfMonthlyCardPurchase = DateTime.FromBinary(long.Parse(Read(save, "monthlyCardDate", "0")));
+		store.freeCreditsDate = DateTime.FromBinary(long.Parse(Read(save, "freeCreditsDate", "0")));
+		store.atLeastOnePurchaseMade = Read(save, "purchaseMade", false);
+
+		// Arena
+		MultiplayerManager arena = MultiplayerManager.Instance;
+		arena.arenaPoints = (long)Read(save, "arenaPoints", 0.0);
+		int[] arenaWins = new int[arena.arenaTiers.Count];
+		ReadInts(save, "arenaWins", arenaWins);
+		for (int i = 0; i < arenaWins.Length; i++)
+		{
+			arena.arenaTiers[i].nbWins = arenaWins[i];
+		}
+		arena.currentArenaIndex = arena.GetMaxUnlockedArenaTierIndex();
+		string lastCollected = Read(save, "arenaLastCollected", "");
+		arena.lastCollectedTournamentID = lastCollected.Length > 0 ? lastCollected : null;
+		arena.lastestTournamentCloseDate = DateTime.FromBinary(long.Parse(Read(save, "arenaCloseDate", "0")));
+		arena.currentTournament = null;
+		arena.savedTournament = save.Keys.Contains("arenaTournament") && save["arenaTournament"].Keys.Contains("id") ? save["arenaTournament"] : null;
+		inventory.medals.Clear();
+		foreach (string medal in save.Keys.Contains("medals") ? save["medals"].Keys : new List<string>())
+		{
+			inventory.medals[(EventBadge)Enum.Parse(typeof(EventBadge), medal)] = (int)save["medals"][medal];
+		}
+		GameEventsManager.Instance.lastRewardedEventID = Read(save, "eventLastRewarded", 0);
+
+		// Missions: the saved states, then those the level reached gives.
+		MissionManager missions = MissionManager.Instance;
+		for (int i = 0; i < missions.missions.Count; i++)
+		{
+			missions.missions[i].state = save.Keys.Contains("missionStates") && i < save["missionStates"].Count ? (Mission.State)(int)save["missionStates"][i] : Mission.State.Locked;
+		}
+		missions.CheckMissions();
+		FugitiveManager.Instance.currentDay = Read(save, "fugitiveDay", 1);
+		FugitiveManager.Instance.nextEventDate = DateTime.FromBinary(long.Parse(Read(save, "fugitiveNextDate", "0")));
+	}
+
+	private static void SetCurrent(List<InventoryObject> items, string id)
+	{
+		InventoryObject item = items.Find(x => x.ItemId == id);
+		if (item != null)
+		{
+			InventoryManager.Instance.SetCurrentObject((UpgradableObject)item);
+		}
+	}
+
+	private static JsonData IntList(int[] values)
+	{
+		JsonData list = new JsonData();
+		list.SetJsonType(JsonType.Array);
+		foreach (int value in values)
+		{
+			list.Add(value);
+		}
+		return list;
+	}
+
+	private static void ReadInts(JsonData save, string key, int[] into)
+	{
+		if (!save.Keys.Contains(key))
+		{
+			Array.Clear(into, 0, into.Length);
+			return;
+		}
+		for (int i = 0; i < into.Length && i < save[key].Count; i++)
+		{
+			into[i] = (int)save[key][i];
+		}
+	}
+
+	private static T Read<T>(JsonData data, string key, T fallback)
+	{
+		if (data.GetJsonType() != JsonType.Object || !data.Keys.Contains(key))
+		{
+			return fallback;
+		}
+		JsonData value = data[key];
+		object result;
+		if (typeof(T) == typeof(double))
+		{
+			result = value.IsInt ? (int)value : value.IsLong ? (long)value : (double)value;
+		}
+		else if (typeof(T) == typeof(int))
+		{
+			result = (int)value;
+		}
+		else if (typeof(T) == typeof(bool))
+		{
+			result = (bool)value;
+		}
+		else
+		{
+			result = (string)value;
+		}
+		return (T)result;
+	}
+
+	#endregion
 
 	/// <summary>
 	/// The game's file encoding: each byte is XORed with a fixed key sequence. Applying it to

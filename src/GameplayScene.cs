@@ -20,10 +20,47 @@ public class GameplayScene : MonoBehaviour
 	public Transform monsterPosition;
 	public GameObject coinsPanel;
 	public GameObject newsButton;
+	public GameObject settingsButton;
+	public SceneButton guildButton;
+	public SceneButton arenaButton;
+	public SceneButton eventsButton;
+	public RetentionSceneButton retentionButton;
 	public LevelText levelText;
 	public AbilityBar abilityBar;
 	public InventoryScreen inventoryScreen;
 	public Pointer tutorialPointer;
+
+	#endregion
+
+	#region Stage parts
+
+	/// <summary>
+	/// Where the hero stands.
+	/// </summary>
+	public Transform heroPosition;
+	/// <summary>
+	/// The gold counter (under the coins panel).
+	/// </summary>
+	public UnityEngine.UI.Text goldText;
+	public UnityEngine.UI.Text monsterNameText;
+	public UnityEngine.UI.Text monsterLifeText;
+	public UnityEngine.UI.Text heroLifeText;
+	public UnityEngine.UI.Button fightBossButton;
+	/// <summary>
+	/// The bonus monster while it flies by: tapping it shoots at it.
+	/// </summary>
+	public UnityEngine.UI.Button bonusMonsterButton;
+	/// <summary>
+	/// What a bonus gave, for a moment.
+	/// </summary>
+	public UnityEngine.UI.Text bonusMessageText;
+	public GameObject hitEffect;
+	/// <summary>
+	/// The intro's speech bubble, and the nickname the intro asks for.
+	/// </summary>
+	public DialogBubble dialogBubble;
+	public UnityEngine.UI.InputField nicknameInput;
+	public UnityEngine.UI.Button nicknameButton;
 
 	#endregion
 
@@ -39,6 +76,7 @@ public class GameplayScene : MonoBehaviour
 	public EquipmentConfirmation equipmentConfirmation;
 	public CreditsPurchaseWindow creditsPurchaseWindow;
 	public CloudSaveWindow cloudSaveWindow;
+	public SettingsWindow settingsWindow;
 	public VipHintWindow vipHintWindow;
 	public TournamentRewardsWindow tournamentRewardsWindow;
 	public EvolveWindow evolveWindow;
@@ -79,6 +117,11 @@ public class GameplayScene : MonoBehaviour
 	public bool cloudSaveUseLocalPending;
 	public bool cloudSaveUseRemotePending;
 
+	/// <summary>
+	/// Deep links sent by news items, oldest first, not acted on yet.
+	/// </summary>
+	public List<string> deepLinkMessages = new List<string>();
+
 	private List<ModalWindow> modalWindows = new List<ModalWindow>();
 
 	#endregion
@@ -87,9 +130,11 @@ public class GameplayScene : MonoBehaviour
 	{
 		Instance = this;
 
-		// The scene starts with its windows, popups and the tutorial pointer hidden.
+		// The scene starts with its windows, popups and the tutorial pointer hidden. The windows
+		// are UI: they sit under the UI root.
 		foreach (ModalWindow window in SceneWindows())
 		{
+			window.transform.SetParent(uiRoot, false);
 			Hide(window);
 		}
 		Hide(objectDetailsWindow);
@@ -97,6 +142,104 @@ public class GameplayScene : MonoBehaviour
 		Hide(perkDescription);
 		Hide(skillDescriptionWindow);
 		Hide(tutorialPointer);
+		InitStageParts();
+		InitInventoryParts();
+		InitStoreParts();
+
+		// The news button is a HUD part under the UI root; pressing it opens the news.
+		newsButton.transform.SetParent(uiRoot, false);
+		newsButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnNewsButton);
+		// The HUD's settings button opens the settings window.
+		settingsButton.transform.SetParent(uiRoot, false);
+		settingsButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(settingsWindow.OnShow);
+		// The HUD's guild button opens the guilds; its badge carries the count.
+		guildButton.transform.SetParent(uiRoot, false);
+		guildButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnGuildButton);
+		guildButton.notificationLabel.transform.SetParent(guildButton.notificationBadge.transform, false);
+		// Arena: the HUD's arena and events buttons open the tournament window and the events view.
+		arenaButton.transform.SetParent(uiRoot, false);
+		arenaButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnArenaButton);
+		eventsButton.transform.SetParent(uiRoot, false);
+		eventsButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnEventsButton);
+		InitRetentionParts();
+	}
+
+	private void Start()
+	{
+		// Boot, in order: the game-design data, the save, the caches that read both, then the
+		// managers that keep time; then the first screen and the stage.
+		InventoryManager.Instance.LoadItems();
+		GameManager.Instance.LoadGameDesignData();
+		MissionManager.Instance.Initialize();
+		MissionManager.Instance.CheckMissions();
+		FugitiveManager.Instance.Initialize();
+		GameStateManager.Instance.LoadFromFile();
+		GraphicsManager graphics = GraphicsManager.Instance;
+		graphics.LoadMonsterModels();
+		graphics.LoadMonsterIcons();
+		graphics.LoadVipSprites();
+		graphics.LoadEventBadgeSprites();
+		graphics.LoadBlessingSprites();
+		graphics.LoadGemSprites();
+		graphics.LoadSpriteLists();
+		graphics.LoadElementSprites();
+		graphics.LoadSkillProgressSprites();
+		graphics.LoadGrayscaleMaterial();
+		graphics.avatars.LoadArmorAvatars();
+		graphics.avatars.LoadUnlockableAvatars();
+		graphics.avatars.UpdateUnlockStatus();
+		SoundManager.Instance.InitSound();
+		SoundManager.Instance.PlayMusic();
+		BonusManager.Instance.LoadChestData();
+		BonusManager.Instance.LoadOfferingTierData();
+		StoreManager.Instance.Initialize();
+		InitInventory();
+		StartCoroutine(WatchNetwork());
+		NewsManager.Instance.Initialize();
+		DLCManager dlc = DLCManager.Instance;
+		dlc.Initialize();
+		dlc.StartCoroutine(dlc.InitialLoad());
+		// Cloud: the cloud save logs in again when it was on; a player without consent is asked.
+		if (CloudSaveManager.Instance.Enabled)
+		{
+			CloudSaveManager.Instance.Login();
+		}
+		if (!GameStateManager.Instance.gdprAccepted)
+		{
+			GDPRScreen.Spawn(null);
+		}
+		GameManager.Instance.PlaySinglePlayer();
+	}
+
+	/// <summary>
+	/// Checks the server every half minute, and logs in once it answers.
+	/// </summary>
+	private System.Collections.IEnumerator WatchNetwork()
+	{
+		while (true)
+		{
+			yield return NetworkWatcher.Instance.Check();
+			if (NetworkWatcher.Instance.hasInternet && !LoginManager.Instance.isAuthenticated && !LoginManager.Instance.isAuthenticating)
+			{
+				LoginManager.Instance.Login();
+			}
+			yield return new WaitForSeconds(30f);
+		}
+	}
+
+	private void OnApplicationPause(bool pause)
+	{
+		if (pause)
+		{
+			NotificationCenter.PostNotification("applicationPause", this);
+			GameStateManager.Instance.SaveToFile();
+			// Cloud: leaving the game schedules the idle gold and tournament reminders.
+			if (NotificationsManager.Instance.ApplicationNotificationsEnabled)
+			{
+				NotificationsManager.Instance.RefreshIdleGoldNotifications();
+				NotificationsManager.Instance.RefreshTournamentNotification();
+			}
+		}
 	}
 
 	private static void Hide(Component component)
@@ -123,6 +266,7 @@ public class GameplayScene : MonoBehaviour
 		yield return equipmentConfirmation;
 		yield return creditsPurchaseWindow;
 		yield return cloudSaveWindow;
+		yield return settingsWindow;
 		yield return vipHintWindow;
 		yield return tournamentRewardsWindow;
 		yield return evolveWindow;
@@ -195,14 +339,94 @@ public class GameplayScene : MonoBehaviour
 		throw new NotImplementedException("store");
 	}
 
+	/// <summary>
+	/// Tells for a moment what a bonus gave.
+	/// </summary>
 	public void ShowBonusMessage(BonusObject bonusObject)
 	{
-		throw new NotImplementedException("stage");
+		bonusMessageText.text = CommonUtils.GetBonusObjectNameLocalized(bonusObject, true);
+		bonusMessageTimeLeft = BonusMessageDuration;
 	}
 
+	/// <summary>
+	/// Queues a deep link that a news item sent (its target, e.g. "store"), for the scene to act on.
+	/// </summary>
 	public void AddDeepLinkMessage(string deepLink)
 	{
-		throw new NotImplementedException("news");
+		deepLinkMessages.Add(deepLink);
+	}
+
+	/// <summary>
+	/// The HUD's guild button: the guild window for a member, else the guild entry screen (locked,
+	/// loading or the join and create options).
+	/// </summary>
+	public void OnGuildButton()
+	{
+		SoundManager.Instance.PlayInterfaceTapSound();
+		Guild guild = GuildManager.Instance.activeGuild;
+		if (guild != null)
+		{
+			GuildScreen.Spawn(guild);
+		}
+		else
+		{
+			GuildPreScreen.Spawn();
+		}
+	}
+
+	/// <summary>
+	/// A banned player has no guild button; it shows locked until guilds unlock, and the guild's
+	/// notification count in its badge.
+	/// </summary>
+	private void RefreshGuildButton()
+	{
+		GuildManager guilds = GuildManager.Instance;
+		guildButton.gameObject.SetActive(guilds.ShouldDisplayGuildButton());
+		if (GameManager.Instance.IsFeatureUnlocked("guilds"))
+		{
+			guildButton.SetText(Locale.GetString("GUILDS"));
+		}
+		else
+		{
+			guildButton.SetLocked();
+		}
+		guildButton.SetNotifications(guilds.notifications.count);
+	}
+
+	/// <summary>
+	/// The HUD's arena button: the tournament window, once the arena is open.
+	/// </summary>
+	public void OnArenaButton()
+	{
+		if (GameManager.Instance.IsFeatureUnlocked("tournament") && !TournamentWindow.Visible)
+		{
+			SoundManager.Instance.PlayInterfaceTapSound();
+			TournamentWindow.Spawn();
+		}
+	}
+
+	/// <summary>
+	/// The HUD's events button: the league events view, once the events are open.
+	/// </summary>
+	public void OnEventsButton()
+	{
+		if (GameManager.Instance.IsFeatureUnlocked("events"))
+		{
+			SoundManager.Instance.PlayInterfaceTapSound();
+			EventsWindow.Spawn();
+		}
+	}
+
+	/// <summary>
+	/// The HUD's news button: opens the news over the stage.
+	/// </summary>
+	public void OnNewsButton()
+	{
+		SoundManager.Instance.PlayInterfaceTapSound();
+		NewsView view = Instantiate(Resources.Load<GameObject>("Hud/News/NewsPanel"), uiRoot, false).GetComponent<NewsView>();
+		view.source = NewsView.Source.InGame;
+		AddModalWindow(view);
+		view.Populate(NewsManager.Instance);
 	}
 
 	/// <summary>
@@ -214,7 +438,29 @@ public class GameplayScene : MonoBehaviour
 		{
 			return false;
 		}
-		throw new NotImplementedException("cloud");
+		// The choice is applied once the cloud save window and its confirmation have closed.
+		if (cloudSaveWindow.gameObject.activeInHierarchy || confirmationWindow.gameObject.activeInHierarchy)
+		{
+			return true;
+		}
+		bool useRemote = cloudSaveUseRemotePending;
+		cloudSaveUseLocalPending = false;
+		cloudSaveUseRemotePending = false;
+		CloudSaveManager.Instance.ResolveConflict(useRemote);
+		return true;
+	}
+
+	private void Update()
+	{
+		CheckForCloudSavePrompts();
+		RefreshGuildButton();
+		// Arena: the tournament and the league events keep in step with their servers.
+		MultiplayerManager.Instance.Update(Time.deltaTime);
+		GameEventsManager.Instance.Update(Time.deltaTime);
+		TournamentWindow.RefreshHudButton(arenaButton);
+		EventsWindow.RefreshHudButton(eventsButton);
+		UpdateStage();
+		MissionManager.Instance.Update();
 	}
 
 	#endregion
@@ -239,6 +485,265 @@ public class GameplayScene : MonoBehaviour
 	public void SetCoinsVisible(bool visible, bool animated)
 	{
 		coinsPanel.SetActive(visible);
+	}
+
+	/// <summary>
+	/// The inventory's parts as the scene wires them: the screen and the item panels under the UI
+	/// root; the tab bar's buttons (hidden with the bar) with their badges; the screen's lists and
+	/// its stats, skills and store screens; the scene's item and artefact panels as the screen's
+	/// own; the item panel's stars, perk backgrounds and level bar. The gems drawer starts closed.
+	/// </summary>
+	private void InitInventoryParts()
+	{
+		InventoryScreen inventory = inventoryScreen;
+		inventory.transform.SetParent(uiRoot, false);
+		inventory.transform.SetAsFirstSibling();
+		objectDetailsWindow.transform.SetParent(uiRoot, false);
+		artefactDetailsWindow.transform.SetParent(uiRoot, false);
+		perkDescription.transform.SetParent(uiRoot, false);
+		DestroyImmediate(inventory.objectDetailsWindow.gameObject);
+		DestroyImmediate(inventory.artefactDetailsWindow.gameObject);
+		inventory.objectDetailsWindow = objectDetailsWindow;
+		inventory.artefactDetailsWindow = artefactDetailsWindow;
+
+		UnityEngine.UI.Button[] tabs = { inventory.weaponsButton, inventory.armorsButton, inventory.robotsButton, inventory.artefactsButton, inventory.skillsButton, inventory.storeButton };
+		string[] tabNames = { "TAB_WEAPONS", "TAB_ARMOR", "TAB_ROBOTS", "TAB_ARTEFACTS", "TAB_SKILLS", "TAB_STORE" };
+		UnityEngine.Events.UnityAction[] tabActions = { inventory.OnShowWeapons, inventory.OnShowArmor, inventory.OnShowRobot, inventory.OnShowArtefacts, inventory.OnShowSkills, inventory.OnShowChestScreen };
+		inventory.notificationParent = new GameObject[4];
+		inventory.notificationNew = new GameObject[4];
+		inventory.notificationNumber = new UnityEngine.UI.Text[4];
+		for (int i = 0; i < tabs.Length; i++)
+		{
+			tabs[i].transform.SetParent(inventory.buttonBar.transform, false);
+			tabs[i].onClick.AddListener(tabActions[i]);
+			AddLabel(tabs[i], Locale.GetString(tabNames[i]));
+			if (i < 4)
+			{
+				Transform badge = tabs[i].transform.Find("Badge");
+				inventory.notificationParent[i] = badge.gameObject;
+				inventory.notificationNew[i] = badge.Find("New").gameObject;
+				inventory.notificationNew[i].GetComponent<UnityEngine.UI.Text>().text = Locale.GetString("NEW");
+				inventory.notificationNumber[i] = badge.Find("Number").GetComponent<UnityEngine.UI.Text>();
+			}
+		}
+		inventory.skillsNotificationParent.transform.SetParent(inventory.skillsButton.transform, false);
+		inventory.skillsNotificationNumber.transform.SetParent(inventory.skillsNotificationParent.transform, false);
+		inventory.shopNotificationParent.transform.SetParent(inventory.storeButton.transform, false);
+		inventory.shopNotificationNumber.transform.SetParent(inventory.shopNotificationParent.transform, false);
+		inventory.sortingButtonLabel.transform.SetParent(inventory.sortingButton.transform, false);
+		inventory.gemsNumberLabel.transform.SetParent(inventory.gemsButton.transform, false);
+		inventory.energyLabel.transform.SetParent(inventory.headerBackground.transform, false);
+		// The header and its buttons show with the inventory.
+		foreach (Component part in new Component[] { inventory.headerBackground.transform, inventory.gemsButton, inventory.sortingButton, inventory.statsButton, inventory.avatarButton })
+		{
+			part.gameObject.SetActive(false);
+		}
+		AddLabel(inventory.gemsButton, Locale.GetString("GEMS"));
+		AddLabel(inventory.backButton, Locale.GetString("BACK"));
+		AddLabel(inventory.statsButton, Locale.GetString("STATS"));
+		inventory.backButton.onClick.AddListener(inventory.OnBackButtonPressed);
+		inventory.sortingButton.onClick.AddListener(inventory.OnCycleSortingMode);
+		inventory.gemsButton.onClick.AddListener(inventory.OnGemsButton);
+		inventory.statsButton.onClick.AddListener(inventory.OnShowStatsScreen);
+		inventory.avatarButton.onClick.AddListener(inventory.OnChooseAvatar);
+		inventory.gemsWindow.gameObject.SetActive(false);
+		notEnoughCredits.textContents.text = Locale.GetString("NOT_ENOUGH_CREDITS");
+
+		inventory.weaponScrollView = NewInventoryPart<InventoryScrollView>("weaponScrollView");
+		inventory.armorScrollView = NewInventoryPart<InventoryScrollView>("armorScrollView");
+		inventory.robotScrollView = NewInventoryPart<InventoryScrollView>("robotScrollView");
+		inventory.artefactsScrollView = NewInventoryPart<InventoryScrollView>("artefactsScrollView");
+		GameObject artefactMessage = new GameObject("ArtefactUnlockMessage", typeof(RectTransform), typeof(UnityEngine.UI.Text));
+		artefactMessage.transform.SetParent(inventory.artefactsScrollView.transform, false);
+		artefactMessage.GetComponent<UnityEngine.UI.Text>().text = Locale.GetString("ARTEFACTS_LOCKED", GameManager.Instance.GetFeatureUnlockLevel("tournament"));
+		inventory.statsScreen = NewInventoryPart<StatsScreen>("statsScreen");
+		inventory.skillsScreen = NewInventoryPart<SkillsScreen>("skillsScreen");
+		inventory.storeScreen = NewInventoryPart<StoreScreen>("storeScreen");
+
+		// The item panel wakes (it makes its perk rows) before it is first given an item.
+		ObjectDetails details = objectDetailsWindow;
+		details.gameObject.SetActive(true);
+		details.gameObject.SetActive(false);
+		details.upgradeButton.onClick.AddListener(details.OnUpgradeButton);
+		details.closeButton.onClick.AddListener(details.OnTap);
+		AddLabel(details.upgradeButton, Locale.GetString("LEVELUP"));
+		AddLabel(details.closeButton, Locale.GetString("CLOSE"));
+		details.stars = NewMarks(details.starParent, "Star", "*");
+		details.starsLegendary = NewMarks(details.starLegendaryParent, "Star", "*");
+		details.perkBackgrounds = NewMarks(details.transform.Find("PerkBackgrounds").gameObject, "Background", null);
+		details.fillBars = new UnityEngine.UI.Image[] { details.transform.Find("LevelBar").GetComponent<UnityEngine.UI.Image>() };
+	}
+
+	/// <summary>
+	/// The store's lists as the scene lays them out: the three boosts, the credit packs (buttons
+	/// that buy them), the monthly card's line, three reward slots in each chest screen; and the
+	/// shop art.
+	/// </summary>
+	private void InitStoreParts()
+	{
+		StoreScreen store = inventoryScreen.storeScreen;
+		int boosts = StoreManager.Instance.GetBoostNumber();
+		store.boostNameLabels = new UnityEngine.UI.Text[boosts];
+		store.boostCostLabels = new UnityEngine.UI.Text[boosts];
+		for (int i = 0; i < boosts; i++)
+		{
+			store.boostNameLabels[i] = NewStoreText(store.transform, "boostName" + i);
+			store.boostCostLabels[i] = NewStoreText(store.transform, "boostCost" + i);
+		}
+
+		// The chest slots hold their labels, so that a hidden slot hides them.
+		NestStoreParts(store.freeChestParent, store.freeChestOpenButton.transform, store.freeChestReadyPanel.transform, store.freeChestTimerPanel.transform);
+		NestStoreParts(store.freeChestReadyPanel, store.freeChestDescriptionLabel.transform);
+		NestStoreParts(store.freeChestTimerPanel, store.freeChestTimerLabel.transform, store.freeChestDescriptionLabelCollected.transform);
+		NestStoreParts(store.bountyChestParent, store.bountyChestNumberLabel.transform, store.bountyChestAvailable.transform);
+		NestStoreParts(store.goldChestParent, store.goldChestNumberLabel.transform, store.goldChestAvailable.transform);
+		NestStoreParts(store.silverChestParent, store.silverChestNumberLabel.transform, store.silverChestAvailable.transform);
+		NestStoreParts(store.bronzeChestParent, store.bronzeChestNumberLabel.transform, store.bronzeChestAvailable.transform);
+		NestStoreParts(store.mysteryChestParent, store.mysteryChestNumberLabel.transform, store.mysteryChestAvailable.transform);
+		NestStoreParts(store.legendaryChestParent, store.legendaryChestNumberLabel.transform, store.legendaryChestAvailable.transform);
+		NestStoreParts(store.goldChestPrice, store.goldChestCostLabel.transform);
+		NestStoreParts(store.autoTapBoostActiveMarker, store.autoTapBoostTimeLeftLabel.transform);
+
+		CreditsPanel credits = store.creditsView;
+		credits.packLabels = new UnityEngine.UI.Text[6];
+		for (int i = 0; i < credits.packLabels.Length; i++)
+		{
+			int pack = i;
+			UnityEngine.UI.Button button = new GameObject("creditpack" + i, typeof(RectTransform), typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
+			button.transform.SetParent(credits.transform, false);
+			button.onClick.AddListener(() => credits.OnBuyCreditsPack(pack));
+			credits.packLabels[i] = NewStoreText(button.transform, "label");
+		}
+
+		// The not-enough-credits window asks whether to go to the credit packs (YES or NO).
+		notEnoughCredits.textTitle.text = Locale.GetString("NOT_ENOUGH_CREDITS_TITLE").ToUpper();
+		notEnoughCredits.textContents.text = Locale.GetString("NOT_ENOUGH_CREDITS");
+		notEnoughCredits.buttonOK.gameObject.SetActive(false);
+
+		foreach (OpenChestScreen screen in new OpenChestScreen[] { openFreeChestScreen, openMysteryChestScreen, openLegendaryChestScreen, openBountyChestScreen, openArenaGoldChestScreen, openArenaSilverChestScreen, openArenaBronzeChestScreen })
+		{
+			screen.rewardPositions = new RectTransform[3];
+			for (int i = 0; i < screen.rewardPositions.Length; i++)
+			{
+				screen.rewardPositions[i] = (RectTransform)new GameObject("rewardPosition" + i, typeof(RectTransform)).transform;
+				screen.rewardPositions[i].SetParent(screen.transform, false);
+			}
+		}
+
+		foreach (string sprite in new string[] { "shop/2x-damage", "shop/2x-duration", "shop/2x-gold", "shop/2x-life", "shop/auto_tap_boost", "shop/chest-bounty", "shop/chest-gold", "shop/chest-legendary", "shop/chest-mystery", "shop/credits-1", "shop/credits-2", "shop/credits-3", "shop/credits-4", "shop/credits-5", "shop/credits-6", "shop/credits-7", "shop/credits_boost", "shop/daily_ads_boost", "shop/energy_boost", "shop/fugitive_rewards_boost", "shop/gems-blue", "shop/gems-red", "shop/idle_gold_boost", "shop/life_boost", "shop/minion_dmg_boost", "shop/minion_speed_boost", "shop/monster_gold", "shop/monster_gold_boost", "shop/monster_life", "shop/no_ads_glasses", "shop/robo_finger", "shop/vip_points_boost", "shop/weapon_dmg_boost" })
+		{
+			if (!spritesDictionary.ContainsKey(sprite))
+			{
+				spritesDictionary[sprite] = Resources.Load<Sprite>(sprite);
+			}
+		}
+	}
+
+	private static void NestStoreParts(GameObject parent, params Transform[] parts)
+	{
+		foreach (Transform part in parts)
+		{
+			part.SetParent(parent.transform, false);
+		}
+	}
+
+	private static UnityEngine.UI.Text NewStoreText(Transform parent, string name)
+	{
+		GameObject text = new GameObject(name, typeof(RectTransform), typeof(UnityEngine.UI.Text));
+		text.transform.SetParent(parent, false);
+		return text.GetComponent<UnityEngine.UI.Text>();
+	}
+
+	/// <summary>
+	/// A part of the inventory screen, made hidden: the screen shows it with its tab.
+	/// </summary>
+	private T NewInventoryPart<T>(string name) where T : Component
+	{
+		GameObject part = new GameObject(name, typeof(RectTransform));
+		part.SetActive(false);
+		part.transform.SetParent(inventoryScreen.transform, false);
+		return part.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Five marks under the parent (stars: 1 to 5, backgrounds of the tiers 1 to 5).
+	/// </summary>
+	private static GameObject[] NewMarks(GameObject parent, string name, string text)
+	{
+		GameObject[] marks = new GameObject[5];
+		for (int i = 0; i < marks.Length; i++)
+		{
+			marks[i] = parent.transform.Find(name + (i + 1)).gameObject;
+			if (text != null)
+			{
+				marks[i].GetComponent<UnityEngine.UI.Text>().text = text;
+			}
+		}
+		return marks;
+	}
+
+	/// <summary>
+	/// Fills the inventory from the loaded items: the skills screen takes the skill tree, then
+	/// the lists, the sort modes, the avatar and the screen's windows are made (Init1 to Init5).
+	/// </summary>
+	private void InitInventory()
+	{
+		inventoryScreen.skillsScreen.gameObject.SetActive(true);
+		inventoryScreen.skillsScreen.gameObject.SetActive(false);
+		RefreshInventoryLists();
+		inventoryScreen.Init5();
+	}
+
+	/// <summary>
+	/// Makes the inventory's lists again for the items loaded (Init1 to Init4), as after a save
+	/// replaced the game state.
+	/// </summary>
+	public void RefreshInventoryLists()
+	{
+		inventoryScreen.Init1();
+		inventoryScreen.Init2();
+		inventoryScreen.Init3();
+		inventoryScreen.Init4();
+	}
+
+	/// <summary>
+	/// The HUD's missions button (its count inside its badge) opens the retention screen. That
+	/// screen's parts as its prefab lays them out: the missions tab on, the two tabs in one group,
+	/// each list inside its tab's panel (hidden until the tab shows it), the rows' prefabs; in the
+	/// rows, each state's parts inside that state's group, the claim and fight buttons labelled.
+	/// </summary>
+	private void InitRetentionParts()
+	{
+		retentionButton.transform.SetParent(uiRoot, false);
+		retentionButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(retentionButton.OnPressed);
+		NestStoreParts(retentionButton.notificationParent, retentionButton.notificationCount.transform);
+
+		RetentionScreen retention = Resources.Load<RetentionScreen>("Hud/Retention/RetentionScreen");
+		UnityEngine.UI.ToggleGroup tabs = retention.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>();
+		retention.missionsButton.group = tabs;
+		retention.fugitiveButton.group = tabs;
+		retention.missionsButton.isOn = true;
+		AddLabel(retention.missionsButton, Locale.GetString("MISSIONS"));
+		AddLabel(retention.fugitiveButton, Locale.GetString("HP_FUGITIVE"));
+		NestStoreParts(retention.missionParent, retention.missionScroller.transform, retention.missionContainer);
+		NestStoreParts(retention.fugitiveParent, retention.fugitiveScroller.transform, retention.fugitiveContainer, retention.fugitiveBlocked.transform);
+		retention.missionParent.SetActive(false);
+		retention.fugitiveParent.SetActive(false);
+		retention.fugitiveBlocked.SetActive(false);
+
+		MissionEntryView mission = Resources.Load<MissionEntryView>("Hud/Retention/MissionEntry");
+		retention.missionThumb = mission.gameObject;
+		NestStoreParts(mission.completedParent, mission.completedRewardDescription.transform, mission.completedMissionDescription.transform, mission.claimedMarker.transform, mission.claimBtn.transform);
+		NestStoreParts(mission.progressParent, mission.progressRewardDescription.transform, mission.progressMissionDescription.transform, mission.progressFillBar.transform);
+		NestStoreParts(mission.lockedParent, mission.lockedMissionDescription.transform);
+		AddLabel(mission.claimBtn, Locale.GetString("CLAIM"));
+		AddLabel(mission.claimedMarker.transform, Locale.GetString("CLAIMED"));
+		mission.completedParent.SetActive(false);
+		mission.progressParent.SetActive(false);
+		mission.lockedParent.SetActive(false);
+		FugitiveEntryView fugitive = Resources.Load<FugitiveEntryView>("Hud/Retention/FugitiveEntry");
+		retention.fugitiveThumb = fugitive.gameObject;
+		NestStoreParts(fugitive.actionBtn.gameObject, fugitive.actionLabel.transform);
 	}
 
 	#endregion
@@ -268,19 +773,404 @@ public class GameplayScene : MonoBehaviour
 		return monsterPosition.position;
 	}
 
+	public Vector3 GetHeroPosition()
+	{
+		return heroPosition.position;
+	}
+
+	/// <summary>
+	/// Puts the current monster's figure in its place, with its name and life shown.
+	/// </summary>
 	public void RefreshMonsterGraphicalObject()
 	{
-		throw new NotImplementedException("stage");
+		Monster monster = GameManager.Instance.currentLevel.GetCurrentMonster();
+		if (monster == null || monster.GraphicalObject == null)
+		{
+			return;
+		}
+		monster.GraphicalObject.transform.position = GetMonsterPosition();
+		RefreshStageTexts();
 	}
 
+	/// <summary>
+	/// A spark where a shot lands.
+	/// </summary>
 	public void PlayHitEffect(Vector3 position)
 	{
-		throw new NotImplementedException("stage");
+		hitEffect.transform.position = position;
+		hitEffect.SetActive(true);
+		hitEffect.GetComponent<Animator>().Play("hit_animation", -1, 0);
 	}
 
+	/// <summary>
+	/// Shakes the stage for a moment.
+	/// </summary>
 	public void PlayShakeScreenEffect()
 	{
-		throw new NotImplementedException("stage");
+		shakeTimeLeft = ShakeDuration;
+	}
+
+	private const float BonusMessageDuration = 2f;
+	private const float ShakeDuration = 0.3f;
+	private const float ShakeAmplitude = 10f;
+
+	private float bonusMessageTimeLeft;
+	private float shakeTimeLeft;
+	private Level failedLevel;
+	private float failedTimeLeft;
+	private float minionMessageTimeLeft;
+
+	/// <summary>
+	/// Puts the stage parts of the HUD under the UI root and wires their buttons; the bubble, the
+	/// nickname field and the bonus monster start hidden.
+	/// </summary>
+	private void InitStageParts()
+	{
+		goldText.transform.SetParent(coinsPanel.transform, false);
+		foreach (Component part in new Component[] { coinsPanel.transform, levelText, monsterNameText, monsterLifeText, heroLifeText, fightBossButton, bonusMonsterButton, bonusMessageText, hitEffect.transform, dialogBubble, nicknameInput, nicknameButton, tutorialPointer })
+		{
+			part.transform.SetParent(uiRoot, false);
+		}
+		AddLabel(fightBossButton, Locale.GetString("FIGHT_BOSS"));
+		AddLabel(nicknameButton, Locale.GetString("OK_TEXT"));
+		AddLabel(bonusMonsterButton, Locale.GetString("BONUS_MONSTER"));
+		AddLabel(nicknameInput, Locale.GetString("NICKNAME"));
+		fightBossButton.onClick.AddListener(OnFightBoss);
+		nicknameButton.onClick.AddListener(OnNicknameConfirm);
+		bonusMonsterButton.onClick.AddListener(OnBonusMonsterTap);
+		Hide(dialogBubble);
+		Hide(nicknameInput);
+		Hide(nicknameButton);
+		Hide(bonusMonsterButton);
+		Hide(fightBossButton);
+		hitEffect.SetActive(false);
+
+		NotificationCenter.AddObserver(OnTutorialAdvanced, "tutorialAdvanced");
+		NotificationCenter.AddObserver(OnTutorialCompleted, "tutorialCompleted");
+		minionMessageTimeLeft = GameManager.Instance.minionMessageIntervalMin;
+
+		// Drops fly to the coins panel; the timed bonuses are kept from here on.
+		BonusManager.Instance.SetCollectPoint(coinsPanel.transform.position, BonusType.Gold, 0);
+		BonusManager.Instance.SetCollectPoint(coinsPanel.transform.position, BonusType.Credits, 0);
+		if (BonusManager.Instance.timedBonusExpiryDates == null)
+		{
+			BonusManager.Instance.timedBonusExpiryDates = new Dictionary<BonusType, DateTime>();
+			BonusManager.Instance.timedBonusValues = new Dictionary<BonusType, double>();
+		}
+		// The drop art the stage shows.
+		foreach (string sprite in new string[] { "drops/gold_icon", "shop/chest-bounty" })
+		{
+			if (!spritesDictionary.ContainsKey(sprite))
+			{
+				spritesDictionary[sprite] = Resources.Load<Sprite>(sprite);
+			}
+		}
+	}
+
+	private static void AddLabel(Component parent, string text)
+	{
+		GameObject label = new GameObject("label", typeof(RectTransform), typeof(UnityEngine.UI.Text));
+		label.transform.SetParent(parent.transform, false);
+		label.GetComponent<UnityEngine.UI.Text>().text = text;
+	}
+
+	/// <summary>
+	/// The stage's frame: the level (which also runs the inventory's timers), the monster, hero,
+	/// pet and bonus monster while the fight is on, the drops, the bonuses' timers, the bubble,
+	/// the tutorials and the HUD. A failed stage shows it for a moment, then starts again.
+	/// </summary>
+	private void UpdateStage()
+	{
+		float delta = Time.deltaTime;
+		GameManager game = GameManager.Instance;
+		if (game.currentLevel != null)
+		{
+			game.currentLevel.Update(delta);
+		}
+
+		Level level = game.currentLevel;
+		if (level != null && level.levelInProgress)
+		{
+			if (level.levelFailed)
+			{
+				UpdateFailedLevel(level, delta);
+			}
+			else if (!level.levelObjectiveFulfilled && !game.StartGameTutorialInProgress && !inventoryScreen.Visible)
+			{
+				Monster monster = level.GetCurrentMonster();
+				if (monster != null)
+				{
+					monster.Update(delta);
+				}
+				game.hero.Update(delta);
+				game.pet.Update(delta);
+				game.bonusMonster.Update(delta);
+			}
+			BonusManager.Instance.UpdateBonusObjects(delta);
+		}
+
+		UpdateMinionMessage(level, delta);
+		dialogBubble.ManualUpdate(delta);
+		TutorialManager.Instance.Update();
+		RefreshStageTexts();
+		UpdateEffects(delta);
+		BonusManager.Instance.Update(delta);
+	}
+
+	/// <summary>
+	/// Now and then (every minionMessageIntervalMin to Max seconds of a stage) the minion says one
+	/// of its robot's lines in the bubble, which hides itself again.
+	/// </summary>
+	private void UpdateMinionMessage(Level level, float delta)
+	{
+		GameManager game = GameManager.Instance;
+		if (level == null || !level.levelInProgress || game.StartGameTutorialInProgress || InventoryManager.Instance.currentRobot == null)
+		{
+			return;
+		}
+		minionMessageTimeLeft -= delta;
+		if (minionMessageTimeLeft > 0)
+		{
+			return;
+		}
+		minionMessageTimeLeft = UnityEngine.Random.Range(game.minionMessageIntervalMin, game.minionMessageIntervalMax);
+		string line = InventoryManager.Instance.currentRobot.GetTextRandom();
+		if (line != null)
+		{
+			dialogBubble.SetBubbleText(line);
+			dialogBubble.ShowBubble();
+		}
+	}
+
+	private void UpdateFailedLevel(Level level, float delta)
+	{
+		if (failedLevel != level)
+		{
+			failedLevel = level;
+			failedTimeLeft = GameManager.Instance.LevelFailedDelay;
+			levelText.ShowMessage("LEVEL_FAILED", failedTimeLeft);
+		}
+		failedTimeLeft -= delta;
+		if (failedTimeLeft <= 0)
+		{
+			failedLevel = null;
+			GameManager.Instance.RestartLevel();
+		}
+	}
+
+	/// <summary>
+	/// The HUD: gold, the hero's life, the monster's name and life, the fight-boss button (once
+	/// the boss was reached, while the stage holds before it) and the bonus monster.
+	/// </summary>
+	private void RefreshStageTexts()
+	{
+		GameManager game = GameManager.Instance;
+		InventoryManager inventory = InventoryManager.Instance;
+		Level level = game.currentLevel;
+		Monster monster = level != null ? level.GetCurrentMonster() : null;
+
+		goldText.text = CommonUtils.FormatNumber(inventory.totalGold);
+		heroLifeText.text = level != null ? string.Format("{0} {1}/{2}", Locale.GetString("LIFE_SHORT"), CommonUtils.FormatNumber(Math.Ceiling(inventory.currentLife)), CommonUtils.FormatNumber(Math.Ceiling(inventory.totalLife))) : "";
+		bool monsterShown = monster != null && monster.IsAlive;
+		monsterNameText.text = monsterShown ? Locale.GetString(monster.monsterName) : "";
+		monsterLifeText.text = monsterShown ? string.Format("{0}/{1}", CommonUtils.FormatNumber(Math.Ceiling(monster.currentLife)), CommonUtils.FormatNumber(Math.Ceiling(monster.totalLife))) : "";
+
+		bool fightBoss = level != null && game.currentGameMode == GameMode.SinglePlayer && game.bossReached && !level.levelFailed && !level.levelObjectiveFulfilled && level.monsterCursor < level.numberOfMonsters - 1;
+		fightBossButton.gameObject.SetActive(fightBoss);
+
+		bool alien = game.bonusMonster != null && game.bonusMonster.isAlive;
+		bonusMonsterButton.gameObject.SetActive(alien);
+		if (alien)
+		{
+			bonusMonsterButton.transform.position = game.bonusMonster.position;
+		}
+	}
+
+	private void UpdateEffects(float delta)
+	{
+		if (bonusMessageTimeLeft > 0)
+		{
+			bonusMessageTimeLeft -= delta;
+			if (bonusMessageTimeLeft <= 0)
+			{
+				bonusMessageText.text = "";
+			}
+		}
+		if (shakeTimeLeft > 0)
+		{
+			shakeTimeLeft -= delta;
+			uiRoot.anchoredPosition = shakeTimeLeft > 0 ? new Vector2(UnityEngine.Random.Range(-ShakeAmplitude, ShakeAmplitude), UnityEngine.Random.Range(-ShakeAmplitude, ShakeAmplitude)) : Vector2.zero;
+		}
+	}
+
+	/// <summary>
+	/// The touch area's tap. In the intro it moves the speech bubble on (until the nickname);
+	/// with a monster there it fires a shot at it.
+	/// </summary>
+	public void OnTap()
+	{
+		GameManager game = GameManager.Instance;
+		Level level = game.currentLevel;
+		if (level == null)
+		{
+			return;
+		}
+
+		if (game.StartGameTutorialInProgress)
+		{
+			string step = game.startGameTutorial.GetCurrentTutorialMessage();
+			if (step != "show_monster" && step != "input_nickname")
+			{
+				dialogBubble.HideBubble();
+				return;
+			}
+		}
+
+		Monster monster = level.GetCurrentMonster();
+		if (level.levelFailed || level.levelObjectiveFulfilled || monster == null || !monster.IsAlive || inventoryScreen.Visible)
+		{
+			return;
+		}
+		game.StageTaps++;
+		game.hero.Shoot();
+	}
+
+	/// <summary>
+	/// The fight-boss button: the stage jumps to its boss.
+	/// </summary>
+	public void OnFightBoss()
+	{
+		Level level = GameManager.Instance.currentLevel;
+		if (level != null && !level.levelFailed)
+		{
+			level.GoToBoss();
+		}
+	}
+
+	/// <summary>
+	/// A tap on the bonus monster: a shot at it.
+	/// </summary>
+	public void OnBonusMonsterTap()
+	{
+		GameManager game = GameManager.Instance;
+		Level level = game.currentLevel;
+		if (level == null || level.levelFailed || !game.bonusMonster.isAlive)
+		{
+			return;
+		}
+		game.StageTaps++;
+		Bullet shot = new Bullet();
+		shot.startPosition = GetHeroPosition();
+		shot.endPosition = game.bonusMonster.position;
+		shot.flightTime = game.HeroShotFlightTime;
+		level.bulletObjects.Add(shot);
+		SoundManager.Instance.PlayShootSound();
+	}
+
+	/// <summary>
+	/// An ability button of the HUD (ability id: Nuke, Heal, Shield, Rage, Focus, Overdrive).
+	/// </summary>
+	public void OnAbility(string abilityId)
+	{
+		Level level = GameManager.Instance.currentLevel;
+		Ability ability = (Ability)InventoryManager.Instance.GetInventoryItemOfType(abilityId, ItemType.Ability);
+		if (level == null || level.levelFailed || ability == null)
+		{
+			return;
+		}
+		if (!ability.Activate())
+		{
+			SoundManager.Instance.PlayInterfaceErrorSound();
+		}
+	}
+
+	/// <summary>
+	/// Shows the intro's current message in the speech bubble; the nickname step brings the
+	/// nickname field.
+	/// </summary>
+	public void ShowTutorialMessage()
+	{
+		Tutorial tutorial = GameManager.Instance.startGameTutorial;
+		string message = tutorial.GetCurrentTutorialMessage();
+		if (message == "show_monster")
+		{
+			return;
+		}
+		dialogBubble.SetBubbleText(message);
+		dialogBubble.ShowBubble();
+		bool askNickname = message == "input_nickname";
+		nicknameInput.gameObject.SetActive(askNickname);
+		nicknameButton.gameObject.SetActive(askNickname);
+	}
+
+	/// <summary>
+	/// The intro moved on: the next message; at "show_monster" the bubble goes and the pointer
+	/// shows where to tap; at the end the bubble goes and the game is saved.
+	/// </summary>
+	private void OnTutorialAdvanced(Notification note)
+	{
+		Tutorial tutorial = GameManager.Instance.startGameTutorial;
+		if (tutorial == null || note.sender != tutorial)
+		{
+			return;
+		}
+		if (tutorialPointer.tutorialName == "intro")
+		{
+			tutorialPointer.Hide();
+		}
+		if (tutorial.TutorialInProgress && tutorial.GetCurrentTutorialMessage() != "show_monster")
+		{
+			ShowTutorialMessage();
+			return;
+		}
+
+		dialogBubble.gameObject.SetActive(false);
+		if (tutorial.TutorialInProgress)
+		{
+			tutorialPointer.ShowWithMessage(null);
+			tutorialPointer.SetPosition(GetMonsterPosition());
+			tutorialPointer.tutorialName = "intro";
+		}
+		else
+		{
+			GameStateManager.Instance.SaveToFile();
+		}
+	}
+
+	/// <summary>
+	/// The pointer of a tutorial goes when that tutorial is done.
+	/// </summary>
+	private void OnTutorialCompleted(Notification note)
+	{
+		if (tutorialPointer.Visible && (note.sender as string) == tutorialPointer.tutorialName)
+		{
+			tutorialPointer.Hide();
+		}
+	}
+
+	/// <summary>
+	/// The nickname field's OK button: an empty nickname is refused (the bubble says so); a
+	/// nickname is kept and the intro goes on.
+	/// </summary>
+	public void OnNicknameConfirm()
+	{
+		string nickname = nicknameInput.text.Trim();
+		if (nickname.Length == 0)
+		{
+			SoundManager.Instance.PlayInterfaceErrorSound();
+			dialogBubble.SetBubbleText("NICKNAME_EMPTY");
+			return;
+		}
+
+		GameManager.Instance.nickname = nickname;
+		SoundManager.Instance.PlayNicknameInputSound();
+		nicknameInput.gameObject.SetActive(false);
+		nicknameButton.gameObject.SetActive(false);
+		dialogBubble.HideBubble();
+		if (LoginManager.Instance.isAuthenticated)
+		{
+			LoginManager.Instance.RequestUpdateProfile();
+		}
 	}
 
 	#endregion

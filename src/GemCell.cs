@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// A gem shown in a cell: a stack of the gems window, an item's gem slot (equippedOnObject set, the
 /// slot being the cell's sibling index) or a fuse slot (fuseSlotEquipped, 1-based). Drags are passed
-/// to the touch delegate.
+/// to the touch delegate; a tap on a stack shows the gem's tooltip.
 /// </summary>
 public class GemCell : MonoBehaviour
 {
@@ -36,6 +36,17 @@ public class GemCell : MonoBehaviour
 		// Stacks show how many gems are left; slots show none.
 		bool isStack = Gem != null && equippedOnObject == null && fuseSlotEquipped <= 0;
 		countLabel.text = isStack ? Gem.stackSize.ToString() : string.Empty;
+	}
+
+	/// <summary>
+	/// A tap on a stack of the gems window shows (or hides) the tooltip of its gem.
+	/// </summary>
+	public void OnTap()
+	{
+		if (Gem != null && equippedOnObject == null && fuseSlotEquipped <= 0)
+		{
+			InventoryScreen.Instance.gemTooltip.ShowForGem(Gem, transform.position);
+		}
 	}
 
 	public void OnBeginDrag(PointerEventData eventData)

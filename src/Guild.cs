@@ -51,21 +51,85 @@ public class Guild
 	public Action onBossHuntRewardsChanged;
 	public Action onGiftsChanged;
 
+	/// <summary>
+	/// Reads the server's guild object (GameServer's GuildEndpoints). Updating a guild in place
+	/// keeps its chat, pending lists and callbacks; members and bonuses are replaced.
+	/// </summary>
 	public void FromJSON(JsonData data)
 	{
-		throw new NotImplementedException("guilds");
+		id = (string)data["id"];
+		name = (string)data["name"];
+		description = (string)data["description"];
+		bannerId = (string)data["banner_id"];
+		shieldId = (string)data["shield_id"];
+		privacy = (bool)data["is_private"] ? Privacy.Closed : Privacy.Open;
+		levelRequirement = (int)data["level_requirement"];
+		memberCount = (int)data["member_count"];
+		totalPower = (long)Number(data["total_power"]);
+		localRank = (int)data["local_rank"];
+		globalRank = (int)data["global_rank"];
+		bossHuntsWon = (int)data["boss_hunts_won"];
+		alreadyApplied = (bool)data["already_applied"];
+
+		guildBonuses = new Dictionary<ItemType, double>();
+		guildBonuses[ItemType.Weapon] = 0.0;
+		guildBonuses[ItemType.Armor] = 0.0;
+		guildBonuses[ItemType.Robot] = 0.0;
+		foreach (string key in data["bonuses"].Keys)
+		{
+			guildBonuses[GuildManager.GuildBonusTypeFromString(key)] = Number(data["bonuses"][key]);
+		}
+
+		members = ReadMembers(data["members"]);
+		localPlayer = members.Find(x => x.userID == MultiplayerManager.Instance.userID);
 	}
 
 	/// <summary>
-	/// Creates the chat channel once and finds the local player among the members.
+	/// Makes the chat channel once (it then follows the guild's chat) and finds the local player
+	/// among the members. Called again for the same guild, it changes nothing.
 	/// </summary>
 	public void Initialize()
 	{
 		if (chat == null)
 		{
 			chat = new ChatChannel();
+			chat.Open();
 		}
 		localPlayer = members.Find(x => x.userID == MultiplayerManager.Instance.userID);
+	}
+
+	/// <summary>
+	/// A JSON number as LitJson holds it (int, long or double).
+	/// </summary>
+	public static double Number(JsonData value)
+	{
+		if (value.IsInt)
+		{
+			return (int)value;
+		}
+		if (value.IsLong)
+		{
+			return (long)value;
+		}
+		return (double)value;
+	}
+
+	private static List<GuildMember> ReadMembers(JsonData list)
+	{
+		List<GuildMember> result = new List<GuildMember>();
+		for (int i = 0; i < list.Count; i++)
+		{
+			JsonData entry = list[i];
+			GuildMember member = new GuildMember();
+			member.id = (string)entry["id"];
+			member.userID = (string)entry["user_id"];
+			member.nickname = (string)entry["nickname"];
+			member.armorId = (string)entry["armor_id"];
+			string role = (string)entry["role"];
+			member.role = role == "leader" ? GuildMember.Role.Leader : role == "officer" ? GuildMember.Role.Officer : GuildMember.Role.Member;
+			result.Add(member);
+		}
+		return result;
 	}
 
 	public double GetGuildBonusForType(ItemType type)
@@ -99,9 +163,16 @@ public class Guild
 		return leaderboard;
 	}
 
+	/// <summary>
+	/// {"requests": [member...]} from guilds/admin/pending.
+	/// </summary>
 	public void ParsePendingRequests(JsonData data)
 	{
-		throw new NotImplementedException("guilds");
+		pendingRequests = ReadMembers(data["requests"]);
+		if (onPendingRequestChanged != null)
+		{
+			onPendingRequestChanged();
+		}
 	}
 
 	public void ParsePendingReward(JsonData data)
@@ -121,6 +192,11 @@ public class Guild
 
 	public static string RoleAsString(GuildMember.Role role)
 	{
-		throw new NotImplementedException("guilds");
+		switch (role)
+		{
+			case GuildMember.Role.Leader: return Locale.GetString("GUILD_ROLE_LEADER");
+			case GuildMember.Role.Officer: return Locale.GetString("GUILD_ROLE_OFFICER");
+		}
+		return Locale.GetString("GUILD_ROLE_MEMBER");
 	}
 }

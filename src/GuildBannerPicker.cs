@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -7,8 +6,15 @@ using UnityEngine.Events;
 /// </summary>
 public class GuildBannerPicker : BaseGuildPopup
 {
+	public GameObject entryPrefab;
+	public RectTransform container;
+
 	public static GuildBannerPicker Spawn(string currentId, UnityAction<string, Sprite> onPicked)
 	{
-		throw new NotImplementedException("guilds");
+		GameObject prefab = Resources.Load<GameObject>("Hud/Guilds/Misc/BannerPicker");
+		GameObject instance = Instantiate(prefab, GameplayScene.Instance.uiRoot);
+		GuildBannerPicker picker = instance.GetComponent<GuildBannerPicker>();
+		GuildResources.FillPicker(picker, picker.entryPrefab, picker.container, "Hud/Guilds/Banners", currentId, onPicked);
+		return picker;
 	}
 }

@@ -21,8 +21,27 @@ public class GuildLeaderboard
 		isUpdating = true;
 	}
 
+	/// <summary>
+	/// {"entries": [{"rank", "guild"}...], "guild_rank": the player's guild's rank, 0 unranked}.
+	/// </summary>
 	public void FromJSON(JsonData data)
 	{
-		throw new NotImplementedException("guilds");
+		entries = new List<GuildLeaderboardEntry>();
+		for (int i = 0; i < data["entries"].Count; i++)
+		{
+			GuildLeaderboardEntry entry = new GuildLeaderboardEntry();
+			entry.rank = (int)data["entries"][i]["rank"];
+			entry.guild = new Guild();
+			entry.guild.FromJSON(data["entries"][i]["guild"]);
+			entries.Add(entry);
+		}
+		int guildRank = (int)data["guild_rank"];
+		isGuildRanked = guildRank > 0;
+		inTop10 = isGuildRanked && guildRank <= 10;
+		isUpdating = false;
+		if (onLeaderboardUpdated != null)
+		{
+			onLeaderboardUpdated();
+		}
 	}
 }

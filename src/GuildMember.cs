@@ -1,7 +1,8 @@
 global using GuildRole = GuildMember.Role;
 
 /// <summary>
-/// One member of a guild (or one player asking to join it).
+/// One member of a guild (or one player asking to join it). id names the membership (what the
+/// admin calls send); userID is the player's.
 /// </summary>
 public class GuildMember
 {
@@ -11,6 +12,7 @@ public class GuildMember
 	public enum Role
 	{
 		Member,
+		Officer,
 		Leader,
 		member = Member
 	}

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -7,8 +6,15 @@ using UnityEngine.Events;
 /// </summary>
 public class GuildShieldPicker : BaseGuildPopup
 {
+	public GameObject entryPrefab;
+	public RectTransform container;
+
 	public static GuildShieldPicker Spawn(string currentId, UnityAction<string, Sprite> onPicked)
 	{
-		throw new NotImplementedException("guilds");
+		GameObject prefab = Resources.Load<GameObject>("Hud/Guilds/Misc/ShieldPicker");
+		GameObject instance = Instantiate(prefab, GameplayScene.Instance.uiRoot);
+		GuildShieldPicker picker = instance.GetComponent<GuildShieldPicker>();
+		GuildResources.FillPicker(picker, picker.entryPrefab, picker.container, "Hud/Guilds/Shields", currentId, onPicked);
+		return picker;
 	}
 }

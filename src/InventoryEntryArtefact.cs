@@ -13,9 +13,18 @@ public class InventoryEntryArtefact : InventoryEntry
 	public Text valueLabel;
 	public Text upgradeEnergyCost;
 
+	/// <summary>
+	/// The scene's wiring: the entry is the button that opens the artefact panel.
+	/// </summary>
+	void Awake()
+	{
+		gameObject.AddComponent<Button>().onClick.AddListener(OnTap);
+	}
+
 	public void SetArtefact(Artefact artefact)
 	{
 		this.artefact = artefact;
+		name = artefact.ItemId;
 		Refresh();
 	}
 
@@ -60,12 +69,8 @@ public class InventoryEntryArtefact : InventoryEntry
 
 	public void OnTap()
 	{
+		SoundManager.Instance.PlayInterfaceTapSound();
 		GameplayScene.Instance.artefactDetailsWindow.SetArtefact(artefact);
 		GameplayScene.Instance.artefactDetailsWindow.Show(true);
-	}
-
-	public void OnUpgradeButton()
-	{
-		artefact.Upgrade();
 	}
 }

@@ -2,8 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// An entry of the weapon, armor or robot list: name, level, upgrade cost and the item's three gem
-/// slots. Tapping it opens the item panel.
+/// An entry of the weapon, armor or robot list: name, level, power (damage or life), upgrade cost,
+/// whether it is equipped, and the item's three gem slots. Tapping the entry equips the item; tapping its upgrade cost
+/// opens the item panel.
 /// </summary>
 public class InventoryEntryEquipment : InventoryEntry
 {
@@ -11,18 +12,30 @@ public class InventoryEntryEquipment : InventoryEntry
 
 	public Text nameLabel;
 	public Text levelLabel;
+	public Text powerLabel;
 	public Text upgradeCostLabel;
+	public Text equippedLabel;
 	public Transform gemSlotsParent;
 
 	private GemCell[] gemSlots;
 
 	/// <summary>
-	/// Shows the item, and builds the gem slot cells the first time. A slot cell's sibling index is
-	/// its slot.
+	/// The scene's wiring: the entry is the equip button, its cost label the details button.
+	/// </summary>
+	void Awake()
+	{
+		gameObject.AddComponent<Button>().onClick.AddListener(OnEquipButton);
+		upgradeCostLabel.gameObject.AddComponent<Button>().onClick.AddListener(OnTap);
+	}
+
+	/// <summary>
+	/// Shows the item, and builds the gem slot cells the first time, side by side. A slot cell's
+	/// sibling index is its slot.
 	/// </summary>
 	public void SetGameObject(UpgradableObject obj)
 	{
 		targetObject = obj;
+		name = obj.ItemId;
 		if (gemSlots == null)
 		{
 			gemSlots = new GemCell[3];
@@ -30,6 +43,7 @@ public class InventoryEntryEquipment : InventoryEntry
 			{
 				GameObject cellObject = new GameObject("GemSlot" + i, typeof(RectTransform), typeof(Image));
 				cellObject.transform.SetParent(gemSlotsParent, false);
+				cellObject.transform.localPosition = new Vector3(100 + i * 110, 0, 0);
 				gemSlots[i] = cellObject.AddComponent<GemCell>();
 				gemSlots[i].touchDelegate = InventoryScreen.Instance;
 			}
@@ -41,18 +55,29 @@ public class InventoryEntryEquipment : InventoryEntry
 		Refresh();
 	}
 
+	/// <summary>
+	/// The skill points that the item's upgrades earned are collected while its entry shows.
+	/// </summary>
 	void Update()
 	{
-		if (targetObject != null)
+		if (targetObject == null)
 		{
-			Refresh();
+			return;
 		}
+		if (targetObject.skillPointsToCollect > 0)
+		{
+			targetObject.CollectSkillPoints();
+			InventoryScreen.Instance.updateTabNotificationsPending = true;
+		}
+		Refresh();
 	}
 
 	private void Refresh()
 	{
 		nameLabel.text = Locale.GetString(targetObject.itemName).ToUpper();
 		levelLabel.text = Locale.GetString("LEVEL_SHORT", targetObject.currentLevel);
+		powerLabel.text = string.Format("{0} {1}", Locale.GetString(targetObject.type == ItemType.Armor ? "LIFE_SHORT" : "DAMAGE_SHORT"), CommonUtils.FormatNumber(targetObject.GetCurrentPowerValue(), true));
+		equippedLabel.text = targetObject.IsObjectCurrent() ? Locale.GetString("EQUIPPED_MARKER") : string.Empty;
 		if (!targetObject.IsUnlocked)
 		{
 			upgradeCostLabel.text = string.Empty;
@@ -109,19 +134,22 @@ public class InventoryEntryEquipment : InventoryEntry
 		return other.targetObject.GetCurrentPowerValue().CompareTo(targetObject.GetCurrentPowerValue());
 	}
 
+	/// <summary>
+	/// Opens the item panel, with its upgrade button for an unlocked item.
+	/// </summary>
 	public void OnTap()
 	{
+		SoundManager.Instance.PlayInterfaceTapSound();
 		GameplayScene.Instance.objectDetailsWindow.SetTargetObject(targetObject);
-		GameplayScene.Instance.objectDetailsWindow.Show(true);
+		GameplayScene.Instance.objectDetailsWindow.Show(targetObject.IsUnlocked);
 	}
 
+	/// <summary>
+	/// Equips the item (a locked one stays as it is).
+	/// </summary>
 	public void OnEquipButton()
 	{
+		SoundManager.Instance.PlayInterfaceTapSound();
 		targetObject.Equip();
-	}
-
-	public void OnUpgradeButton()
-	{
-		targetObject.Upgrade();
 	}
 }

@@ -178,6 +178,173 @@ public class InventoryManager
 		abilities.Add(new Ability("Overdrive"));
 	}
 
+	#region Loading
+
+	/// <summary>
+	/// Builds the items of a new player from the game-design tables of GameDesign/Inventory:
+	/// skills and the skill tree, the equipment with its perks, artefacts, gems, abilities and
+	/// blessings. Every item is locked at level 1, except the starting equipment, which is unlocked
+	/// and equipped.
+	/// </summary>
+	public void LoadItems()
+	{
+		allSkills = new Dictionary<string, Skill>();
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/skills"))
+		{
+			Skill skill = new Skill();
+			skill.type = ItemType.Skill;
+			skill.ItemId = row["id"];
+			skill.skillName = row["skillName"];
+			skill.skillDescription = row["skillDescription"];
+			skill.perkName = row["perkName"];
+			skill.perkDescription = row["perkDescription"];
+			skill.iconFileName = row["iconFileName"];
+			skill.isSkillMultiplying = row.IntValue("multiplying") == 1;
+			skill.isSkillBonusValue = row.IntValue("bonusValue") == 1;
+			skill.isSkillLocal = row.IntValue("local") == 1;
+			allSkills[skill.ItemId] = skill;
+		}
+
+		skillTree = new List<SkillTreeEntry>[] { new List<SkillTreeEntry>(), new List<SkillTreeEntry>(), new List<SkillTreeEntry>() };
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/skillTree"))
+		{
+			SkillTreeEntry entry = new SkillTreeEntry();
+			entry.skill = allSkills[row["skill"]];
+			entry.skillType = (SkillType)Enum.Parse(typeof(SkillType), row["branch"]);
+			entry.value = row.DoubleValue("value");
+			entry.pointsToUnlock = row.IntValue("pointsToUnlock");
+			entry.skillIndex = skillTree[(int)entry.skillType].Count;
+			skillTree[(int)entry.skillType].Add(entry);
+			entry.skill.AddSkillEntryInTree(entry);
+		}
+
+		weapons = LoadEquipment("weapons", () => new Weapon());
+		armors = LoadEquipment("armors", () => new Armor());
+		robots = LoadEquipment("robots", () => new Robot());
+		allUpgradableObjectsArray = new List<InventoryObject>();
+		allUpgradableObjectsArray.AddRange(weapons);
+		allUpgradableObjectsArray.AddRange(armors);
+		allUpgradableObjectsArray.AddRange(robots);
+
+		// Perks are listed in the order of the item's perk slots.
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/itemPerks"))
+		{
+			UpgradableObject item = (UpgradableObject)allUpgradableObjectsArray.Find(x => x.ItemId == row["itemId"]);
+			PerkInstance perk = new PerkInstance();
+			perk.skill = allSkills[row["skill"]];
+			perk.unlockLevel = row.IntValue("unlockLevel");
+			perk.skillValue = row.DoubleValue("value");
+			perk.perkIndex = item.perks.Count;
+			item.perks.Add(perk);
+			perk.skill.giveSkillAsPerkFromItem(item);
+		}
+
+		// Only the starting equipment is unlocked at this point.
+		currentWeapon = (Weapon)weapons.Find(x => x.IsUnlocked);
+		currentArmor = (Armor)armors.Find(x => x.IsUnlocked);
+		currentRobot = (Robot)robots.Find(x => x.IsUnlocked);
+
+		artefacts = new List<Artefact>();
+		artefactsDictionary = new Dictionary<string, Artefact>();
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/artefacts"))
+		{
+			Artefact artefact = new Artefact();
+			artefact.ItemId = row["id"];
+			artefact.itemName = row["itemName"];
+			artefact.itemDescription = row["itemDescription"];
+			artefact.iconFileName = row["iconFileName"];
+			artefact.tier = row.IntValue("tier");
+			artefact.isElementalArtefact = row.IntValue("elemental") == 1;
+			// The value and the energy cost of each level grow by a fixed step.
+			int levels = row.IntValue("levels");
+			for (int level = 1; level <= levels; level++)
+			{
+				artefact.values.Add(row.DoubleValue("value1") + (level - 1) * row.DoubleValue("valueStep"));
+				if (level < levels)
+				{
+					artefact.upgradeCosts.Add(row.DoubleValue("cost1") + (level - 1) * row.DoubleValue("costStep"));
+				}
+			}
+			artefacts.Add(artefact);
+			artefactsDictionary[artefact.ItemId] = artefact;
+		}
+
+		gems = new List<Gem>();
+		gemsForFuse = new Gem[3];
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/gems"))
+		{
+			Gem gem = new Gem(GemTypeFromGemString(row["gemType"]), row.IntValue("level"));
+			gem.itemName = row["itemName"];
+			gem.valuesForItemType[ItemType.Weapon] = row.DoubleValue("weapon");
+			gem.valuesForItemType[ItemType.Armor] = row.DoubleValue("armor");
+			gem.valuesForItemType[ItemType.Robot] = row.DoubleValue("robot");
+			gems.Add(gem);
+		}
+
+		abilities = new List<Ability>();
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/abilities"))
+		{
+			Ability ability = row["id"] == "Shield" ? new ShieldAbility() : new Ability(row["id"]);
+			ability.itemName = row["itemName"];
+			ability.itemDescription = row["itemDescription"];
+			ability.iconFileName = row["iconFileName"];
+			ability.CooldownTime = row.DoubleValue("cooldown");
+			ability.DurationTime = row.DoubleValue("duration");
+			abilities.Add(ability);
+		}
+
+		blessings = new BlessingManager();
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/blessings"))
+		{
+			BlessingData data = new BlessingData();
+			data.id = row["id"];
+			data.skill = allSkills[row["skill"]];
+			data.permanent = row.IntValue("permanent") == 1;
+			data.unlockStage = row.IntValue("unlockStage");
+			data.values[BlessingData.Type.Uncommon] = row.DoubleValue("uncommon");
+			data.values[BlessingData.Type.Epic] = row.DoubleValue("epic");
+			data.values[BlessingData.Type.Legendary] = row.DoubleValue("legendary");
+			blessings.blessings.Add(data);
+		}
+	}
+
+	/// <summary>
+	/// The weapons, armors or robots of a table, locked at level 1; the rows marked "starting" are
+	/// unlocked.
+	/// </summary>
+	private List<InventoryObject> LoadEquipment(string table, Func<UpgradableObject> create)
+	{
+		List<InventoryObject> items = new List<InventoryObject>();
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/" + table))
+		{
+			UpgradableObject item = create();
+			item.ItemId = row["id"];
+			item.itemName = row["itemName"];
+			item.itemDescription = row["itemDescription"];
+			item.tier = row.IntValue("tier");
+			item.itemElement = (ElementType)Enum.Parse(typeof(ElementType), row["element"]);
+			item.secondaryElement = (ElementType)Enum.Parse(typeof(ElementType), row["secondaryElement"]);
+			item.SecondaryElementRatio = row.DoubleValue("secondaryElementRatio");
+			item.multiplier = row.DoubleValue("multiplier");
+			item.modelName = row["modelName"];
+			item.premium = row.IntValue("premium") == 1;
+			item.currentLevel = 1;
+			item.IsUnlocked = row.IntValue("starting") == 1;
+			if (item is Weapon)
+			{
+				item.skeletonIndex = row.IntValue("skeletonIndex");
+			}
+			if (item is Robot)
+			{
+				((Robot)item).AttackInterval = row.DoubleValue("attackInterval");
+			}
+			items.Add(item);
+		}
+		return items;
+	}
+
+	#endregion
+
 	#region Item queries
 
 	private IEnumerable<InventoryObject> GetItemsOfType(ItemType type)
@@ -274,9 +441,13 @@ public class InventoryManager
 		}
 	}
 
+	/// <summary>
+	/// Tier 1 is always open; a higher tier opens for a type once an item of that type of the tier
+	/// below (or higher) is unlocked.
+	/// </summary>
 	public bool IsTierUnlockedForItemType(int tier, ItemType type)
 	{
-		throw new NotImplementedException("inventory");
+		return tier <= 1 || GetItemsOfType(type).Any(item => item.IsUnlocked && item.tier >= tier - 1);
 	}
 
 	/// <summary>
@@ -302,6 +473,33 @@ public class InventoryManager
 			return artefacts.Count(artefact => artefact.IsUpgradePossible());
 		}
 		return GetItemsOfType(type).OfType<UpgradableObject>().Count(obj => obj.IsUpgradePossible());
+	}
+
+	//possible upgrades per tab type at the last check, null before the first
+	private int[] knownUpgrades;
+
+	/// <summary>
+	/// Posts "newUpgradesAvailable" when, for a tab type (weapons to artefacts), more upgrades have
+	/// become possible since the last check (that type's new count), or none is left any more (0).
+	/// The first check only takes the counts.
+	/// </summary>
+	public void CheckForNewUpgrades()
+	{
+		System.Collections.Hashtable changes = new System.Collections.Hashtable();
+		int[] counts = new int[(int)ItemType.Artefact + 1];
+		for (int i = 0; i < counts.Length; i++)
+		{
+			counts[i] = GetNumberOfPossibleUpgradesOfType((ItemType)i);
+			if (knownUpgrades != null && (counts[i] > knownUpgrades[i] || (counts[i] == 0 && knownUpgrades[i] > 0)))
+			{
+				changes[(ItemType)i] = counts[i];
+			}
+		}
+		knownUpgrades = counts;
+		if (changes.Count > 0)
+		{
+			NotificationCenter.PostNotification("newUpgradesAvailable", null, changes);
+		}
 	}
 
 	public int GetObjectCountOfType(ItemType type)
@@ -357,22 +555,90 @@ public class InventoryManager
 
 	public void ResetCurrentWeapon()
 	{
-		throw new NotImplementedException("inventory");
+		currentWeapon = (Weapon)ValidCurrentObject(currentWeapon, weapons);
 	}
 
 	public void ResetCurrentArmor()
 	{
-		throw new NotImplementedException("inventory");
+		currentArmor = (Armor)ValidCurrentObject(currentArmor, armors);
 	}
 
 	public void ResetCurrentRobot()
 	{
-		throw new NotImplementedException("inventory");
+		currentRobot = (Robot)ValidCurrentObject(currentRobot, robots);
 	}
 
+	/// <summary>
+	/// The current item while it is one of the list and unlocked, else the first unlocked item of
+	/// the list.
+	/// </summary>
+	private InventoryObject ValidCurrentObject(InventoryObject current, List<InventoryObject> items)
+	{
+		if (current != null && current.IsUnlocked && items.Contains(current))
+		{
+			return current;
+		}
+		return items.Find(item => item.IsUnlocked) ?? current;
+	}
+
+	//ids of the items equipped in normal mode, kept while challenge mode is on
+	private Dictionary<ItemType, string> currentItemNormalMode = new Dictionary<ItemType, string>();
+
+	/// <summary>
+	/// Equips the items of the mode that is on: in challenge mode the items chosen for it (the
+	/// normal ones until a choice is made), else the normal ones again. With equipGems, each item
+	/// gives its gems back to the stacks and takes the gems chosen for that mode; with
+	/// postNotification, "challengeModeChanged" is posted.
+	/// </summary>
 	public void UpdateCurrentObjectsAccordingToGameMode(bool equipGems, bool postNotification)
 	{
-		throw new NotImplementedException("inventory");
+		bool challenge = ChallengeManager.Instance.challengeModeOn;
+		foreach (ItemType type in new ItemType[] { ItemType.Weapon, ItemType.Armor, ItemType.Robot })
+		{
+			UpgradableObject current = GetCurrentObjectOfType(type);
+			string id;
+			if (challenge)
+			{
+				if (!currentItemNormalMode.ContainsKey(type) && current != null)
+				{
+					currentItemNormalMode[type] = current.ItemId;
+				}
+				id = currentItemChallengeMode[type];
+			}
+			else if (currentItemNormalMode.TryGetValue(type, out id))
+			{
+				currentItemNormalMode.Remove(type);
+			}
+			UpgradableObject obj = GetInventoryItemOfType(id, type) as UpgradableObject;
+			if (obj == null)
+			{
+				continue;
+			}
+			switch (type)
+			{
+				case ItemType.Weapon:
+					currentWeapon = (Weapon)obj;
+					break;
+				case ItemType.Armor:
+					currentArmor = (Armor)obj;
+					break;
+				case ItemType.Robot:
+					currentRobot = (Robot)obj;
+					break;
+			}
+		}
+		if (equipGems)
+		{
+			foreach (UpgradableObject obj in allUpgradableObjectsArray)
+			{
+				obj.UnequipAllGems(false);
+				obj.EquipGemsAccordingToGameMode();
+			}
+		}
+		if (postNotification)
+		{
+			NotificationCenter.PostNotification("challengeModeChanged");
+		}
 	}
 
 	#endregion
@@ -413,39 +679,90 @@ public class InventoryManager
 		return true;
 	}
 
+	/// <summary>
+	/// Opens all the saved chests of the first kind the player holds (bounty, arena gold, silver,
+	/// bronze, mystery, legendary); the chest screen comes back here after the last one.
+	/// </summary>
 	public void OpenAvailableChests(string location)
 	{
-		throw new NotImplementedException("store");
+		GameplayScene scene = GameplayScene.Instance;
+		KeyValuePair<long, OpenChestScreen>[] kinds =
+		{
+			new KeyValuePair<long, OpenChestScreen>(bountyChestNumber, scene.openBountyChestScreen),
+			new KeyValuePair<long, OpenChestScreen>(arenaGoldChestNumber, scene.openArenaGoldChestScreen),
+			new KeyValuePair<long, OpenChestScreen>(arenaSilverChestNumber, scene.openArenaSilverChestScreen),
+			new KeyValuePair<long, OpenChestScreen>(arenaBronzeChestNumber, scene.openArenaBronzeChestScreen),
+			new KeyValuePair<long, OpenChestScreen>(mysteryChestNumber, scene.openMysteryChestScreen),
+			new KeyValuePair<long, OpenChestScreen>(legendaryChestNumber, scene.openLegendaryChestScreen)
+		};
+		BonusType[] types = { BonusType.BountyChest, BonusType.ArenaGoldChest, BonusType.ArenaSilverChest, BonusType.ArenaBronzeChest, BonusType.MysteryChest, BonusType.LegendaryChest };
+		for (int i = 0; i < kinds.Length; i++)
+		{
+			if (kinds[i].Key > 0)
+			{
+				kinds[i].Value.chestsToOpen = (int)kinds[i].Key;
+				kinds[i].Value.OpenChest(types[i], location, true);
+				return;
+			}
+		}
 	}
 
+	/// <summary>
+	/// A weapon, armor or robot drop: any item that is not exclusive (premium), of a tier open for
+	/// its type; null when there is none.
+	/// </summary>
 	public UpgradableObject GetRandomEquipment()
 	{
-		throw new NotImplementedException("store");
+		return RandomItem(allUpgradableObjectsArray.Where(item => !item.premium && IsTierUnlockedForItemType(item.tier, item.type)));
 	}
 
+	/// <summary>
+	/// A drop of this tier and type that is not exclusive; null when there is none.
+	/// </summary>
 	public UpgradableObject GetRandomEquipmentOfTierAndType(int tier, ItemType type)
 	{
-		throw new NotImplementedException("store");
+		return RandomItem(GetItemsOfType(type).Where(item => !item.premium && item.tier == tier));
 	}
 
+	private UpgradableObject RandomItem(IEnumerable<InventoryObject> items)
+	{
+		List<InventoryObject> list = items.ToList();
+		return list.Count == 0 ? null : (UpgradableObject)list[UnityEngine.Random.Range(0, list.Count)];
+	}
+
+	/// <summary>
+	/// A legendary drop: an item that is not exclusive, of a tier open for its type, and not
+	/// legendary yet; null when there is none.
+	/// </summary>
 	public UpgradableObject GetRandomLegendaryItemDrop()
 	{
-		throw new NotImplementedException("store");
+		return RandomItem(allUpgradableObjectsArray.Where(item => !item.premium && !item.isLegendary && IsTierUnlockedForItemType(item.tier, item.type)));
 	}
 
+	/// <summary>
+	/// One of the artefacts not collected yet; null once all are.
+	/// </summary>
 	public Artefact GetRandomArtefact()
 	{
-		throw new NotImplementedException("store");
+		List<Artefact> locked = artefacts.FindAll(artefact => !artefact.IsUnlocked);
+		return locked.Count == 0 ? null : locked[UnityEngine.Random.Range(0, locked.Count)];
 	}
 
+	/// <summary>
+	/// An artefact of a tier above the player's equipment is not given yet.
+	/// </summary>
 	public bool ShouldSwitchArtefactForAnotherBonus(Artefact artefact)
 	{
-		throw new NotImplementedException("store");
+		return artefact.tier > GetMaxUnlockedTierEver();
 	}
 
+	/// <summary>
+	/// A power or a special gem of this level; null when there is no gem of this level.
+	/// </summary>
 	public Gem GetRandomGemOfLevel(int level)
 	{
-		throw new NotImplementedException("store");
+		List<Gem> ofLevel = gems.FindAll(gem => gem.level == level);
+		return ofLevel.Count == 0 ? null : ofLevel[UnityEngine.Random.Range(0, ofLevel.Count)];
 	}
 
 	public List<InventoryObject> GetDailySpecials()
@@ -549,6 +866,42 @@ public class InventoryManager
 	public void RemoveGemFromFuseSlot(int slot)
 	{
 		gemsForFuse[slot - 1] = null;
+	}
+
+	/// <summary>
+	/// Fuses the three gems of the fuse slots into one gem of the next level, which is left in the
+	/// middle slot (the inventory screen then moves it to its stack), and posts "gemFused". Null,
+	/// and nothing changes, while the slots cannot be fused.
+	/// </summary>
+	public Gem FuseGems()
+	{
+		Gem fused = GemToFuse();
+		if (fused == null)
+		{
+			return null;
+		}
+		gemsForFuse[0] = null;
+		gemsForFuse[1] = fused;
+		gemsForFuse[2] = null;
+		NotificationCenter.PostNotification("gemFused", fused);
+		return fused;
+	}
+
+	/// <summary>
+	/// The quick fuse: the gems in hand of this kind, three by three, become gems of the next
+	/// level. Returns how many were made.
+	/// </summary>
+	public int QuickFuse(Gem gem)
+	{
+		Gem next = GetGem(gem.gemType, gem.level + 1);
+		int made = next == null ? 0 : gem.stackSize / 3;
+		if (made > 0)
+		{
+			gem.stackSize -= made * 3;
+			next.stackSize += made;
+			NotificationCenter.PostNotification("gemFused", next);
+		}
+		return made;
 	}
 
 	#endregion
@@ -661,14 +1014,26 @@ public class InventoryManager
 		return GetAbility("Overdrive");
 	}
 
+	//abilities last twice as long until the next stage is loaded
+	public bool abilityDurationBoostActive;
+
 	public void ActivateAbilityBoost()
 	{
-		throw new NotImplementedException("stage");
+		abilityDurationBoostActive = true;
 	}
 
+	/// <summary>
+	/// One recharge of every unlocked ability: its cooldown ends, or it gets a charge.
+	/// </summary>
 	public void RechargeAbilityTimers()
 	{
-		throw new NotImplementedException("stage");
+		foreach (Ability ability in abilities)
+		{
+			if (ability.IsUnlocked)
+			{
+				ability.BonusRecharge();
+			}
+		}
 	}
 
 	#endregion
@@ -735,19 +1100,34 @@ public class InventoryManager
 		NotificationCenter.PostNotification("lifeBoostChanged");
 	}
 
+	/// <summary>
+	/// Adds minutes of auto tap: from now, or onto the time still running.
+	/// </summary>
 	public void ActivateAutoTapBoost(int duration)
 	{
-		throw new NotImplementedException("store");
+		autoTapBoostExpiryDate = ExtendBoost(autoTapBoostExpiryDate, duration);
 	}
 
+	/// <summary>
+	/// Adds minutes of the 2x gold boost.
+	/// </summary>
 	public void AddGoldBoost(double duration)
 	{
-		throw new NotImplementedException("store");
+		goldBoostExpiryDate = ExtendBoost(goldBoostExpiryDate, duration);
 	}
 
+	/// <summary>
+	/// Adds minutes of the 4x gold boost.
+	/// </summary>
 	public void AddGoldBoost4(double duration)
 	{
-		throw new NotImplementedException("store");
+		goldBoost4ExpiryDate = ExtendBoost(goldBoost4ExpiryDate, duration);
+	}
+
+	private static DateTime ExtendBoost(DateTime expiry, double minutes)
+	{
+		DateTime now = DateTime.Now;
+		return (expiry > now ? expiry : now).AddMinutes(minutes);
 	}
 
 	/// <summary>
@@ -776,29 +1156,73 @@ public class InventoryManager
 
 	#region Life and stage
 
+	/// <summary>
+	/// Full life: the current armor's.
+	/// </summary>
 	public void ResetLife()
 	{
-		throw new NotImplementedException("stage");
+		totalLife = currentArmor.Life;
+		currentLife = totalLife;
 	}
 
+	/// <summary>
+	/// The life left when the single player stage was left, as a part of the current total.
+	/// </summary>
 	public void RestoreLifeInSinglePlayer()
 	{
-		throw new NotImplementedException("stage");
+		totalLife = currentArmor.Life;
+		currentLife = totalLife * lifeRatioSinglePlayerMode;
 	}
 
 	public void RestoreLifeInTournament()
 	{
-		throw new NotImplementedException("stage");
+		totalLife = currentArmor.Life;
+		currentLife = totalLife * lifeRatioTournamentMode;
 	}
 
+	/// <summary>
+	/// A new stage starts without the effects collected in the last one: abilities running from a
+	/// bonus stop, and the ability duration boost ends.
+	/// </summary>
 	public void ResetCollectedObjects()
 	{
-		throw new NotImplementedException("stage");
+		foreach (Ability ability in abilities)
+		{
+			ability.IsInstantActive = false;
+		}
+		abilityDurationBoostActive = false;
 	}
 
+	/// <summary>
+	/// Once a frame of a stage: life regeneration, the abilities' timers, and the life ratio kept
+	/// for the mode (a stage left now restarts with this life).
+	/// </summary>
 	public void Update(float delta)
 	{
-		throw new NotImplementedException("stage");
+		if (currentLife > 0 && currentLife < totalLife)
+		{
+			currentLife = Math.Min(totalLife, currentLife + totalLife * GameManager.Instance.currentRegenPercentIncrease / 100 * delta);
+		}
+
+		foreach (Ability ability in abilities)
+		{
+			ability.Update(delta);
+		}
+
+		if (totalLife > 0)
+		{
+			if (GameManager.Instance.currentGameMode == GameMode.SinglePlayer)
+			{
+				lifeRatioSinglePlayerMode = currentLife / totalLife;
+			}
+			else if (GameManager.Instance.currentGameMode == GameMode.Tournament)
+			{
+				lifeRatioTournamentMode = currentLife / totalLife;
+			}
+		}
+
+		// Gold and energy earned in the stage may make new upgrades possible: the tabs show them.
+		CheckForNewUpgrades();
 	}
 
 	#endregion

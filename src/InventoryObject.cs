@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// Base of every inventory item: equipment (through UpgradableObject), skills, artefacts, gems and
@@ -74,9 +75,25 @@ public abstract class InventoryObject
 		return secondaryElement == element;
 	}
 
+	//each element and the one it opposes, from GameDesign/Inventory/elements
+	private static Dictionary<ElementType, ElementType> opposedElements;
+
+	/// <summary>
+	/// The primary element is the opposite of the given one (fire and water, light and dark, bio
+	/// and mech).
+	/// </summary>
 	public bool IsElementOpposed(ElementType element)
 	{
-		throw new NotImplementedException("inventory");
+		if (opposedElements == null)
+		{
+			opposedElements = new Dictionary<ElementType, ElementType>();
+			foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/Inventory/elements"))
+			{
+				opposedElements[(ElementType)Enum.Parse(typeof(ElementType), row["element"])] = (ElementType)Enum.Parse(typeof(ElementType), row["opposed"]);
+			}
+		}
+		ElementType opposed;
+		return opposedElements.TryGetValue(itemElement, out opposed) && opposed == element;
 	}
 
 	/// <summary>

@@ -37,8 +37,13 @@ public class InventoryScrollView : MonoBehaviour
 		return entries.ToArray<MonoBehaviour>();
 	}
 
+	//height of an entry row, and where the last row sits (above the gems window)
+	private const float rowHeight = 200;
+	private const float lastRowY = 600;
+
 	/// <summary>
-	/// Sorts the entries with the sorter and lays them out in that order.
+	/// Sorts the entries with the sorter and lays them out in that order, one row each from the
+	/// top.
 	/// </summary>
 	public void CheckItemPositioningForItems()
 	{
@@ -46,6 +51,7 @@ public class InventoryScrollView : MonoBehaviour
 		for (int i = 0; i < sorted.Count; i++)
 		{
 			sorted[i].transform.SetSiblingIndex(i);
+			sorted[i].transform.localPosition = new Vector3(0, lastRowY + (sorted.Count - 1 - i) * rowHeight, 0);
 		}
 	}
 

@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using LitJson;
+using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// The player's session with the game server: login, ban state and the profile (nickname and
@@ -39,7 +43,38 @@ public class LoginManager
 	/// </summary>
 	public void Login()
 	{
-		throw new NotImplementedException("start");
+		if (isAuthenticating)
+		{
+			return;
+		}
+		isAuthenticating = true;
+		GameplayScene.Instance.StartCoroutine(LoginRequest());
+	}
+
+	/// <summary>
+	/// Logs in with the device id kept in the save; the server answers with the player's user id
+	/// and the session token.
+	/// </summary>
+	private IEnumerator LoginRequest()
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("device_id", GameStateManager.Instance.deviceId);
+		form.AddField("nickname", GameManager.Instance.nickname ?? "");
+		form.AddField("avatar", GameManager.Instance.avatarId ?? "");
+		UnityWebRequest request = UnityWebRequest.Post(RequestWrapper.baseUrl + "/login", form);
+		yield return request.Send();
+		isAuthenticating = false;
+		JsonData response = request.isError ? null : RequestWrapper.GetResponse(request.downloadHandler.text);
+		if (response == null)
+		{
+			Debug.LogWarning("[LoginManager] Login failed: " + request.error);
+			yield break;
+		}
+		token = (string)response["token"];
+		isBanned = (bool)response["banned"];
+		MultiplayerManager.Instance.userID = (string)response["userID"];
+		NetworkWatcher.Instance.SetServerTime((string)response["serverTime"]);
+		isAuthenticated = true;
 	}
 
 	/// <summary>
@@ -47,6 +82,26 @@ public class LoginManager
 	/// </summary>
 	public void RequestUpdateProfile()
 	{
-		throw new NotImplementedException("start");
+		WWWForm form = new WWWForm();
+		form.AddField("nickname", GameManager.Instance.nickname ?? "");
+		form.AddField("avatar", GameManager.Instance.avatarId ?? "");
+		UnityWebRequest request = RequestWrapper.Post(RequestWrapper.baseUrl + "/profile/update", form);
+		if (request != null)
+		{
+			GameplayScene.Instance.StartCoroutine(UpdateProfileRequest(request));
+		}
+	}
+
+	private IEnumerator UpdateProfileRequest(UnityWebRequest request)
+	{
+		yield return request.Send();
+		if (request.isError)
+		{
+			Debug.LogWarning("[LoginManager] Profile update failed: " + request.error);
+		}
+		else if (onPlayerProfileChanged != null)
+		{
+			onPlayerProfileChanged();
+		}
 	}
 }

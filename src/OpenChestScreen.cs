@@ -175,7 +175,7 @@ public class OpenChestScreen : ModalWindow
 
         if (legendaryItemPopup != null)
         {
-            Destroy(legendaryItemPopup);
+            Destroy(legendaryItemPopup.gameObject);
             legendaryItemPopup = null;
         }
     }

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Purchasing;
 
 /// <summary>
 /// The store: chest and boost prices, the in-app products (credit packs, monthly card, special
-/// offers, premium items) and their purchase, the monthly card's daily credits.
+/// offers, premium items) and their purchase through the billing store, the monthly card's daily
+/// credits. The products are the catalogue GameDesign/storeProducts.
 /// </summary>
-public class StoreManager
+public class StoreManager : IStoreListener
 {
 	private static StoreManager _instance;
 
@@ -25,19 +28,19 @@ public class StoreManager
 	public DailySpecialsManager dailySpecials;
 
 	// chests (credits)
-	public int mysteryChestCost;
-	public int mysteryChestBundleCost;
-	public int mysteryChestBundleNumber;
-	public int legendaryChestCost;
-	public int legendaryChestBundleCost;
-	public int legendaryChestBundleNumber;
-	public int goldChestCost;
-	public int goldChestBundleCost;
-	public int goldChestChestBundleNumber;
+	public int mysteryChestCost = 150;
+	public int mysteryChestBundleCost = 1200;
+	public int mysteryChestBundleNumber = 10;
+	public int legendaryChestCost = 500;
+	public int legendaryChestBundleCost = 4000;
+	public int legendaryChestBundleNumber = 10;
+	public int goldChestCost = 100;
+	public int goldChestBundleCost = 800;
+	public int goldChestChestBundleNumber = 10;
 
 	// boost bundles (credits)
-	public int autoTapBundleCost;
-	public int rechargeAbilitiesBundleCost;
+	public int autoTapBundleCost = 500;
+	public int rechargeAbilitiesBundleCost = 200;
 
 	/// <summary>
 	/// Daily credits of the monthly card can be claimed again from this date.
@@ -48,10 +51,70 @@ public class StoreManager
 	/// </summary>
 	public DateTime dateOfMonthlyCardPurchase;
 
+	// free chest and chest credits (BonusManager's timer and chest tables use them)
+	private const double FreeChestWaitHours = 4;
+	private const double ChestCredits = 10;
+
+	// boosts: auto tap (minutes), ability recharge, then a timed boost that changes after each purchase
+	private const int BoostNumber = 3;
+	private const double AutoTapBoostMinutes = 60;
+	private const double AutoTapBundleHours = 24;
+	private const double RechargeAbilitiesBundleNumber = 5;
+	private const double TimedBoostMinutes = 60;
+	/// <summary>
+	/// Percent that an active timed boost adds.
+	/// </summary>
+	private const double TimedBoostPercent = 100;
+	private static readonly double[] boostCosts = { 100, 50, 150 };
+	/// <summary>
+	/// The timed boosts the store sells (those the game applies: weapon, armor, robot).
+	/// </summary>
+	private static readonly BonusType[] storeTimedBoosts = { BonusType.WeaponDamageTimed, BonusType.LifeBoostTimed, BonusType.MinionDamageTimed };
+	private static readonly BonusType[] timedBoosts = { BonusType.GoldBoostTimed, BonusType.WeaponDamageTimed, BonusType.LifeBoostTimed, BonusType.MinionSpeedTimed, BonusType.MonsterLifeTimed, BonusType.MinionDamageTimed, BonusType.MonsterGoldTimed };
+	private BonusObject[] boostObjects;
+
+	/// <summary>
+	/// A product of the catalogue.
+	/// </summary>
+	private class CatalogueEntry
+	{
+		public ProductType type;
+		public int credits;
+		public int vipPoints;
+		public double multiplier;
+		public string itemId;
+	}
+
+	private Dictionary<string, CatalogueEntry> catalogue;
+	private IStoreController storeController;
+	private IExtensionProvider storeExtensions;
+	private bool productsInitializing;
+
 	private StoreManager()
 	{
 		specialOffers = new Dictionary<string, SpecialOffer>();
 		dailySpecials = new DailySpecialsManager();
+
+		catalogue = new Dictionary<string, CatalogueEntry>();
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/storeProducts"))
+		{
+			CatalogueEntry entry = new CatalogueEntry();
+			entry.type = (ProductType)Enum.Parse(typeof(ProductType), row["type"]);
+			entry.credits = row.IntValue("credits");
+			entry.vipPoints = row.IntValue("vipPoints");
+			entry.multiplier = row.DoubleValue("multiplier");
+			entry.itemId = string.IsNullOrEmpty(row["itemId"]) ? null : row["itemId"];
+			catalogue[row["productKey"]] = entry;
+		}
+
+		// The special offers are listed and stay inactive until something activates them.
+		foreach (string key in new string[] { GetStarterPackKey(), GetArenaPackKey(), GetTierPackKey(2), GetTierPackKey(3), GetTierPackKey(4), GetXmassPackKey() })
+		{
+			SpecialOffer offer = new SpecialOffer();
+			offer.storeProductId = key;
+			offer.items = new BonusObject[0];
+			specialOffers[key] = offer;
+		}
 	}
 
 	public static StoreManager Instance
@@ -65,6 +128,30 @@ public class StoreManager
 
 			return _instance;
 		}
+	}
+
+	/// <summary>
+	/// At boot, after the save: the free chest timer, the chest credits and the timed boost values
+	/// of BonusManager, the store's boosts (the store screen shows them anew) and the billing
+	/// store.
+	/// </summary>
+	public void Initialize()
+	{
+		BonusManager bonus = BonusManager.Instance;
+		bonus.freeChestWaitTime = TimeSpan.FromHours(FreeChestWaitHours);
+		bonus.bountyChestCreditsValue = ChestCredits;
+		if (bonus.timedBonusExpiryDates == null)
+		{
+			bonus.timedBonusExpiryDates = new Dictionary<BonusType, DateTime>();
+		}
+		bonus.timedBonusValues = new Dictionary<BonusType, double>();
+		foreach (BonusType type in timedBoosts)
+		{
+			bonus.timedBonusValues[type] = TimedBoostPercent;
+		}
+		GenerateBoostObjects();
+		GameplayScene.Instance.inventoryScreen.storeScreen.ForceRefresh();
+		InitializeProducts();
 	}
 
 	#region monthly card
@@ -92,11 +179,11 @@ public class StoreManager
 	}
 
 	/// <summary>
-	/// Midnight starting tomorrow.
+	/// The start of the server's next day (its midnight, UTC), in local time.
 	/// </summary>
 	public DateTime GetNextDayDate()
 	{
-		return DateTime.Today.AddDays(1);
+		return NetworkWatcher.Instance.ServerTime.Date.AddDays(1).ToLocalTime();
 	}
 
 	#endregion
@@ -153,9 +240,12 @@ public class StoreManager
 		return specialOffers[productKey].items;
 	}
 
+	/// <summary>
+	/// How many times its price an offer is worth (shown on its panel).
+	/// </summary>
 	public double GetOfferMultiplier(string productKey)
 	{
-		throw new NotImplementedException("store");
+		return catalogue[productKey].multiplier;
 	}
 
 	/// <summary>
@@ -163,41 +253,186 @@ public class StoreManager
 	/// </summary>
 	public string GetPremiumItemKey(string itemId)
 	{
-		throw new NotImplementedException("store");
+		foreach (KeyValuePair<string, CatalogueEntry> product in catalogue)
+		{
+			if (product.Value.itemId == itemId)
+			{
+				return product.Key;
+			}
+		}
+		return null;
 	}
 
+	/// <summary>
+	/// Credits of a pack; for the monthly card, its daily credits.
+	/// </summary>
 	public int GetCreditsAmountForCreditsPack(string productKey)
 	{
-		throw new NotImplementedException("store");
+		return catalogue[productKey].credits;
 	}
 
 	public int GetVipPointsAmountForCreditsPack(string productKey)
 	{
-		throw new NotImplementedException("store");
+		return catalogue[productKey].vipPoints;
 	}
 
 	#endregion
 
 	#region in-app purchases
 
+	/// <summary>
+	/// Asks the billing store for the catalogue's products; productsInitialized is set when it
+	/// answers.
+	/// </summary>
 	public void InitializeProducts()
 	{
-		throw new NotImplementedException("store");
+		if (productsInitialized || productsInitializing)
+		{
+			return;
+		}
+
+		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+		foreach (KeyValuePair<string, CatalogueEntry> product in catalogue)
+		{
+			builder.AddProduct(product.Key, product.Value.type);
+		}
+		productsInitializing = true;
+		UnityPurchasing.Initialize(this, builder);
 	}
 
+	public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
+	{
+		storeController = controller;
+		storeExtensions = extensions;
+		productsInitializing = false;
+		productsInitialized = true;
+	}
+
+	public void OnInitializeFailed(InitializationFailureReason error)
+	{
+		productsInitializing = false;
+		Debug.LogWarning("[StoreManager] The store did not initialize: " + error);
+	}
+
+	/// <summary>
+	/// The product of a key; its price and title once the store is initialized and has it (a
+	/// restore shows the purchase window with no product: blank).
+	/// </summary>
 	public StoreProduct GetInAppPurchaseForKey(string productKey)
 	{
-		throw new NotImplementedException("store");
+		StoreProduct storeProduct = new StoreProduct();
+		storeProduct.id = productKey;
+		Product product = storeController != null ? storeController.products.WithID(productKey) : null;
+		if (product != null)
+		{
+			storeProduct.localizedTitle = product.metadata.localizedTitle;
+			storeProduct.formattedPrice = product.metadata.localizedPriceString;
+			storeProduct.currency = product.metadata.isoCurrencyCode;
+			storeProduct.price = product.metadata.localizedPrice;
+		}
+		return storeProduct;
 	}
 
+	/// <summary>
+	/// Buys a product with real money: the purchase window shows it while the billing store answers.
+	/// </summary>
 	public void LaunchInAppPurchaseWithKey(string productKey, string payload)
 	{
-		throw new NotImplementedException("store");
+		ConfirmationWindow window = GameplayScene.Instance.confirmationWindow;
+		if (!productsInitialized)
+		{
+			window.ShowWithTitle(Locale.GetString("ERROR").ToUpper(), Locale.GetString("STORE_NOT_INITIALIZED"), true);
+			return;
+		}
+
+		Product product = storeController.products.WithID(productKey);
+		if (product == null || !product.availableToPurchase)
+		{
+			window.ShowWithTitle(Locale.GetString("ERROR").ToUpper(), Locale.GetString("PURCHASE_FAILED"), true);
+			return;
+		}
+
+		GameplayScene.Instance.creditsPurchaseWindow.ShowForProduct(productKey);
+		storeController.InitiatePurchase(productKey);
 	}
 
+	/// <summary>
+	/// Asks the billing store for the purchases made before (needs the network); they come back
+	/// through ProcessPurchase.
+	/// </summary>
 	public void RestorePurchases()
 	{
-		throw new NotImplementedException("store");
+		if (!NetworkWatcher.Instance.hasInternet || !productsInitialized)
+		{
+			GameplayScene.Instance.creditsPurchaseWindow.gameObject.SetActive(false);
+			GameplayScene.Instance.confirmationWindow.ShowWithTitle(Locale.GetString("ERROR").ToUpper(), Locale.GetString(productsInitialized ? "FEATURE_LOCKED_NETWORK" : "STORE_NOT_INITIALIZED"), true);
+			return;
+		}
+
+		storeExtensions.GetExtension<IGooglePlayStoreExtensions>().RestoreTransactions(restored =>
+		{
+			GameplayScene.Instance.creditsPurchaseWindow.gameObject.SetActive(false);
+		});
+	}
+
+	/// <summary>
+	/// A paid purchase: grants what the product gives.
+	/// </summary>
+	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
+	{
+		Product product = e.purchasedProduct;
+		string productKey = product.definition.id;
+		CatalogueEntry entry = catalogue[productKey];
+		VipManager vip = VipManager.Instance;
+		long vipPoints = entry.vipPoints;
+
+		if (productKey == GetMonthlyCardKey())
+		{
+			// The daily credits are claimed in the store; a claim made today still counts.
+			dateOfMonthlyCardPurchase = DateTime.Now;
+			NotificationsManager.Instance.RefreshFreeCreditsNotification();
+		}
+		else if (specialOffers.ContainsKey(productKey))
+		{
+			specialOffers[productKey].Purchase();
+		}
+		else if (entry.itemId != null)
+		{
+			InventoryManager.Instance.collectInventoryObject(entry.itemId);
+		}
+		else if (entry.credits > 0)
+		{
+			int credits = (int)(entry.credits * (1 + vip.VipBonusValue(BonusType.CreditBoostPermanent) / 100));
+			InventoryManager.Instance.totalCredits += credits;
+			AnalyticsManager.Instance.SendCreditsPurchaseEvent(credits, productKey);
+		}
+		else
+		{
+			Bundle bundle = BundlesManager.Instance.GetBundleForProductId(productKey);
+			if (bundle != null)
+			{
+				bundle.Purchase();
+				vipPoints = bundle.vipPoints;
+			}
+		}
+
+		vip.currentVipPoints += (long)(vipPoints * (1 + vip.VipBonusValue(BonusType.VipPointsBoost) / 100));
+		atLeastOnePurchaseMade = true;
+		AnalyticsManager.Instance.SendPurchaseEvent(GetInAppPurchaseForKey(productKey), product.receipt, product.transactionID);
+		GameplayScene.Instance.creditsPurchaseWindow.gameObject.SetActive(false);
+		NotificationCenter.PostNotification("shopItemsChanged");
+		GameStateManager.Instance.SaveToFile();
+		return PurchaseProcessingResult.Complete;
+	}
+
+	/// <summary>
+	/// An unpaid or failed purchase: nothing is granted, the failure is shown.
+	/// </summary>
+	public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
+	{
+		Debug.Log("[StoreManager] Purchase failed: " + (product != null ? product.definition.id : "?") + " " + reason);
+		GameplayScene.Instance.creditsPurchaseWindow.gameObject.SetActive(false);
+		GameplayScene.Instance.confirmationWindow.ShowWithTitle(Locale.GetString("ERROR").ToUpper(), Locale.GetString("PURCHASE_FAILED"), true);
 	}
 
 	#endregion
@@ -206,40 +441,100 @@ public class StoreManager
 
 	public int GetBoostNumber()
 	{
-		throw new NotImplementedException("store");
+		return BoostNumber;
 	}
 
 	public BonusObject GetCurrentBoostAtRank(int rank)
 	{
-		throw new NotImplementedException("store");
+		if (boostObjects == null)
+		{
+			GenerateBoostObjects();
+		}
+		return boostObjects[rank];
 	}
 
 	public double GetBoostCostAtRank(int rank)
 	{
-		throw new NotImplementedException("store");
-	}
-
-	public double GetBoostBundleCostAtRank(int rank)
-	{
-		throw new NotImplementedException("store");
+		return boostCosts[rank];
 	}
 
 	/// <summary>
-	/// Takes the credits and grants the boost.
+	/// 0 when the boost has no bundle.
+	/// </summary>
+	public double GetBoostBundleCostAtRank(int rank)
+	{
+		switch (GetCurrentBoostAtRank(rank).bonusType)
+		{
+			case BonusType.AutoTapBoost:
+				return autoTapBundleCost;
+			case BonusType.ResetAbilityTimers:
+				return rechargeAbilitiesBundleCost;
+			default:
+				return 0;
+		}
+	}
+
+	/// <summary>
+	/// Takes the credits and grants the boost: the bundle when the bonus confirmation chose it.
 	/// </summary>
 	public void BuyBoostAtRank(int rank)
 	{
-		throw new NotImplementedException("store");
+		BonusObject boost = GetCurrentBoostAtRank(rank).Clone();
+		bool bundle = GameplayScene.Instance.bonusConfirmation.bundleChosen && GetBoostBundleCostAtRank(rank) > 0;
+		double price = bundle ? GetBoostBundleCostAtRank(rank) : GetBoostCostAtRank(rank);
+		if (InventoryManager.Instance.totalCredits < price)
+		{
+			return;
+		}
+
+		if (bundle)
+		{
+			boost.bonusNumber = boost.bonusType == BonusType.AutoTapBoost
+				? GetBundleAmountForBonus(boost.bonusType) * 60
+				: GetBundleAmountForBonus(boost.bonusType);
+		}
+
+		InventoryManager.Instance.totalCredits -= price;
+		BonusManager.Instance.Collect(boost);
+		SoundManager.Instance.PlayPurchaseWithCreditsSound();
+		AnalyticsManager.Instance.SendCreditsSpendEvent((long)price, "boost", BonusManager.Instance.BonusStringFromBonusType(boost.bonusType), "Store");
+		GameStateManager.Instance.SaveToFile();
 	}
 
+	/// <summary>
+	/// The boosts on sale: auto tap, ability recharge, and one of the timed boosts picked anew.
+	/// </summary>
 	public void GenerateBoostObjects()
 	{
-		throw new NotImplementedException("store");
+		BonusObject autoTap = new BonusObject();
+		autoTap.bonusType = BonusType.AutoTapBoost;
+		autoTap.bonusNumber = AutoTapBoostMinutes;
+
+		BonusObject recharge = new BonusObject();
+		recharge.bonusType = BonusType.ResetAbilityTimers;
+		recharge.bonusNumber = 1;
+
+		BonusObject timed = new BonusObject();
+		timed.bonusType = storeTimedBoosts[UnityEngine.Random.Range(0, storeTimedBoosts.Length)];
+		timed.bonusDuration = TimedBoostMinutes;
+
+		boostObjects = new BonusObject[] { autoTap, recharge, timed };
 	}
 
+	/// <summary>
+	/// What a boost bundle gives: hours of auto tap, or ability recharges.
+	/// </summary>
 	public double GetBundleAmountForBonus(BonusType bonusType)
 	{
-		throw new NotImplementedException("store");
+		switch (bonusType)
+		{
+			case BonusType.AutoTapBoost:
+				return AutoTapBundleHours;
+			case BonusType.ResetAbilityTimers:
+				return RechargeAbilitiesBundleNumber;
+			default:
+				return 0;
+		}
 	}
 
 	#endregion

@@ -106,6 +106,20 @@ namespace UnityEngine
 			return null;
 		}
 
+		// The components the object carries (never makes one, unlike GetComponent on a placeholder).
+		public T[] GetComponents<T>()
+		{
+			List<T> found = new List<T>();
+			foreach (Component c in m_Components)
+			{
+				if (c is T match && !c.m_Destroyed)
+				{
+					found.Add(match);
+				}
+			}
+			return found.ToArray();
+		}
+
 		public static GameObject Find(string name)
 		{
 			return Engine.FindActive(name);

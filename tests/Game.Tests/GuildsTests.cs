@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Guilds as a player meets them, with the other players as plain HTTP clients of the server.
+/// </summary>
+public class GuildsTests
+{
+	/// <summary>
+	/// Another player: a login of its own, then the guild endpoints as the game calls them.
+	/// </summary>
+	sealed class OtherPlayer
+	{
+		static readonly HttpClient http = new HttpClient();
+		string token;
+		public readonly string Nickname;
+
+		public OtherPlayer(string nickname)
+		{
+			Nickname = nickname;
+			token = (string)Call("POST", "/login", "device_id=" + Guid.NewGuid().ToString("N") + "&nickname=" + nickname)["token"];
+		}
+
+		public JsonData Call(string method, string path, string form = null)
+		{
+			HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), TestGame.Server.Url + path);
+			if (form != null)
+			{
+				message.Content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
+			}
+			message.Headers.Authorization = token == null ? null : new AuthenticationHeaderValue("Bearer", token);
+			return JsonMapper.ToObject(http.Send(message).Content.ReadAsStringAsync().Result);
+		}
+
+		public string CreateGuild(string name, bool closed = false)
+		{
+			return (string)Call("POST", "/guilds/create", "name=" + name + "&is_private=" + closed)["guild"]["id"];
+		}
+
+		public JsonData Guild()
+		{
+			return Call("GET", "/guilds/current")["guild"];
+		}
+	}
+
+	/// <summary>
+	/// Each test starts with no guild on the server.
+	/// </summary>
+	public GuildsTests()
+	{
+		lock (TestGame.Server.State)
+		{
+			TestGame.Server.State.Area<GuildServerState>().Guilds.Clear();
+		}
+	}
+
+	/// <summary>
+	/// A new game with guilds unlocked, logged in, its first guild request answered (it auto-joins
+	/// the fullest open guild, if any).
+	/// </summary>
+	static GuildManager StartUnlocked()
+	{
+		TestGame.Start();
+		GameManager.Instance.maxBountyLevelReached = GameManager.Instance.GetFeatureUnlockLevel("guilds");
+		GuildManager guilds = GuildManager.Instance;
+		Until(() => guilds.unlocked);
+		Refreshed(() => guilds.IsReady());
+		return guilds;
+	}
+
+	/// <summary>
+	/// Frames until the condition holds (the server answers in real time).
+	/// </summary>
+	static void Until(Func<bool> condition)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
+			Engine.Tick();
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>
+	/// Frames with the guild refreshed (as its minute poll does) until the condition holds.
+	/// </summary>
+	static void Refreshed(Func<bool> condition)
+	{
+		Until(() =>
+		{
+			GuildManager.Instance.RefreshGuild();
+			return condition();
+		});
+	}
+
+	/// <summary>
+	/// Frames for a while, for a request whose refusal shows nothing.
+	/// </summary>
+	static void Settle()
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (clock.ElapsedMilliseconds < 500)
+		{
+			Engine.Tick();
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>
+	/// The components of that type on the children of the parent.
+	/// </summary>
+	static List<T> Children<T>(Transform parent) where T : Component
+	{
+		List<T> found = new List<T>();
+		foreach (Transform child in parent)
+		{
+			found.AddRange(child.gameObject.GetComponents<T>());
+		}
+		return found;
+	}
+
+	/// <summary>
+	/// The first shown component of that type under the UI root.
+	/// </summary>
+	static T Shown<T>(Transform parent = null) where T : Component
+	{
+		foreach (Transform child in parent ?? GameplayScene.Instance.uiRoot)
+		{
+			if (!child.gameObject.activeInHierarchy)
+			{
+				continue;
+			}
+			T found = child.gameObject.GetComponents<T>().Length > 0 ? child.gameObject.GetComponents<T>()[0] : Shown<T>(child);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
+	[Fact]
+	public void CreatingAGuildChargesTheCreditsOnceTheServerAgrees()
+	{
+		GuildManager guilds = StartUnlocked();
+		new OtherPlayer("Rival").CreateGuild("ALPHA");
+		InventoryManager.Instance.totalCredits = 300;
+		GameplayScene.Instance.OnGuildButton();
+		Shown<GuildPreScreen>().OnCreateGuild();
+		CreateGuildScreen create = Shown<CreateGuildScreen>();
+
+		create.OnAction();
+		Assert.Equal(Locale.GetString("GUILD_ERROR_NO_NAME"), GameplayScene.Instance.confirmationWindow.textContents.text);
+
+		create.guildName.text = "ALPHA";
+		create.OnAction();
+		Settle();
+		Assert.Null(guilds.activeGuild);
+		Assert.Equal(300.0, (double)InventoryManager.Instance.totalCredits);
+
+		create.guildName.text = "BETA";
+		create.OnAction();
+		Until(() => GuildScreen.Instance != null);
+		Assert.Equal(50.0, (double)InventoryManager.Instance.totalCredits);
+		Assert.Equal(GuildMember.Role.Leader, guilds.activeGuild.localPlayer.role);
+	}
+
+	[Fact]
+	public void TooFewCreditsOpenNoGuild()
+	{
+		GuildManager guilds = StartUnlocked();
+		InventoryManager.Instance.totalCredits = 249;
+		CreateGuildScreen create = CreateGuildScreen.Spawn();
+		create.guildName.text = "POOR";
+		create.OnAction();
+		Engine.Advance(1f);
+		Assert.True(GameplayScene.Instance.notEnoughCredits.gameObject.activeSelf);
+		Assert.Null(guilds.activeGuild);
+	}
+
+	[Fact]
+	public void APlayerFindsAGuildByNameAndJoinsItTwiceADayAtMost()
+	{
+		GuildManager guilds = StartUnlocked();
+		string[] names = { "GAMMA", "DELTA", "EPSILON" };
+		foreach (string name in names)
+		{
+			new OtherPlayer("Leader" + name).CreateGuild(name);
+		}
+
+		foreach (string name in names)
+		{
+			FindGuild find = FindGuild.Spawn();
+			find.guildName.text = name.ToLower();
+			find.OnSearchGuild();
+			Until(() => Shown<GuildThumbSmall>(find.container) != null);
+			// As the host clicks (it reports what the click throws: the stand-in gives the panel no
+			// bonus texts).
+			HostCommands.Execute("click container/entryPrefab(Clone)");
+			Shown<GuildInfoPanel>().OnTryJoin();
+			if (name != "EPSILON")
+			{
+				Until(() => GuildScreen.Instance != null && GuildScreen.Instance.guild.name == name);
+				GuildScreen.Instance.OnCloseButton();
+			}
+		}
+
+		Assert.Equal(Locale.GetString("JOIN_GUILD_MULTIPLE", 2, 24.0), GameplayScene.Instance.confirmationWindow.textContents.text);
+		Assert.Equal("DELTA", guilds.activeGuild.name);
+		Assert.Equal(2, guilds.activeGuild.memberCount);
+	}
+
+	[Fact]
+	public void AJoinRequestToAClosedGuildWaitsForItsLeader()
+	{
+		GuildManager guilds = StartUnlocked();
+		OtherPlayer leader = new OtherPlayer("Gatekeeper");
+		leader.CreateGuild("CLOSED", true);
+		FindGuild find = FindGuild.Spawn();
+		find.guildName.text = "closed";
+		find.OnSearchGuild();
+		Until(() => Shown<GuildThumbSmall>(find.container) != null);
+		HostCommands.Execute("click container/entryPrefab(Clone)");
+		Shown<GuildInfoPanel>().OnTryJoin();
+		Until(() => GameplayScene.Instance.confirmationWindow.textContents.text == Locale.GetString("GUILD_MESSAGE_REQUEST_CONTENT"));
+
+		JsonData request = leader.Call("GET", "/guilds/admin/pending")["requests"][0];
+		leader.Call("POST", "/guilds/admin/accept", "member_id=" + request["id"]);
+		Refreshed(() => guilds.activeGuild != null);
+		Assert.Equal("CLOSED", guilds.activeGuild.name);
+	}
+
+	[Fact]
+	public void TwoPlayersReadEachOthersChatMessages()
+	{
+		OtherPlayer other = new OtherPlayer("Chatty");
+		other.CreateGuild("TALKERS");
+		GuildManager guilds = StartUnlocked();
+		Until(() => Shown<FirstTimeGuild>() != null);
+		Shown<FirstTimeGuild>().OnGoToGuilds();
+		ChatScreen chat = GuildScreen.GetSubScreen<ChatScreen>();
+
+		chat.messageInput.text = "hello from the game";
+		chat.OnSendMessage();
+		Until(() => guilds.activeGuild.chat.elements.Exists(x => x is ChatMessage));
+		JsonData seen = other.Call("GET", "/guilds/chat")["messages"];
+		Assert.Equal("hello from the game", (string)seen[seen.Count - 1]["text"]);
+
+		other.Call("POST", "/guilds/chat/send", "text=hi+there");
+		Until(() => Children<ChatMessageView>(chat.msgContainer).Exists(x => x.message.text == "hi there"));
+		ChatMessageView last = Children<ChatMessageView>(chat.msgContainer).Find(x => x.message.text == "hi there");
+		Assert.Equal("Chatty", last.nickname.text);
+		Assert.Equal(Locale.GetString("GUILD_ROLE_LEADER"), last.role.text);
+	}
+
+	[Fact]
+	public void ALeaderPromotesThenKicksAnotherPlayer()
+	{
+		GuildManager guilds = StartUnlocked();
+		GuildManager.Instance.StartCoroutine(guilds.CreateGuild(new GuildData { name = "BOSSES", description = "", bannerId = "ABYSS", shieldId = "BIO" }, null));
+		Until(() => guilds.activeGuild != null);
+		OtherPlayer other = new OtherPlayer("Recruit");
+		other.Call("POST", "/guilds/join", "guild_id=" + guilds.activeGuild.id);
+		Refreshed(() => guilds.activeGuild.members.Count == 2);
+		GuildScreen.Spawn(guilds.activeGuild, "members");
+		MembersScreen members = GuildScreen.GetSubScreen<MembersScreen>();
+
+		Children<GuildMemberThumb>(members.container).Find(x => x.nickname.text == "Recruit").promoteButton.Press();
+		Until(() => (string)other.Guild()["members"][1]["role"] == "officer");
+		Refreshed(() => guilds.activeGuild.members[1].role == GuildMember.Role.Officer);
+		Engine.Tick();
+		Children<GuildMemberThumb>(members.container).Find(x => x.nickname.text == "Recruit").kickButton.Press();
+		Until(() => other.Call("GET", "/guilds/current")["membership_status"].ToString() == "none");
+	}
+
+	[Fact]
+	public void AKickedPlayerIsToldAndMayJoinAnotherGuild()
+	{
+		OtherPlayer leader = new OtherPlayer("Strict");
+		leader.CreateGuild("STRICT");
+		GuildManager guilds = StartUnlocked();
+		Assert.Equal("STRICT", guilds.activeGuild.name);
+		string me = guilds.activeGuild.localPlayer.id;
+		new OtherPlayer("Open").CreateGuild("WELCOME");
+
+		leader.Call("POST", "/guilds/admin/kick", "member_id=" + me);
+		Refreshed(() => guilds.activeGuild == null);
+		GuildKickedPopup kicked = Shown<GuildKickedPopup>();
+		Assert.Equal(Locale.GetString("GUILD_MESSAGE_KICKED_CONTENT", "STRICT"), kicked.textContents.text);
+
+		kicked.OnAutoJoin();
+		Until(() => guilds.activeGuild != null);
+		Assert.Equal("WELCOME", guilds.activeGuild.name);
+	}
+
+	[Fact]
+	public void APlayerLeavesFromTheMembersTab()
+	{
+		OtherPlayer leader = new OtherPlayer("Stayer");
+		leader.CreateGuild("HOME");
+		GuildManager guilds = StartUnlocked();
+		GuildScreen.Spawn(guilds.activeGuild, "members");
+
+		GuildScreen.GetSubScreen<MembersScreen>().OnLeaveGuild();
+		Engine.Tick();
+		GameplayScene.Instance.confirmationWindow.OnYESButton();
+		Until(() => guilds.activeGuild == null && GuildScreen.Instance == null);
+		Assert.Equal(1, (int)leader.Guild()["member_count"]);
+	}
+
+	[Fact]
+	public void TheGuildWindowClosesWithoutInternet()
+	{
+		GuildManager guilds = StartUnlocked();
+		GuildManager.Instance.StartCoroutine(guilds.CreateGuild(new GuildData { name = "OFFLINE", description = "", bannerId = "ABYSS", shieldId = "BIO" }, null));
+		Until(() => guilds.activeGuild != null);
+		GameplayScene.Instance.OnGuildButton();
+		Assert.NotNull(GuildScreen.Instance);
+
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:9");
+		Engine.Advance(30f);
+		Until(() => GuildScreen.Instance == null);
+		Assert.Equal(Locale.GetString("FEATURE_LOCKED_NETWORK"), GameplayScene.Instance.confirmationWindow.textContents.text);
+	}
+}

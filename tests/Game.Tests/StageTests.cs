@@ -1,0 +1,141 @@
+using System;
+using GameAnalyticsSDK;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The core loop, played through the scene as the host drives it: the intro, taps, the boss, a
+/// death, the drops.
+/// </summary>
+[Collection("Engine")]
+public class StageTests
+{
+	[Fact]
+	public void TheIntroReachesTheNicknameRefusesAnEmptyOneAndFinishes()
+	{
+		string data = TestGame.NewDataFolder();
+		TestGame.Start(data, false);
+		Assert.True(GameManager.Instance.StartGameTutorialInProgress);
+		Assert.Contains("Monsters are attacking the city!", HostCommands.Execute("show"));
+
+		Tap(2);
+		Assert.Equal("show_monster", GameManager.Instance.startGameTutorial.GetCurrentTutorialMessage());
+		TapUntil(() => GameManager.Instance.startGameTutorial.GetCurrentTutorialMessage() != "show_monster");
+		Tap(1);
+		Assert.Equal("input_nickname", GameManager.Instance.startGameTutorial.GetCurrentTutorialMessage());
+
+		Assert.DoesNotContain("no active", HostCommands.Execute("click nicknameButton"));
+		Assert.Contains("Please type a name, hero.", HostCommands.Execute("show"));
+		Assert.Equal("input_nickname", GameManager.Instance.startGameTutorial.GetCurrentTutorialMessage());
+
+		HostCommands.Execute("type nicknameInput Bob");
+		HostCommands.Execute("click nicknameButton");
+		Engine.Advance(0.2f);
+		Assert.Contains("Welcome, Bob!", HostCommands.Execute("show"));
+		Tap(1);
+		Engine.Advance(0.2f);
+		Assert.False(GameManager.Instance.StartGameTutorialInProgress);
+
+		// Kept: a new start has no intro and the same nickname.
+		Engine.Pause(true);
+		TestGame.Start(data, false);
+		Assert.False(GameManager.Instance.StartGameTutorialInProgress);
+		Assert.Equal("Bob", GameManager.Instance.nickname);
+	}
+
+	[Fact]
+	public void AStageIsWonByTaps_TheBossKilledStartsTheNextStage()
+	{
+		TestGame.Start(null, false);
+		PlayIntro();
+		int level = GameManager.Instance.BountyLevel;
+		int scores = GameCenterManager.ScoresSent.Count;
+
+		TapUntil(() => GameManager.Instance.BountyLevel == level + 1);
+
+		Assert.Equal(scores + 1, GameCenterManager.ScoresSent.Count);
+		Assert.Contains(GameAnalytics.Sent, c => c.ToString() == "NewProgressionEvent(Complete, Stage 1, Bounty " + level.ToString("D4") + ")");
+		Assert.Equal(0, GameManager.Instance.monsterIndexSinglePlayer);
+		Assert.False(GameManager.Instance.bossReached);
+		Assert.Contains("label: Level " + (level + 1), HostCommands.Execute("show"));
+	}
+
+	[Fact]
+	public void TheHerosDeathFailsTheStage_ItStartsAgainWithFullLife()
+	{
+		TestGame.Start(null, false);
+		PlayIntro();
+		Level level = GameManager.Instance.currentLevel;
+
+		Until(() => level.levelFailed, 120);
+		Assert.Equal(1, GameManager.Instance.LivesLostCount);
+		Assert.Contains("Stage failed!", HostCommands.Execute("show"));
+		Assert.Contains(GameAnalytics.Sent, c => c.ToString().StartsWith("NewProgressionEvent(Fail, Bounty " + level.location.monsterLevel.ToString("D4")));
+
+		Until(() => GameManager.Instance.currentLevel != level, 5);
+		Assert.False(GameManager.Instance.currentLevel.levelFailed);
+		Assert.Equal(InventoryManager.Instance.totalLife, InventoryManager.Instance.currentLife);
+		Assert.Equal(level.location, GameManager.Instance.currentLevel.location);
+	}
+
+	[Fact]
+	public void AMonsterKillDropsGoldThatReachesTheTotal()
+	{
+		TestGame.Start(null, false);
+		PlayIntro();
+		Monster monster = GameManager.Instance.currentLevel.GetCurrentMonster();
+		double gold = InventoryManager.Instance.totalGold;
+		double drop = GameManager.Instance.GetGoldForMonster(monster.monsterType);
+		Assert.True(drop > 0);
+
+		TapUntil(() => !monster.IsAlive);
+		Assert.Equal(gold, (double)InventoryManager.Instance.totalGold);
+		Engine.Advance(2f);
+		Assert.Equal(gold + drop, (double)InventoryManager.Instance.totalGold);
+		Assert.Contains("goldText: " + CommonUtils.FormatNumber(gold + drop), HostCommands.Execute("show"));
+	}
+
+	/// <summary>
+	/// Through the intro to the first stage after it.
+	/// </summary>
+	static void PlayIntro()
+	{
+		Tap(2);
+		TapUntil(() => GameManager.Instance.startGameTutorial.GetCurrentTutorialMessage() != "show_monster");
+		Tap(1);
+		HostCommands.Execute("type nicknameInput Hero");
+		HostCommands.Execute("click nicknameButton");
+		Engine.Advance(0.2f);
+		Tap(1);
+		Until(() => !GameManager.Instance.StartGameTutorialInProgress && GameManager.Instance.currentLevel != null && GameManager.Instance.currentLevel.GetCurrentMonster() != null && GameManager.Instance.currentLevel.GetCurrentMonster().IsAlive, 5);
+	}
+
+	static void Tap(int count)
+	{
+		// The bubble takes a tap once its clip is over.
+		Engine.Advance(0.1f);
+		for (int i = 0; i < count; i++)
+		{
+			HostCommands.Execute("GameplayScene.OnTap");
+			Engine.Advance(0.1f);
+		}
+	}
+
+	static void TapUntil(Func<bool> condition)
+	{
+		for (int i = 0; i < 2000 && !condition(); i++)
+		{
+			HostCommands.Execute("GameplayScene.OnTap");
+		}
+		Assert.True(condition());
+	}
+
+	static void Until(Func<bool> condition, float seconds)
+	{
+		for (float t = 0; t < seconds && !condition(); t += Engine.FrameStep)
+		{
+			Engine.Tick();
+		}
+		Assert.True(condition());
+	}
+}
