@@ -16,7 +16,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class HostCommands
 {
-	public const string Usage = "commands: Type.Method args... | click <path> | type <path> <text> | wait <seconds> | show | key back | help | quit";
+	public const string Usage = "commands: Type.Method args... | click <path> | type <path> <text> | drag <gem path> <target path> | wait <seconds> | show | key back | help | quit";
 
 	const BindingFlags AnyMember = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 	// The engine stand-in has no public list of an object's components (the game never asks for one).
@@ -87,6 +87,17 @@ public static class HostCommands
 				InputField field = Find<InputField>(a[1], f => true);
 				if (field == null) return "no active input field at " + a[1];
 				return field.Enter(string.Join(" ", a.Skip(2))) ? "" : "not editable";
+			case "drag":
+				if (a.Count != 3) break;
+				GemCell cell = Find<GemCell>(a[1], c => true);
+				Transform dropOn = Find<Transform>(a[2], c => true);
+				if (cell == null || dropOn == null) return "no gem cell at " + a[1] + " or no target at " + a[2];
+				UnityEngine.EventSystems.PointerEventData touch = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = cell.transform.position };
+				cell.OnBeginDrag(touch);
+				touch.position = dropOn.position;
+				cell.OnDrag(touch);
+				cell.OnEndDrag(touch);
+				return "";
 			case "wait":
 				if (a.Count != 2) break;
 				Wait(float.Parse(a[1], CultureInfo.InvariantCulture));

@@ -1,13 +1,22 @@
 using System;
+using UnityEngine.Advertisements;
 
 /// <summary>
-/// Rewarded video ads.
+/// Rewarded video ads, played by the ad network. A finished ad counts for the ad reporting
+/// (AdCounter) and gives its reward: the daily ads ("stackable" placements) go on in the daily ads
+/// window, with a VIP point for the video; another ad gives the bonus it was shown for.
 /// </summary>
 public class AdManager
 {
 	private static AdManager _instance;
 
-	private AdManager() { }
+	private const string GameId = "1000000";
+	private const string RewardedPlacement = "rewardedVideo";
+
+	private AdManager()
+	{
+		Advertisement.Initialize(GameId);
+	}
 
 	public static AdManager Instance
 	{
@@ -24,7 +33,7 @@ public class AdManager
 
 	public bool IsAdAvailable
 	{
-		get { throw new NotImplementedException("store"); }
+		get { return Advertisement.IsReady(RewardedPlacement); }
 	}
 
 	/// <summary>
@@ -32,6 +41,28 @@ public class AdManager
 	/// </summary>
 	public void ShowAd(BonusObject bonusObject, string placement)
 	{
-		throw new NotImplementedException("store");
+		ShowOptions options = new ShowOptions();
+		options.resultCallback = result => OnAdResult(result, bonusObject, placement);
+		Advertisement.Show(RewardedPlacement, options);
+	}
+
+	private void OnAdResult(ShowResult result, BonusObject bonusObject, string placement)
+	{
+		if (result != ShowResult.Finished)
+		{
+			return;
+		}
+
+		AdCounter.Instance.OnAdWatched();
+		if (placement.StartsWith("stackable", StringComparison.Ordinal))
+		{
+			VipManager.Instance.currentVipPoints += 1;
+			GameplayScene.Instance.dailyAdsWindow.OnAdWatched();
+		}
+		else
+		{
+			bonusObject.LaunchCollect();
+		}
+		GameStateManager.Instance.SaveToFile();
 	}
 }

@@ -10,6 +10,16 @@ using UnityEngine.UI;
 /// </summary>
 public class EventsWindow : ModalWindow
 {
+	/// <summary>
+	/// True while the window is shown.
+	/// </summary>
+	public static bool Visible
+	{
+		get { return shown != null && shown.gameObject.activeInHierarchy; }
+	}
+
+	private static EventsWindow shown;
+
 	public Text title;
 	public Text patron;
 	public Text statusLabel;
@@ -106,8 +116,17 @@ public class EventsWindow : ModalWindow
 		}
 	}
 
+	void OnDisable()
+	{
+		if (shown == this)
+		{
+			shown = null;
+		}
+	}
+
 	void OnEnable()
 	{
+		shown = this;
 		openedAt = Time.time;
 		GameEventsManager.Instance.forceRefresh = true;
 	}

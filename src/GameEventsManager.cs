@@ -40,9 +40,10 @@ public class GameEventsManager
 	public int lastRewardedEventID;
 
 	/// <summary>
-	/// Seconds between two refreshes of the events.
+	/// Seconds between two refreshes of the events, and while the events view shows.
 	/// </summary>
 	public float refreshInterval = 60f;
+	public float windowRefreshInterval = 10f;
 
 	private float timeToRefresh;
 	private bool requestInProgress;
@@ -93,7 +94,7 @@ public class GameEventsManager
 		{
 			return;
 		}
-		timeToRefresh -= delta;
+		timeToRefresh = Math.Min(timeToRefresh, EventsWindow.Visible ? windowRefreshInterval : refreshInterval) - delta;
 		if ((forceRefresh || timeToRefresh <= 0) && !requestInProgress)
 		{
 			forceRefresh = false;
@@ -171,7 +172,7 @@ public class GameEventsManager
 				chest != null ? (int)chest.bonusNumber : 0, tier != null ? tier.GetBracketString() : "", exclusiveWon ? exclusive.rewards[0].inventoryItemId ?? BonusManager.Instance.BonusStringFromBonusType(exclusive.rewards[0].bonusType) : null,
 				gameEvent.GetPlayerRank(), gameEvent.GetPlayerScore());
 			GameplayScene.Instance.confirmationWindow.ShowWithTitle(gameEvent.GetEventName(),
-				Locale.GetString("EVENT_REWARD_COLLECTED", gameEvent.GetPlayerRank(), string.Join(", ", names.ToArray())));
+				Locale.GetString("EVENT_REWARD_COLLECTED", Locale.GetString("RANK_TEXT", gameEvent.GetPlayerRank()), string.Join(", ", names.ToArray())));
 		}
 		GameStateManager.Instance.SaveToFile();
 	}

@@ -571,6 +571,15 @@ public class GameManager
 			currentLevel = singlePlayerBountyInProgress;
 			singlePlayerBountyInProgress = null;
 			currentLevel.levelInProgress = true;
+			// Back from another mode (the arena): the hero has the life it had in the bounty.
+			if (InventoryManager.Instance.lifeRatioSinglePlayerMode > 0)
+			{
+				InventoryManager.Instance.RestoreLifeInSinglePlayer();
+			}
+			else
+			{
+				InventoryManager.Instance.ResetLife();
+			}
 			NotificationCenter.PostNotification("newLevelStarted", currentLevel);
 			currentLevel.LoadCurrentMonster();
 			return;
@@ -611,6 +620,11 @@ public class GameManager
 		level.Load();
 		currentLevel = level;
 		level.Start();
+		// Arena: under the limited_ammo rule each tournament stage comes with its taps.
+		if (MultiplayerManager.Instance.IsRuleActive("limited_ammo"))
+		{
+			InventoryManager.Instance.currentAmmo = MultiplayerManager.Instance.GetArenaAmmo();
+		}
 
 		int last = level.numberOfMonsters - 1;
 		if (bossReached && currentGameMode == GameMode.SinglePlayer && monsterCursor >= last)

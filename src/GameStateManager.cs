@@ -297,6 +297,51 @@ public class GameStateManager
 		save["freeCreditsDate"] = store.freeCreditsDate.ToBinary().ToString();
 		save["purchaseMade"] = store.atLeastOnePurchaseMade;
 
+		// Offers: each special offer's start and whether it was bought or its reminder shown, each
+		// bundle's start and purchases, the daily specials and their renewal date, the daily ads
+		// (bonus, ads watched, dates), and the ad reporting's count.
+		JsonData offerStates = new JsonData();
+		offerStates.SetJsonType(JsonType.Object);
+		foreach (SpecialOffer offer in StoreManager.Instance.specialOffers.Values)
+		{
+			JsonData entry = new JsonData();
+			entry["activated"] = offer.activationDate.ToBinary().ToString();
+			entry["purchased"] = offer.purchased;
+			entry["promptShown"] = offer.promptShown;
+			offerStates[offer.storeProductId] = entry;
+		}
+		save["specialOffers"] = offerStates;
+		JsonData bundleStates = new JsonData();
+		bundleStates.SetJsonType(JsonType.Object);
+		foreach (Bundle bundle in BundlesManager.Instance.bundles)
+		{
+			JsonData entry = new JsonData();
+			entry["activated"] = bundle.activationDate.ToBinary().ToString();
+			entry["purchases"] = bundle.nbPurchases;
+			bundleStates[bundle.bundleId] = entry;
+		}
+		save["bundles"] = bundleStates;
+		JsonData specialSlots = new JsonData();
+		specialSlots.SetJsonType(JsonType.Array);
+		foreach (BonusObject offer in StoreManager.Instance.dailySpecials.offerBonusObjects)
+		{
+			JsonData entry = new JsonData();
+			entry["type"] = offer != null ? offer.bonusType.ToString() : "";
+			entry["item"] = offer != null && offer.inventoryItemId != null ? offer.inventoryItemId : "";
+			entry["collected"] = offer != null && offer.isCollected;
+			specialSlots.Add(entry);
+		}
+		save["dailySpecials"] = specialSlots;
+		save["dailySpecialsExpiry"] = StoreManager.Instance.dailySpecials.offerExpiryDate.ToBinary().ToString();
+		DailyAdsManager dailyAds = DailyAdsManager.Instance;
+		save["dailyAdsBonus"] = dailyAds.currentDailyBonus.ToString();
+		save["dailyAdsWatched"] = dailyAds.adsWatched;
+		save["dailyAdsActivate"] = dailyAds.bonusActivateDate.ToBinary().ToString();
+		save["dailyAdsChange"] = dailyAds.bonusChangeDate.ToBinary().ToString();
+		save["adCount"] = AdCounter.Instance.adsWatched;
+		save["adReportSent"] = AdCounter.Instance.powerViewerSent;
+		save["adFirstRun"] = AdCounter.Instance.firstRunDate.ToBinary().ToString();
+
 		// Arena: arena points, the wins in each arena tier, the last tournament whose reward was
 		// collected and the last close date, the tournament joined (its score...), the league
 		// event medals and the last league event rewarded.
@@ -486,6 +531,48 @@ public class GameStateManager
 		store.dateOfMonthlyCardPurchase = DateTime.FromBinary(long.Parse(Read(save, "monthlyCardDate", "0")));
 		store.freeCreditsDate = DateTime.FromBinary(long.Parse(Read(save, "freeCreditsDate", "0")));
 		store.atLeastOnePurchaseMade = Read(save, "purchaseMade", false);
+
+		// Offers
+		foreach (SpecialOffer offer in StoreManager.Instance.specialOffers.Values)
+		{
+			JsonData entry = save.Keys.Contains("specialOffers") && save["specialOffers"].Keys.Contains(offer.storeProductId) ? save["specialOffers"][offer.storeProductId] : new JsonData();
+			offer.activationDate = DateTime.FromBinary(long.Parse(Read(entry, "activated", "0")));
+			offer.purchased = Read(entry, "purchased", false);
+			offer.promptShown = Read(entry, "promptShown", false);
+		}
+		foreach (Bundle bundle in BundlesManager.Instance.bundles)
+		{
+			JsonData entry = save.Keys.Contains("bundles") && save["bundles"].Keys.Contains(bundle.bundleId) ? save["bundles"][bundle.bundleId] : new JsonData();
+			bundle.activationDate = DateTime.FromBinary(long.Parse(Read(entry, "activated", "0")));
+			bundle.nbPurchases = Read(entry, "purchases", 0);
+			bundle.isExpired = false;
+		}
+		DailySpecialsManager dailySpecials = StoreManager.Instance.dailySpecials;
+		dailySpecials.offerBonusObjects = new BonusObject[dailySpecials.offerCount];
+		for (int i = 0; save.Keys.Contains("dailySpecials") && i < save["dailySpecials"].Count && i < dailySpecials.offerCount; i++)
+		{
+			JsonData entry = save["dailySpecials"][i];
+			if (Read(entry, "type", "").Length > 0)
+			{
+				dailySpecials.LoadOffer(i, (BonusType)Enum.Parse(typeof(BonusType), Read(entry, "type", "")), Read(entry, "item", ""), Read(entry, "collected", false));
+			}
+		}
+		dailySpecials.offerExpiryDate = DateTime.FromBinary(long.Parse(Read(save, "dailySpecialsExpiry", "0")));
+		DailyAdsManager dailyAds = DailyAdsManager.Instance;
+		dailyAds.adsWatched = Read(save, "dailyAdsWatched", 0);
+		dailyAds.bonusActivateDate = DateTime.FromBinary(long.Parse(Read(save, "dailyAdsActivate", "0")));
+		if (save.Keys.Contains("dailyAdsBonus"))
+		{
+			dailyAds.currentDailyBonus = (BonusType)Enum.Parse(typeof(BonusType), Read(save, "dailyAdsBonus", ""));
+			dailyAds.bonusChangeDate = DateTime.FromBinary(long.Parse(Read(save, "dailyAdsChange", "0")));
+		}
+		else
+		{
+			dailyAds.RefreshBonus();
+		}
+		AdCounter.Instance.adsWatched = Read(save, "adCount", 0);
+		AdCounter.Instance.powerViewerSent = Read(save, "adReportSent", false);
+		AdCounter.Instance.firstRunDate = save.Keys.Contains("adFirstRun") ? DateTime.FromBinary(long.Parse(Read(save, "adFirstRun", "0"))) : DateTime.Now;
 
 		// Arena
 		MultiplayerManager arena = MultiplayerManager.Instance;

@@ -25,6 +25,10 @@ public class GameplayScene : MonoBehaviour
 	public SceneButton arenaButton;
 	public SceneButton eventsButton;
 	public RetentionSceneButton retentionButton;
+	/// <summary>
+	/// Opens the daily ads window.
+	/// </summary>
+	public UnityEngine.UI.Button dailyAdsButton;
 	public LevelText levelText;
 	public AbilityBar abilityBar;
 	public InventoryScreen inventoryScreen;
@@ -81,11 +85,17 @@ public class GameplayScene : MonoBehaviour
 	public TournamentRewardsWindow tournamentRewardsWindow;
 	public EvolveWindow evolveWindow;
 	public ConfirmationWindow evolveDetailsWindow;
+	public DailyAdsWindow dailyAdsWindow;
 
 	public ObjectDetails objectDetailsWindow;
 	public ArtefactDetails artefactDetailsWindow;
 	public PerkDescription perkDescription;
 	public SkillDescription skillDescriptionWindow;
+	/// <summary>
+	/// Cheats: the developer panel. The scene holds it hidden and nothing in the game opens it
+	/// (the settings keep their cheats button hidden).
+	/// </summary>
+	public CheatsWindow_v2 cheatsWindow;
 
 	public OpenChestScreen openFreeChestScreen;
 	public OpenChestScreen openMysteryChestScreen;
@@ -142,6 +152,7 @@ public class GameplayScene : MonoBehaviour
 		Hide(perkDescription);
 		Hide(skillDescriptionWindow);
 		Hide(tutorialPointer);
+		InitCheatsParts();
 		InitStageParts();
 		InitInventoryParts();
 		InitStoreParts();
@@ -159,6 +170,7 @@ public class GameplayScene : MonoBehaviour
 		// Arena: the HUD's arena and events buttons open the tournament window and the events view.
 		arenaButton.transform.SetParent(uiRoot, false);
 		arenaButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnArenaButton);
+		arenaButton.notificationLabel.transform.SetParent(arenaButton.notificationBadge.transform, false);
 		eventsButton.transform.SetParent(uiRoot, false);
 		eventsButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnEventsButton);
 		InitRetentionParts();
@@ -271,6 +283,7 @@ public class GameplayScene : MonoBehaviour
 		yield return tournamentRewardsWindow;
 		yield return evolveWindow;
 		yield return evolveDetailsWindow;
+		yield return dailyAdsWindow;
 		yield return openFreeChestScreen;
 		yield return openMysteryChestScreen;
 		yield return openLegendaryChestScreen;
@@ -323,20 +336,67 @@ public class GameplayScene : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the window of a special offer; its prefab is named like the offer's store panel.
+	/// Opens the window of a special offer; its prefab is named like the offer's store panel. Its
+	/// parts as the prefab lays them out: three item slots (name, subtitle, icon; a tap shows the
+	/// item), the buy button with the price, the back button.
 	/// </summary>
 	public void ShowOfferWindow(string productKey, string prefabName)
 	{
 		OfferWindow prefab = Resources.Load<OfferWindow>("Hud/OfferWindows/" + prefabName);
 		OfferWindow window = Instantiate(prefab, uiRoot, false);
 		window.productKey = productKey;
+		window.objectNames = new UnityEngine.UI.Text[3];
+		window.objectSubtitles = new UnityEngine.UI.Text[3];
+		window.iconRoots = new RectTransform[3];
+		for (int i = 0; i < 3; i++)
+		{
+			int slot = i;
+			UnityEngine.UI.Button item = NewButton(window.transform, "item" + i, () => window.OnObjectTap(slot));
+			window.objectNames[i] = NewStoreText(item.transform, "name");
+			window.objectSubtitles[i] = NewStoreText(item.transform, "subtitle");
+			window.iconRoots[i] = (RectTransform)new GameObject("icon", typeof(RectTransform)).transform;
+			window.iconRoots[i].SetParent(item.transform, false);
+		}
+		NestStoreParts(NewButton(window.transform, "buyButton", window.OnBuyButton).gameObject, window.price.transform);
+		AddLabel(NewButton(window.transform, "backButton", window.OnBackButton), Locale.GetString("BACK"));
 		AddModalWindow(window);
 		window.Show();
 	}
 
+	private static UnityEngine.UI.Button NewButton(Transform parent, string name, UnityEngine.Events.UnityAction action)
+	{
+		UnityEngine.UI.Button button = new GameObject(name, typeof(RectTransform), typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
+		button.transform.SetParent(parent, false);
+		button.onClick.AddListener(action);
+		return button;
+	}
+
+	/// <summary>
+	/// The bonus monster's drop after an ad: the player may watch an ad for it (a VIP player skips
+	/// the ad and gets it at once); turned down, it is gone.
+	/// </summary>
 	public void ShowAdPopup(BonusObject bonusObject)
 	{
-		throw new NotImplementedException("store");
+		if (VipManager.Instance.SkipAdsPermanent())
+		{
+			bonusObject.LaunchCollect();
+			ShowBonusMessage(bonusObject);
+			return;
+		}
+
+		string title = CommonUtils.GetBonusObjectNameLocalized(bonusObject, true).ToUpper();
+		confirmationWindow.ShowWithTitle(title, Locale.GetString("WATCH_AD_FOR_BONUS"), false, yes =>
+		{
+			AnalyticsManager.Instance.SendAdShownEvent(bonusObject, "alien", yes);
+			if (yes)
+			{
+				AdManager.Instance.ShowAd(bonusObject, "alien");
+			}
+			else
+			{
+				BonusManager.Instance.CleanupBonus(bonusObject);
+			}
+		});
 	}
 
 	/// <summary>
@@ -461,6 +521,8 @@ public class GameplayScene : MonoBehaviour
 		EventsWindow.RefreshHudButton(eventsButton);
 		UpdateStage();
 		MissionManager.Instance.Update();
+		// Offers: the special offers, the bundles and the daily specials keep their time.
+		StoreManager.Instance.Update();
 	}
 
 	#endregion
@@ -547,7 +609,6 @@ public class GameplayScene : MonoBehaviour
 		inventory.statsButton.onClick.AddListener(inventory.OnShowStatsScreen);
 		inventory.avatarButton.onClick.AddListener(inventory.OnChooseAvatar);
 		inventory.gemsWindow.gameObject.SetActive(false);
-		notEnoughCredits.textContents.text = Locale.GetString("NOT_ENOUGH_CREDITS");
 
 		inventory.weaponScrollView = NewInventoryPart<InventoryScrollView>("weaponScrollView");
 		inventory.armorScrollView = NewInventoryPart<InventoryScrollView>("armorScrollView");
@@ -557,6 +618,11 @@ public class GameplayScene : MonoBehaviour
 		artefactMessage.transform.SetParent(inventory.artefactsScrollView.transform, false);
 		artefactMessage.GetComponent<UnityEngine.UI.Text>().text = Locale.GetString("ARTEFACTS_LOCKED", GameManager.Instance.GetFeatureUnlockLevel("tournament"));
 		inventory.statsScreen = NewInventoryPart<StatsScreen>("statsScreen");
+		// Arena: the stats screen's league medal slots, Purple to Bronze (a count and a badge each).
+		for (int i = 0; i < 4; i++)
+		{
+			inventory.statsScreen.arenaBadgeContainer.Find("Medal" + (i + 1));
+		}
 		inventory.skillsScreen = NewInventoryPart<SkillsScreen>("skillsScreen");
 		inventory.storeScreen = NewInventoryPart<StoreScreen>("storeScreen");
 
@@ -566,8 +632,17 @@ public class GameplayScene : MonoBehaviour
 		details.gameObject.SetActive(false);
 		details.upgradeButton.onClick.AddListener(details.OnUpgradeButton);
 		details.closeButton.onClick.AddListener(details.OnTap);
+		details.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(details.OnTap);
 		AddLabel(details.upgradeButton, Locale.GetString("LEVELUP"));
 		AddLabel(details.closeButton, Locale.GetString("CLOSE"));
+		// A perk row's tap shows its description; a tap on the description hides it.
+		for (int i = 0; i < details.perksRoot.childCount; i++)
+		{
+			ObjectDetailsPerkItem perk = details.perksRoot.GetChild(i).GetComponent<ObjectDetailsPerkItem>();
+			perk.name = "Perk" + (i + 1);
+			perk.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(perk.OnTouch);
+		}
+		perkDescription.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(perkDescription.OnTouch);
 		details.stars = NewMarks(details.starParent, "Star", "*");
 		details.starsLegendary = NewMarks(details.starLegendaryParent, "Star", "*");
 		details.perkBackgrounds = NewMarks(details.transform.Find("PerkBackgrounds").gameObject, "Background", null);
@@ -630,6 +705,24 @@ public class GameplayScene : MonoBehaviour
 			}
 		}
 
+		// Offers: the daily specials (a row a slot: a tap asks to buy its offer; the button that
+		// renews them for credits, with its price), the special offers' panels, the daily ads.
+		DailySpecialsPanel specials = store.dailySpecialsPanel;
+		specials.offerLabels = new UnityEngine.UI.Text[StoreManager.Instance.dailySpecials.offerCount];
+		for (int i = 0; i < specials.offerLabels.Length; i++)
+		{
+			int slot = i;
+			UnityEngine.UI.Button row = NewButton(specials.transform, "special" + i, () => StoreManager.Instance.dailySpecials.OnMoreOfferInfo(slot));
+			specials.offerLabels[i] = NewStoreText(row.transform, "label");
+		}
+		NestStoreParts(NewButton(specials.transform, "refreshButton", specials.OnRefreshButton).gameObject, specials.refreshCostLabel.transform);
+		// The special offers' store panels: the info button's label.
+		foreach (string panel in new string[] { "StarterOffer", "ArenaOffer", "TierOffer2", "TierOffer3", "TierOffer4", "XMassOffer" })
+		{
+			AddLabel(Resources.Load<StorePanel>("Hud/StorePanels/" + panel).infoButton, Locale.GetString("MORE_INFO"));
+		}
+		InitDailyAdsParts();
+
 		foreach (string sprite in new string[] { "shop/2x-damage", "shop/2x-duration", "shop/2x-gold", "shop/2x-life", "shop/auto_tap_boost", "shop/chest-bounty", "shop/chest-gold", "shop/chest-legendary", "shop/chest-mystery", "shop/credits-1", "shop/credits-2", "shop/credits-3", "shop/credits-4", "shop/credits-5", "shop/credits-6", "shop/credits-7", "shop/credits_boost", "shop/daily_ads_boost", "shop/energy_boost", "shop/fugitive_rewards_boost", "shop/gems-blue", "shop/gems-red", "shop/idle_gold_boost", "shop/life_boost", "shop/minion_dmg_boost", "shop/minion_speed_boost", "shop/monster_gold", "shop/monster_gold_boost", "shop/monster_life", "shop/no_ads_glasses", "shop/robo_finger", "shop/vip_points_boost", "shop/weapon_dmg_boost" })
 		{
 			if (!spritesDictionary.ContainsKey(sprite))
@@ -637,6 +730,51 @@ public class GameplayScene : MonoBehaviour
 				spritesDictionary[sprite] = Resources.Load<Sprite>(sprite);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The HUD's daily ads button opens the daily ads window. The window's parts as its prefab
+	/// lays them out: the locked view holds its text; the unlocked view holds the bonus, the three
+	/// states (the running one with its time left, the finished one with the time until the next
+	/// round, the not started one), the change button, the VIP parts, and a slot an ad (its
+	/// duration, watch and VIP collect buttons, done mark); a close button.
+	/// </summary>
+	private void InitDailyAdsParts()
+	{
+		DailyAdsWindow ads = dailyAdsWindow;
+		dailyAdsButton.transform.SetParent(uiRoot, false);
+		dailyAdsButton.onClick.AddListener(ads.Show);
+		AddLabel(dailyAdsButton, Locale.GetString("DAILY_ADS_TITILE"));
+
+		GameObject view = ads.unlockedParent;
+		NestStoreParts(ads.lockedParent, ads.lockedText.transform);
+		NestStoreParts(view, ads.iconParent, ads.bonusName.transform, ads.activeState.transform, ads.notStartedState.transform, ads.finishedState.transform, ads.changeBoostParent.transform, ads.vipMessage.transform, ads.nonVipMessage.transform, ads.vipGraphics.transform, ads.vipPointLabel.transform, ads.vipHintDailyAds.transform);
+		NestStoreParts(ads.activeState, ads.timeLeft.transform);
+		NestStoreParts(ads.finishedState, ads.timeLeftUntilActivation.transform);
+		UnityEngine.UI.Button change = ads.changeBoostParent.AddComponent<UnityEngine.UI.Button>();
+		change.onClick.AddListener(ads.OnChangeBoost);
+		AddLabel(change, Locale.GetString("CHANGE_BONUS"));
+
+		int slots = DailyAdsManager.Instance.bonusObjects.Length;
+		ads.bonusDuration = new UnityEngine.UI.Text[slots];
+		ads.watchButtons = new GameObject[slots];
+		ads.vipButtons = new GameObject[slots];
+		ads.disabledMarks = new GameObject[slots];
+		for (int i = 0; i < slots; i++)
+		{
+			GameObject slot = new GameObject("ad" + i, typeof(RectTransform));
+			slot.transform.SetParent(view.transform, false);
+			ads.bonusDuration[i] = NewStoreText(slot.transform, "duration");
+			UnityEngine.UI.Button watch = NewButton(slot.transform, "watch", ads.OnWatchAd);
+			AddLabel(watch, Locale.GetString("WATCH_AD"));
+			ads.watchButtons[i] = watch.gameObject;
+			UnityEngine.UI.Button collect = NewButton(slot.transform, "collect", ads.OnCollect);
+			AddLabel(collect, Locale.GetString("COLLECT"));
+			ads.vipButtons[i] = collect.gameObject;
+			ads.disabledMarks[i] = new GameObject("done", typeof(RectTransform));
+			ads.disabledMarks[i].transform.SetParent(slot.transform, false);
+		}
+		AddLabel(NewButton(ads.transform, "closeButton", ads.OnCancelButton), Locale.GetString("CLOSE"));
 	}
 
 	private static void NestStoreParts(GameObject parent, params Transform[] parts)
@@ -744,6 +882,33 @@ public class GameplayScene : MonoBehaviour
 		FugitiveEntryView fugitive = Resources.Load<FugitiveEntryView>("Hud/Retention/FugitiveEntry");
 		retention.fugitiveThumb = fugitive.gameObject;
 		NestStoreParts(fugitive.actionBtn.gameObject, fugitive.actionLabel.transform);
+	}
+
+	/// <summary>
+	/// Cheats: the panel under the UI root, hidden. Its rows as the scene lays them out: a row
+	/// "TierN" with its "Number" for each offering tier, and five challenge rule rows (the rule's
+	/// name and its value).
+	/// </summary>
+	private void InitCheatsParts()
+	{
+		cheatsWindow.transform.SetParent(uiRoot, false);
+		Hide(cheatsWindow);
+		Transform offerings = cheatsWindow.transform.Find("Scroller/Viewport/Content/Offerings/Layout");
+		for (int tier = 1; tier <= InventoryManager.Instance.totalCatalysts.Length; tier++)
+		{
+			Transform row = new GameObject("Tier" + tier, typeof(RectTransform)).transform;
+			row.SetParent(offerings, false);
+			NewStoreText(row, "Number");
+		}
+		cheatsWindow.challengeRules = new UnityEngine.UI.Text[5];
+		cheatsWindow.challengeRuleParams = new UnityEngine.UI.Text[5];
+		for (int i = 0; i < 5; i++)
+		{
+			Transform row = new GameObject("Rule" + (i + 1), typeof(RectTransform)).transform;
+			row.SetParent(cheatsWindow.transform, false);
+			cheatsWindow.challengeRules[i] = NewStoreText(row, "Name");
+			cheatsWindow.challengeRuleParams[i] = NewStoreText(row, "Value");
+		}
 	}
 
 	#endregion
@@ -1028,6 +1193,11 @@ public class GameplayScene : MonoBehaviour
 
 		Monster monster = level.GetCurrentMonster();
 		if (level.levelFailed || level.levelObjectiveFulfilled || monster == null || !monster.IsAlive || inventoryScreen.Visible)
+		{
+			return;
+		}
+		// Arena: under the limited_ammo rule a tap spends one; with none left the stage fails.
+		if (MultiplayerManager.Instance.IsRuleActive("limited_ammo") && !MultiplayerManager.Instance.SpendAmmo())
 		{
 			return;
 		}

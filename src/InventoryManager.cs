@@ -765,9 +765,19 @@ public class InventoryManager
 		return ofLevel.Count == 0 ? null : ofLevel[UnityEngine.Random.Range(0, ofLevel.Count)];
 	}
 
+	/// <summary>
+	/// The items the daily specials can offer: equipment not owned yet, not exclusive (premium),
+	/// of a tier open for its type; and, once artefacts are open, the artefacts not owned yet whose
+	/// tier the equipment reached. A new list.
+	/// </summary>
 	public List<InventoryObject> GetDailySpecials()
 	{
-		throw new NotImplementedException("store");
+		List<InventoryObject> items = allUpgradableObjectsArray.Where(item => !item.IsUnlocked && !item.premium && IsTierUnlockedForItemType(item.tier, item.type)).ToList();
+		if (GameManager.Instance.IsFeatureUnlocked("artefacts"))
+		{
+			items.AddRange(artefacts.Where(artefact => !artefact.IsUnlocked && !ShouldSwitchArtefactForAnotherBonus(artefact)));
+		}
+		return items;
 	}
 
 	#endregion

@@ -12,7 +12,6 @@ public class MembersScreen : IGuildSubScreen
 	public GameObject memberPrefab;
 	public RectTransform container;
 	public Button pendingRequestsButton;
-	public Button leaveButton;
 
 	private Guild guild;
 	private List<GuildMember> shownMembers;

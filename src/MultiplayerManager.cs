@@ -61,11 +61,12 @@ public class MultiplayerManager
 	public JsonData savedTournament;
 
 	/// <summary>
-	/// Seconds between two refreshes of the tournament, and while waiting for the server to close
-	/// a tournament that ended by the clock.
+	/// Seconds between two refreshes of the tournament, while waiting for the server to close a
+	/// tournament that ended by the clock, and while the arena window shows.
 	/// </summary>
 	public float refreshInterval = 30f;
 	public float closingRefreshInterval = 5f;
+	public float windowRefreshInterval = 10f;
 
 	/// <summary>
 	/// Arena monsters are measured against the player's equipment when the tournament is joined:
@@ -286,6 +287,21 @@ public class MultiplayerManager
 		return (int)currentTournament.tournamentModel.ruleValues["limited_ammo"];
 	}
 
+	/// <summary>
+	/// A tap under the limited_ammo rule: false, and the stage fails, when no tap is left.
+	/// </summary>
+	public bool SpendAmmo()
+	{
+		InventoryManager inventory = InventoryManager.Instance;
+		if (inventory.currentAmmo <= 0)
+		{
+			GameManager.Instance.currentLevel.FailLevel();
+			return false;
+		}
+		inventory.currentAmmo--;
+		return true;
+	}
+
 	//=================================================
 	// PLAY
 	//=================================================
@@ -417,7 +433,7 @@ public class MultiplayerManager
 			}
 		}
 
-		timeToRefresh -= delta;
+		timeToRefresh = Math.Min(timeToRefresh, TournamentWindow.Visible ? windowRefreshInterval : currentRefreshInterval) - delta;
 		if ((forceRefresh || timeToRefresh <= 0) && !requestInProgress)
 		{
 			forceRefresh = false;
@@ -437,6 +453,12 @@ public class MultiplayerManager
 		UnityWebRequest request;
 		if (tournament != null && tournament.TournamentJoined && tournament.serverStatus != TournamentStatus.Closed)
 		{
+			// The score counts for the league event running when it was joined, or else for the
+			// one running now.
+			if (tournament.lteId == 0)
+			{
+				tournament.InitEventData();
+			}
 			WWWForm form = new WWWForm();
 			form.AddField("tournament_id", tournament.tournamentID);
 			form.AddField("score", tournament.currentScore);

@@ -6,7 +6,8 @@ using UnityEngine.Purchasing;
 /// <summary>
 /// The store: chest and boost prices, the in-app products (credit packs, monthly card, special
 /// offers, premium items) and their purchase through the billing store, the monthly card's daily
-/// credits. The products are the catalogue GameDesign/storeProducts.
+/// credits. The products are the catalogue GameDesign/storeProducts. It also keeps the time of the
+/// special offers, the bundles and the daily specials (Update, each frame).
 /// </summary>
 public class StoreManager : IStoreListener
 {
@@ -107,14 +108,41 @@ public class StoreManager : IStoreListener
 			catalogue[row["productKey"]] = entry;
 		}
 
-		// The special offers are listed and stay inactive until something activates them.
-		foreach (string key in new string[] { GetStarterPackKey(), GetArenaPackKey(), GetTierPackKey(2), GetTierPackKey(3), GetTierPackKey(4), GetXmassPackKey() })
+		// The special offers (GameDesign/specialOffers: how long each runs, its items as a bonus type
+		// with an amount or an item id) stay inactive until UpdateSpecialOffers activates them.
+		foreach (CSVData row in CSVLoader.LoadMultiple("GameDesign/specialOffers"))
 		{
 			SpecialOffer offer = new SpecialOffer();
-			offer.storeProductId = key;
-			offer.items = new BonusObject[0];
-			specialOffers[key] = offer;
+			offer.storeProductId = row["productKey"];
+			offer.duration = TimeSpan.FromHours(row.DoubleValue("duration_hours"));
+			List<BonusObject> items = new List<BonusObject>();
+			for (int i = 1; row.ContainsKey("item_" + i); i++)
+			{
+				BonusType type = (BonusType)Enum.Parse(typeof(BonusType), row["item_" + i]);
+				string value = row["value_" + i];
+				BonusObject item = new BonusObject();
+				item.bonusType = type;
+				item.isStaticBonus = true;
+				if (type == BonusType.Object || type == BonusType.Artefact)
+				{
+					item.inventoryItemId = value;
+				}
+				else
+				{
+					item.bonusNumber = value.IntValue();
+				}
+				items.Add(item);
+			}
+			offer.items = items.ToArray();
+			specialOffers[offer.storeProductId] = offer;
 		}
+
+		// The bundles: the table's rows are on sale (no remote config switches them on here), then
+		// the remote slots, which would replace them.
+		BundlesManager bundles = BundlesManager.Instance;
+		bundles.LoadBundlesFromCSV();
+		bundles.bundles.ForEach(bundle => bundle.isEnabled = true);
+		bundles.LoadBundles();
 	}
 
 	public static StoreManager Instance
@@ -152,6 +180,44 @@ public class StoreManager : IStoreListener
 		GenerateBoostObjects();
 		GameplayScene.Instance.inventoryScreen.storeScreen.ForceRefresh();
 		InitializeProducts();
+		AdCounter.Instance.Initialize();
+	}
+
+	/// <summary>
+	/// Each frame: the special offers whose time has come start, the first eligible bundle starts
+	/// when none runs, and the daily specials are renewed when they expire.
+	/// </summary>
+	public void Update()
+	{
+		UpdateSpecialOffers();
+		BundlesManager.Instance.Update();
+		dailySpecials.Update();
+	}
+
+	/// <summary>
+	/// Each special offer runs once, from when its condition first holds: the starter pack once the
+	/// store's tab is there, the arena pack once the arena opens, a tier pack once equipment of its
+	/// tier is owned, the Christmas pack in December.
+	/// </summary>
+	private void UpdateSpecialOffers()
+	{
+		GameManager game = GameManager.Instance;
+		int tier = InventoryManager.Instance.GetMaxUnlockedTierEver();
+		ActivateOfferWhen(GetStarterPackOffer(), game.IsFeatureUnlocked("tabs"));
+		ActivateOfferWhen(GetArenaPackOffer(), game.IsFeatureUnlocked("tournament"));
+		for (int i = 2; i <= 4; i++)
+		{
+			ActivateOfferWhen(GetTierOffer(i), tier >= i);
+		}
+		ActivateOfferWhen(GetXMassOffer(), DateTime.Now.Month == 12);
+	}
+
+	private static void ActivateOfferWhen(SpecialOffer offer, bool condition)
+	{
+		if (condition && offer.activationDate == default(DateTime) && !offer.purchased)
+		{
+			offer.Activate();
+		}
 	}
 
 	#region monthly card

@@ -292,8 +292,8 @@ public class StoreScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Panels are created and removed only here, from OnEnable and the onPurchase notification.
-    /// UpdateSpecialOffers only writes timers into panels that already exist. Each new panel
+    /// Panels are created and removed only here, from OnEnable, the onPurchase notification and
+    /// UpdateSpecialOffers (an offer can start while the screen is open). Each new panel
     /// becomes the first sibling, so offers loaded later in this method end up higher in the list.
     /// </summary>
     public void UpdateSpecialOfferPanels()
@@ -404,6 +404,7 @@ public class StoreScreen : MonoBehaviour
 
     void UpdateSpecialOffers() 
     {
+        UpdateSpecialOfferPanels();
         SpecialOffer offer = StoreManager.Instance.GetStarterPackOffer();
         if (offer.IsActive()) 
         {

@@ -11,7 +11,15 @@ using UnityEngine.UI;
 /// </summary>
 public class TournamentWindow : ModalWindow
 {
-	public static bool Visible { get; protected set; }
+	/// <summary>
+	/// True while the window is shown.
+	/// </summary>
+	public static bool Visible
+	{
+		get { return shown != null && shown.gameObject.activeInHierarchy; }
+	}
+
+	private static TournamentWindow shown;
 
 	public Text title;
 	public Text statusLabel;
@@ -65,6 +73,15 @@ public class TournamentWindow : ModalWindow
 		else if (tournament != null && tournament.dataValid && tournament.status == TournamentStatus.Active)
 		{
 			button.SetActive(tournament.endDate);
+			// While the tournament is played the button shows the score and rank too.
+			if (GameManager.Instance.currentGameMode == GameMode.Tournament)
+			{
+				button.label.text = Locale.GetString("ARENA_HUD", tournament.currentScore, RankText(tournament.currentRank), button.label.text);
+				if (arena.IsRuleActive("limited_ammo"))
+				{
+					button.label.text += " - " + Locale.GetString("ARENA_AMMO", InventoryManager.Instance.currentAmmo);
+				}
+			}
 		}
 		else
 		{
@@ -95,7 +112,7 @@ public class TournamentWindow : ModalWindow
 
 	void OnEnable()
 	{
-		Visible = true;
+		shown = this;
 		leaderboardDirty = true;
 		NotificationCenter.AddObserver(OnLeaderboardUpdated, "leaderboardUpdated");
 		MultiplayerManager.Instance.forceRefresh = true;
@@ -103,7 +120,10 @@ public class TournamentWindow : ModalWindow
 
 	void OnDisable()
 	{
-		Visible = false;
+		if (shown == this)
+		{
+			shown = null;
+		}
 		NotificationCenter.RemoveObserver(OnLeaderboardUpdated, "leaderboardUpdated");
 	}
 
@@ -212,17 +232,23 @@ public class TournamentWindow : ModalWindow
 		{
 			return;
 		}
-		for (int i = 0; i < tournament.leaderboard.Count; i++)
+		// The player's own entry is in the list only once the tournament is joined.
+		int rank = 0;
+		foreach (TournamentLeaderboardEntry entry in tournament.leaderboard)
 		{
-			TournamentLeaderboardEntry entry = tournament.leaderboard[i];
 			bool own = entry.userID == MultiplayerManager.Instance.userID;
-			if (i >= leaderboardRows && !(own && tournament.TournamentJoined))
+			if (own && !tournament.TournamentJoined)
+			{
+				continue;
+			}
+			rank++;
+			if (rank > leaderboardRows && !own)
 			{
 				continue;
 			}
 			GameObject row = new GameObject(own ? "OwnEntry" : "Entry", typeof(RectTransform), typeof(Text));
 			row.transform.SetParent(leaderboardList, false);
-			row.GetComponent<Text>().text = string.Format("{0}. {1} {2}", i + 1, entry.userName, entry.score);
+			row.GetComponent<Text>().text = string.Format("{0}. {1} {2}", rank, entry.userName, entry.score);
 		}
 	}
 

@@ -451,20 +451,22 @@ public class GuildEndpoints : IServerArea
 	}
 
 	/// <summary>
-	/// A player with a guild stays there; one without is placed in the fullest open guild with
-	/// room that never kicked them, if there is one.
+	/// A player without a guild is placed in the fullest open guild with room that never kicked
+	/// them, if there is one. A player with a guild is refused (the game counts an "active"
+	/// answer as a new join).
 	/// </summary>
 	private ServerResponse AutoJoin(ServerRequest request)
 	{
 		ServerGuild guild;
-		if (MemberOf(request.Player, out guild) == null)
+		if (MemberOf(request.Player, out guild) != null)
 		{
-			guild = Data.Guilds.Where(g => !g.IsPrivate && g.Members.Count < MaxMembers && !g.Kicked.Contains(request.Player))
-				.OrderByDescending(g => g.Members.Count).FirstOrDefault();
-			if (guild != null)
-			{
-				AddMember(guild, request.Player);
-			}
+			return ServerResponse.Error(400, "already in a guild");
+		}
+		guild = Data.Guilds.Where(g => !g.IsPrivate && g.Members.Count < MaxMembers && !g.Kicked.Contains(request.Player))
+			.OrderByDescending(g => g.Members.Count).FirstOrDefault();
+		if (guild != null)
+		{
+			AddMember(guild, request.Player);
 		}
 		return ServerResponse.Json(Membership(request.Player));
 	}

@@ -153,7 +153,7 @@ public class GuildsTests
 	{
 		GuildManager guilds = StartUnlocked();
 		new OtherPlayer("Rival").CreateGuild("ALPHA");
-		InventoryManager.Instance.totalCredits = 300;
+		InventoryManager.Instance.totalCredits = 249;
 		GameplayScene.Instance.OnGuildButton();
 		Shown<GuildPreScreen>().OnCreateGuild();
 		CreateGuildScreen create = Shown<CreateGuildScreen>();
@@ -161,6 +161,11 @@ public class GuildsTests
 		create.OnAction();
 		Assert.Equal(Locale.GetString("GUILD_ERROR_NO_NAME"), GameplayScene.Instance.confirmationWindow.textContents.text);
 
+		create.guildName.text = "BETA";
+		create.OnAction();
+		Assert.True(GameplayScene.Instance.notEnoughCredits.gameObject.activeSelf);
+
+		InventoryManager.Instance.totalCredits = 300;
 		create.guildName.text = "ALPHA";
 		create.OnAction();
 		Settle();
@@ -172,19 +177,6 @@ public class GuildsTests
 		Until(() => GuildScreen.Instance != null);
 		Assert.Equal(50.0, (double)InventoryManager.Instance.totalCredits);
 		Assert.Equal(GuildMember.Role.Leader, guilds.activeGuild.localPlayer.role);
-	}
-
-	[Fact]
-	public void TooFewCreditsOpenNoGuild()
-	{
-		GuildManager guilds = StartUnlocked();
-		InventoryManager.Instance.totalCredits = 249;
-		CreateGuildScreen create = CreateGuildScreen.Spawn();
-		create.guildName.text = "POOR";
-		create.OnAction();
-		Engine.Advance(1f);
-		Assert.True(GameplayScene.Instance.notEnoughCredits.gameObject.activeSelf);
-		Assert.Null(guilds.activeGuild);
 	}
 
 	[Fact]
@@ -237,6 +229,40 @@ public class GuildsTests
 		leader.Call("POST", "/guilds/admin/accept", "member_id=" + request["id"]);
 		Refreshed(() => guilds.activeGuild != null);
 		Assert.Equal("CLOSED", guilds.activeGuild.name);
+	}
+
+	[Fact]
+	public void TheLeaderOfAClosedGuildAcceptsAJoinRequest()
+	{
+		GuildManager guilds = StartUnlocked();
+		GuildManager.Instance.StartCoroutine(guilds.CreateGuild(new GuildData { name = "GATE", description = "", isPrivate = true, bannerId = "ABYSS", shieldId = "BIO" }, null));
+		Until(() => guilds.activeGuild != null);
+		OtherPlayer asking = new OtherPlayer("Knocker");
+		Assert.Equal("pending", (string)asking.Call("POST", "/guilds/join", "guild_id=" + guilds.activeGuild.id)["membership_status"]);
+
+		GuildScreen.Spawn(guilds.activeGuild, "members");
+		Until(() => guilds.activeGuild.pendingRequests.Count == 1);
+		GuildScreen.GetSubScreen<MembersScreen>().OnPendingRequests();
+		GuildPendingJoinRequests popup = Shown<GuildPendingJoinRequests>();
+		popup.container.GetChild(0).Find("Accept").GetComponent<Button>().Press();
+		Refreshed(() => guilds.activeGuild.members.Count == 2 && guilds.activeGuild.pendingRequests.Count == 0);
+		Assert.Equal("GATE", (string)asking.Guild()["name"]);
+	}
+
+	[Fact]
+	public void TheGuildsBonusesReachTheItems()
+	{
+		GuildManager guilds = StartUnlocked();
+		GuildManager.Instance.StartCoroutine(guilds.CreateGuild(new GuildData { name = "STRONG", description = "", bannerId = "ABYSS", shieldId = "BIO" }, null));
+		Until(() => guilds.activeGuild != null);
+		lock (TestGame.Server.State)
+		{
+			TestGame.Server.State.Area<GuildServerState>().Guilds[0].Bonuses["tap_damage"] = 12.5;
+		}
+
+		Refreshed(() => guilds.GetCurrentGuildBonus(ItemType.Weapon) > 0);
+		Assert.Equal(12.5, InventoryManager.Instance.currentWeapon.GetGuildBonus());
+		Assert.Equal(0.0, guilds.GetCurrentGuildBonus(ItemType.Armor));
 	}
 
 	[Fact]

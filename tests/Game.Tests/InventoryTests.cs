@@ -70,7 +70,7 @@ public class InventoryTests
 	}
 
 	[Fact]
-	public void AnUpgradeSpendsGoldAndRaisesTheLevelAndDamage()
+	public void AnUpgradeSpendsGoldOrADuplicateAndRaisesTheLevelAndDamage()
 	{
 		StartWithTabs();
 		Weapon weapon = Inventory.currentWeapon;
@@ -85,6 +85,10 @@ public class InventoryTests
 		Assert.Equal(90, Inventory.totalGold, 6);
 		Assert.True(weapon.Damage > damage);
 		Assert.Equal(1, weapon.skillPointsToCollect + Inventory.skillPoints);
+
+		HostCommands.Execute("InventoryManager.collectInventoryObject \"Generic Weapon 1\"");
+		Assert.Equal(3, weapon.currentLevel);
+		Assert.Equal(90, Inventory.totalGold, 6);
 	}
 
 	[Fact]
@@ -223,6 +227,30 @@ public class InventoryTests
 		Assert.False(weapon.IsUpgradePossible());
 		Assert.Equal(0, weapon.duplicates);
 		Assert.Equal(1000000, Inventory.totalGold, 6);
+	}
+
+	[Fact]
+	public void ChallengeModeHasItsOwnItemsAndGems_LeavingItGivesTheNormalOnesBack()
+	{
+		StartWithTabs();
+		HostCommands.Execute("InventoryManager.collectInventoryObject \"Fire Weapon 1\"");
+		Weapon normal = Inventory.currentWeapon;
+		Gem gem = Inventory.GetGem(GemType.Power, 1);
+		gem.stackSize = 1;
+		normal.EquipGemInSlot(gem, 0);
+		gem.stackSize--;
+
+		ChallengeManager.Instance.challengeModeOn = true;
+		Assert.Null(normal.gems[0]);
+		Assert.Equal(1, gem.stackSize);
+		Inventory.SetCurrentObject((UpgradableObject)Inventory.GetInventoryItem("Fire Weapon 1"));
+
+		HostCommands.Execute("InventoryScreen.OnBackButton");
+		Assert.False(ChallengeManager.Instance.challengeModeOn);
+		Assert.Same(normal, Inventory.currentWeapon);
+		Assert.Same(gem, normal.gems[0]);
+		Assert.Equal(0, gem.stackSize);
+		Assert.Equal("Fire Weapon 1", Inventory.currentItemChallengeMode[ItemType.Weapon]);
 	}
 
 	[Fact]
