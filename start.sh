@@ -25,10 +25,13 @@ if [ -z "$GAME_SERVER_URL" ]; then
 	server=$!
 	trap 'st=$?; exec 3>&-; rm -f "$fifo"; wait $server; exit $st' EXIT
 fi
-for i in $(seq 100); do
+for i in $(seq ${server:+100}${server:-5}); do
 	answers && break
 	if [ -n "$server" ] && ! kill -0 "$server" 2>/dev/null; then echo "the game server stopped" >&2; exit 1; fi
 	sleep 0.2
 done
-answers || { echo "no game server answers at $GAME_SERVER_URL" >&2; exit 1; }
+if ! answers; then
+	[ -n "$server" ] && { echo "the game server does not answer" >&2; exit 1; }
+	echo "no game server answers at $GAME_SERVER_URL: the game starts offline" >&2
+fi
 dotnet run --no-build --project host 3>&-

@@ -162,7 +162,15 @@ public static class HostCommands
 			{
 				PropertyInfo property = type.GetProperty("Instance", AnyMember | BindingFlags.FlattenHierarchy);
 				FieldInfo field = type.GetField("Instance", AnyMember | BindingFlags.FlattenHierarchy);
-				target = Find<Component>(null, c => type.IsInstanceOfType(c)) ?? (property != null ? property.GetValue(null) : field != null ? field.GetValue(null) : null);
+				try
+				{
+					target = Find<Component>(null, c => type.IsInstanceOfType(c)) ?? (property != null ? property.GetValue(null) : field != null ? field.GetValue(null) : null);
+				}
+				catch (TargetInvocationException) when (Find<Component>(null, c => type.IsInstanceOfType(c), true) != null)
+				{
+					// A hidden part of the scene whose Instance only its Awake sets (the cheats panel, which nothing opens).
+					target = Find<Component>(null, c => type.IsInstanceOfType(c), true);
+				}
 				if (target == null || (target is UnityEngine.Object && (UnityEngine.Object)target == null)) return "no active " + typeName;
 			}
 			object result = m.Invoke(target, values);
@@ -185,16 +193,16 @@ public static class HostCommands
 		}
 	}
 
-	// The first component (depth first from the scene roots, active objects only) that the test
-	// accepts, on an object whose path is `path` or ends with it (any object when path is null).
-	static T Find<T>(string path, Func<T, bool> accept) where T : Component
+	// The first component (depth first from the scene roots, active objects only unless `hidden`) that
+	// the test accepts, on an object whose path is `path` or ends with it (any object when path is null).
+	static T Find<T>(string path, Func<T, bool> accept, bool hidden = false) where T : Component
 	{
-		return Engine.Roots.Select(root => Find(root, "/" + root.name, path == null ? null : "/" + path.Trim('/'), accept)).FirstOrDefault(c => c != null);
+		return Engine.Roots.Select(root => Find(root, "/" + root.name, path == null ? null : "/" + path.Trim('/'), accept, hidden)).FirstOrDefault(c => c != null);
 	}
 
-	static T Find<T>(GameObject go, string fullPath, string pathEnd, Func<T, bool> accept) where T : Component
+	static T Find<T>(GameObject go, string fullPath, string pathEnd, Func<T, bool> accept, bool hidden) where T : Component
 	{
-		if (!go.activeInHierarchy) return null;
+		if (!go.activeInHierarchy && !hidden) return null;
 		if (pathEnd == null || fullPath.EndsWith(pathEnd, StringComparison.Ordinal))
 		{
 			T own = Components(go).OfType<T>().FirstOrDefault(accept);
@@ -202,7 +210,7 @@ public static class HostCommands
 		}
 		foreach (Transform child in Children(go))
 		{
-			T found = Find(child.gameObject, fullPath + "/" + child.name, pathEnd, accept);
+			T found = Find(child.gameObject, fullPath + "/" + child.name, pathEnd, accept, hidden);
 			if (found != null) return found;
 		}
 		return null;

@@ -111,8 +111,12 @@ public class GameStateManager
 	public void OverrideAndLoadGameData(byte[] data)
 	{
 		InventoryManager.Instance.LoadItems();
+		// The save may come from another device: this device keeps its own id for the server.
+		string device = deviceId;
 		Apply(JsonMapper.ToObject(Encoding.UTF8.GetString(EncodeData(data))));
+		deviceId = device;
 		RefreshInventoryLists();
+		RestartStage();
 		SaveToFile(false);
 	}
 
@@ -126,7 +130,22 @@ public class GameStateManager
 		Apply(new JsonData());
 		deviceId = device;
 		RefreshInventoryLists();
+		RestartStage();
 		SaveToFile(false);
+	}
+
+	/// <summary>
+	/// A state loaded into the running game plays from its own stage.
+	/// </summary>
+	private static void RestartStage()
+	{
+		GameManager game = GameManager.Instance;
+		if (game.currentLevel != null)
+		{
+			game.currentSinglePlayerLocation = null;
+			game.singlePlayerBountyInProgress = null;
+			game.PlaySinglePlayer();
+		}
 	}
 
 	/// <summary>

@@ -16,9 +16,17 @@ public abstract class IGuildSubScreen : MonoBehaviour
 	public virtual void Bind(GuildScreen parent)
 	{
 		this.parent = parent;
+		LayOutPrefabParts();
+		header.Refresh();
+	}
 
-		// The window's tab toggles belong to its toggle group, as its prefab wires them (the
-		// prefabs are not written here): the window reads the selected tab from the group.
+	/// <summary>
+	/// Lays out the parts of the window's and the tabs' prefabs that blank placeholders cannot give
+	/// (the prefab files are not written here), the way their code reads them.
+	/// </summary>
+	void LayOutPrefabParts()
+	{
+		// The window reads the selected tab from its toggle group.
 		foreach (Toggle tab in new Toggle[] { parent.chatButton, parent.battleButton, parent.membersButton, parent.leaderboardButton, parent.infoButton })
 		{
 			if (tab.group == null)
@@ -27,6 +35,35 @@ public abstract class IGuildSubScreen : MonoBehaviour
 			}
 		}
 
-		header.Refresh();
+		InfoScreen info = this as InfoScreen;
+		if (info != null)
+		{
+			info.guildBonuses = NewBonusLabels(info.transform);
+		}
+
+		// The board's two toggles are one choice; it starts on the global board.
+		LeaderboardScreen board = this as LeaderboardScreen;
+		if (board != null)
+		{
+			ToggleGroup boards = board.gameObject.AddComponent<ToggleGroup>();
+			board.globalLB.group = boards;
+			board.localLB.group = boards;
+			board.globalLB.isOn = true;
+		}
+	}
+
+	/// <summary>
+	/// The guild's bonus labels of a guild view: one for each item type with a guild bonus
+	/// (Weapon, Armor, Robot), which the views fill in that order.
+	/// </summary>
+	public static Text[] NewBonusLabels(Transform parent)
+	{
+		Text[] labels = new Text[3];
+		for (int i = 0; i < labels.Length; i++)
+		{
+			labels[i] = new GameObject(((ItemType)i).ToString(), typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+			labels[i].transform.SetParent(parent, false);
+		}
+		return labels;
 	}
 }

@@ -180,6 +180,21 @@ public class GuildsTests
 	}
 
 	[Fact]
+	public void APrivateGuildCreatedOnTheScreenTakesJoinRequests()
+	{
+		GuildManager guilds = StartUnlocked();
+		GameplayScene.Instance.OnGuildButton();
+		Shown<GuildPreScreen>().OnCreateGuild();
+		HostCommands.Execute("type guildName gate");
+		HostCommands.Execute("click Close");
+		HostCommands.Execute("CreateGuildScreen.OnAction");
+		Until(() => guilds.activeGuild != null);
+
+		OtherPlayer asking = new OtherPlayer("Knocker");
+		Assert.Equal("pending", (string)asking.Call("POST", "/guilds/join", "guild_id=" + guilds.activeGuild.id)["membership_status"]);
+	}
+
+	[Fact]
 	public void APlayerFindsAGuildByNameAndJoinsItTwiceADayAtMost()
 	{
 		GuildManager guilds = StartUnlocked();
@@ -195,8 +210,6 @@ public class GuildsTests
 			find.guildName.text = name.ToLower();
 			find.OnSearchGuild();
 			Until(() => Shown<GuildThumbSmall>(find.container) != null);
-			// As the host clicks (it reports what the click throws: the stand-in gives the panel no
-			// bonus texts).
 			HostCommands.Execute("click container/entryPrefab(Clone)");
 			Shown<GuildInfoPanel>().OnTryJoin();
 			if (name != "EPSILON")
@@ -341,6 +354,19 @@ public class GuildsTests
 		GameplayScene.Instance.confirmationWindow.OnYESButton();
 		Until(() => guilds.activeGuild == null && GuildScreen.Instance == null);
 		Assert.Equal(1, (int)leader.Guild()["member_count"]);
+	}
+
+	[Fact]
+	public void TheInfoTabHandsBackToThePreviousTab()
+	{
+		GuildManager guilds = StartUnlocked();
+		GuildManager.Instance.StartCoroutine(guilds.CreateGuild(new GuildData { name = "TABS", description = "", bannerId = "ABYSS", shieldId = "BIO" }, null));
+		Until(() => guilds.activeGuild != null);
+		GameplayScene.Instance.OnGuildButton();
+
+		HostCommands.Execute("click infoButton");
+		HostCommands.Execute("click chatButton");
+		Assert.NotNull(GuildScreen.GetSubScreen<ChatScreen>());
 	}
 
 	[Fact]
