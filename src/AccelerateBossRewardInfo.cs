@@ -28,7 +28,7 @@ public class AccelerateBossRewardInfo
 			info.hours = (double)data["hours"];
 		}
 
-		// cupsRequired is never read here, so it stays 0.
+		info.cupsRequired = (int)data["cups"];
 		info.lives = (int)data["lives"];
 		return info;
 	}

@@ -4,7 +4,8 @@ using UnityEngine.Advertisements;
 /// <summary>
 /// Rewarded video ads, played by the ad network. A finished ad counts for the ad reporting
 /// (AdCounter) and gives its reward: the daily ads ("stackable" placements) go on in the daily ads
-/// window, with a VIP point for the video; another ad gives the bonus it was shown for.
+/// window, with a VIP point for the video; the boss hunt's ("bossHunt") brings the next free fight
+/// nearer; another ad gives the bonus it was shown for.
 /// </summary>
 public class AdManager
 {
@@ -58,6 +59,11 @@ public class AdManager
 		{
 			VipManager.Instance.currentVipPoints += 1;
 			GameplayScene.Instance.dailyAdsWindow.OnAdWatched();
+		}
+		else if (placement == "bossHunt")
+		{
+			// The guild boss hunt's ad (no bonus): the server brings the next free fight nearer.
+			GuildManager.Instance.StartCoroutine(GuildManager.Instance.BossHuntAdWatched(null));
 		}
 		else
 		{

@@ -54,6 +54,19 @@ public class BaseGuildPopup : ModalWindow
 			panel.membersParent.SetActive(false);
 			panel.loadingParent.SetActive(false);
 		}
+
+		// The search and more-guilds buttons, which the prefabs wire to their handlers.
+		FindGuild find = this as FindGuild;
+		if (find != null)
+		{
+			find.searchButton.onClick.AddListener(find.OnSearchGuild);
+		}
+
+		RecommendedGuilds recommended = this as RecommendedGuilds;
+		if (recommended != null)
+		{
+			recommended.moreGuildsBtn.onClick.AddListener(recommended.OnMoreGuilds);
+		}
 	}
 
 	static Transform NewButton(Transform parent, string name, UnityEngine.Events.UnityAction action)

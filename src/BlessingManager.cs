@@ -25,8 +25,19 @@ public class BlessingManager
 		return blessings.FindAll(data => data.unlockStage > startStage && data.unlockStage <= endStage);
 	}
 
+	//shards a roll costs on an item of tier 1, per rarity rolled; the price grows with the tier
+	private static readonly Dictionary<BlessingData.Type, double> shardPricesTier1 = new Dictionary<BlessingData.Type, double>
+	{
+		{ BlessingData.Type.Uncommon, 50 },
+		{ BlessingData.Type.Epic, 200 },
+		{ BlessingData.Type.Legendary, 500 }
+	};
+
+	/// <summary>
+	/// Shards that rolling a blessing of this rarity costs on an item of this tier.
+	/// </summary>
 	public static double GetBlessingShardPrice(BlessingData.Type type, int tier)
 	{
-		throw new NotImplementedException("inventory");
+		return shardPricesTier1[type] * tier;
 	}
 }

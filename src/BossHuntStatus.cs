@@ -5,5 +5,6 @@ public enum BossHuntStatus
 {
 	Upcoming,
 	Active,
-	Won
+	Won,
+	Lost
 }

@@ -104,9 +104,17 @@ public class ChatChannel
 		Send(form);
 	}
 
+	/// <summary>
+	/// The player's kill took the hunt's last life: the guild hears of it and of the bonus won
+	/// (rewardType an ItemType).
+	/// </summary>
 	public void PushBossHuntDiedEvent(double rewardPercentage, int rewardType)
 	{
-		throw new NotImplementedException("guilds");
+		WWWForm form = new WWWForm();
+		form.AddField("type", "boss_died");
+		form.AddField("reward_percentage", rewardPercentage.ToString(CultureInfo.InvariantCulture));
+		form.AddField("reward_type", rewardType);
+		Send(form);
 	}
 
 	/// <summary>
@@ -236,8 +244,8 @@ public class ChatChannel
 	}
 
 	/// <summary>
-	/// The element of a server entry: "message", "activity" or "tier_change"; null for another
-	/// type.
+	/// The element of a server entry: "message", "activity", "tier_change", or from the boss hunt
+	/// "boss_died", "hunt_started" or "gift"; null for another type.
 	/// </summary>
 	private IChatElement Read(JsonData entry)
 	{
@@ -270,6 +278,26 @@ public class ChatChannel
 			change.userName = userName;
 			change.difficulty = (int)entry["difficulty"];
 			return change;
+		}
+		if (type == "boss_died")
+		{
+			ChatBossHuntEvent died = new ChatBossHuntEvent();
+			died.userName = userName;
+			died.rewardPercentage = Guild.Number(entry["reward_percentage"]);
+			died.rewardType = (ItemType)(int)entry["reward_type"];
+			return died;
+		}
+		if (type == "hunt_started")
+		{
+			ChatBossHuntStarted started = new ChatBossHuntStarted();
+			started.difficulty = (int)entry["difficulty"];
+			return started;
+		}
+		if (type == "gift")
+		{
+			ChatGuildGift gift = new ChatGuildGift();
+			gift.userName = userName;
+			return gift;
 		}
 		Debug.LogWarning("[ChatChannel] Unhandled chat entry type: " + type);
 		return null;

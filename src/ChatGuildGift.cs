@@ -1,12 +1,12 @@
-using System;
-
 /// <summary>
-/// A gift announced in the chat.
+/// A gift announced in the chat: userName sent one to each guild mate.
 /// </summary>
 public class ChatGuildGift : IChatElement
 {
+	public string userName;
+
 	public string GetMessage()
 	{
-		throw new NotImplementedException("guilds");
+		return Locale.GetString("GUILD_CHAT_GIFT", userName);
 	}
 }

@@ -27,6 +27,6 @@ public class EvolveConfirmationWindow : ConfirmationWindow
 
 	public void OnInfoButton()
 	{
-		GameplayScene.Instance.evolveDetailsWindow.ShowWithDelegate(null);
+		GameplayScene.Instance.evolveDetailsWindow.Show();
 	}
 }

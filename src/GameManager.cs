@@ -332,6 +332,11 @@ public class GameManager
 
 	public double GetMonsterLife(int monsterLevel, MonsterType monsterType)
 	{
+		// Boss hunt: the challenge's boss takes boss_life shots of the weapon as the challenge has it.
+		if (currentGameMode == GameMode.BossChallenge)
+		{
+			return BossChallengeModel().bossLife * InventoryManager.Instance.currentWeapon.GetPowerValueForBossChallengeReference();
+		}
 		// Arena: the tournament's monsters, measured against the player when joining.
 		double life = currentGameMode == GameMode.Tournament ? MultiplayerManager.Instance.GetArenaMonsterLife() : MonsterLifeInitial * Math.Pow(1 + MonsterLifeLevelMultiplier, monsterLevel - 1);
 		if (monsterType == MonsterType.Elite)
@@ -347,6 +352,11 @@ public class GameManager
 
 	public double GetMonsterDamage(int monsterLevel, MonsterType monsterType)
 	{
+		// Boss hunt: the hero, with the armor's life as the challenge has it, takes hero_life shots.
+		if (currentGameMode == GameMode.BossChallenge)
+		{
+			return InventoryManager.Instance.currentArmor.GetPowerValueForBossChallengeReference() / BossChallengeModel().heroLife;
+		}
 		double damage = currentGameMode == GameMode.Tournament ? MultiplayerManager.Instance.GetArenaMonsterDamage() : MonsterDamageInitial * Math.Pow(1 + MonsterDamageLevelMultiplier, monsterLevel - 1);
 		if (monsterType == MonsterType.Elite)
 		{
@@ -440,6 +450,7 @@ public class GameManager
 	{
 		allMonsterParameters = CSVLoader.LoadMultiple("GameDesign/monsters");
 		allLocations = CSVLoader.LoadMultiple("GameDesign/locations");
+		ChallengeManager.Instance.Load();
 	}
 
 	//=================================================
@@ -532,6 +543,18 @@ public class GameManager
 			StartLevel(currentTournamentLocation, 0);
 			return;
 		}
+		if (currentGameMode == GameMode.BossChallenge)
+		{
+			// Boss hunt: the kill takes a life of the guild's hunt; the guild window shows it, and
+			// the bounty comes back when it closes.
+			currentLevel.CleanupLevel();
+			ChallengeManager.Instance.BossKilled();
+			if (GuildManager.Instance.activeGuild != null)
+			{
+				GuildScreen.Spawn(GuildManager.Instance.activeGuild, "battle");
+				return;
+			}
+		}
 		if (currentGameMode != GameMode.SinglePlayer)
 		{
 			PlaySinglePlayer();
@@ -563,7 +586,14 @@ public class GameManager
 		{
 			currentLevel.CleanupLevel();
 		}
+		bool fromChallenge = currentGameMode == GameMode.BossChallenge;
 		currentGameMode = GameMode.SinglePlayer;
+		if (fromChallenge)
+		{
+			// The normal items again.
+			ChallengeManager.Instance._real_challengeModeOn = false;
+			InventoryManager.Instance.UpdateCurrentObjectsAccordingToGameMode(true, true);
+		}
 		LoadActors();
 
 		if (singlePlayerBountyInProgress != null)
@@ -598,6 +628,11 @@ public class GameManager
 	/// </summary>
 	public void RestartLevel()
 	{
+		if (currentGameMode == GameMode.BossChallenge)
+		{
+			// The boss hunt fight is lost.
+			ChallengeManager.Instance.OnPlayerBailedFight();
+		}
 		if (currentLevel == null || (currentGameMode != GameMode.SinglePlayer && currentGameMode != GameMode.Tournament))
 		{
 			PlaySinglePlayer();
@@ -714,11 +749,46 @@ public class GameManager
 	}
 
 	/// <summary>
-	/// Starts the guild boss hunt fight.
+	/// Starts the guild boss hunt fight: a stage of the current bounty's location with the hunt's
+	/// boss alone, under the fight's challenge, in challenge mode (the items chosen for it). The
+	/// bounty waits at its monster.
 	/// </summary>
 	public void PlayBossChallenge()
 	{
-		throw new NotImplementedException("guilds");
+		if (currentGameMode == GameMode.SinglePlayer && currentLevel != null)
+		{
+			Monster monster = currentLevel.GetCurrentMonster();
+			if (monster != null)
+			{
+				monster.CleanupMonster();
+			}
+			currentLevel.levelInProgress = false;
+			singlePlayerBountyInProgress = currentLevel;
+		}
+		else if (currentLevel != null)
+		{
+			currentLevel.CleanupLevel();
+		}
+		currentGameMode = GameMode.BossChallenge;
+		ChallengeManager.Instance._real_challengeModeOn = true;
+		InventoryManager.Instance.UpdateCurrentObjectsAccordingToGameMode(true, true);
+		ChallengeManager.Instance.challengeCurrentTime = 0;
+		LoadActors();
+
+		Location location = CreateLocationForBountyLevel(BountyLevel);
+		location.bossIndex = ChallengeManager.GetCurrentBossID();
+		location.numberOfMonsters = 1;
+		location.locationReward = null;
+		StartLevel(location, 0);
+	}
+
+	/// <summary>
+	/// The challenge of the boss hunt fight: the one it started with (else the hunt's current one).
+	/// </summary>
+	private ChallengeModel BossChallengeModel()
+	{
+		ChallengeManager challenges = ChallengeManager.Instance;
+		return challenges.activeChallenge ?? challenges.currentChallenge;
 	}
 
 	/// <summary>
@@ -832,11 +902,31 @@ public class GameManager
 	//=================================================
 
 	/// <summary>
+	/// The evolution tiers (tier n gains n stages): the display level from which each can be made,
+	/// the doublings of damage and life it gives, and its gold chests. Past the last tier's unlock
+	/// level, every evolutionAdditionalChestLevels levels give one more chest.
+	/// </summary>
+	public int[] evolutionTierUnlockLevels = new int[] { 10, 20, 30, 40, 50 };
+	public int[] evolutionTierDoubleDamage = new int[] { 1, 2, 3, 4, 5 };
+	public int[] evolutionTierGoldChests = new int[] { 2, 4, 6, 8, 10 };
+	public int evolutionAdditionalChestLevels = 5;
+
+	/// <summary>
+	/// Credits that starting the evolution stage again from level 1 costs.
+	/// </summary>
+	public double resetStageCreditPrice = 50;
+
+	/// <summary>
 	/// Number of stages an evolution from the current level gains (0: none).
 	/// </summary>
 	public int GetEvolutionRewardsTierForCurrentLevel()
 	{
-		throw new NotImplementedException("inventory");
+		int tier = 0;
+		while (tier < evolutionTierUnlockLevels.Length && DisplayLevel >= evolutionTierUnlockLevels[tier])
+		{
+			tier++;
+		}
+		return tier;
 	}
 
 	/// <summary>
@@ -844,7 +934,7 @@ public class GameManager
 	/// </summary>
 	public int GetDoubleDamageEvolutionBonusForEvolutionTier(int tier)
 	{
-		throw new NotImplementedException("inventory");
+		return evolutionTierDoubleDamage[tier - 1];
 	}
 
 	/// <summary>
@@ -852,12 +942,18 @@ public class GameManager
 	/// </summary>
 	public int GetGoldChestEvolutionBonusForEvolutionTier(int tier, int level)
 	{
-		throw new NotImplementedException("inventory");
+		int chests = evolutionTierGoldChests[tier - 1];
+		int lastTierLevel = evolutionTierUnlockLevels[evolutionTierUnlockLevels.Length - 1];
+		if (tier == evolutionTierUnlockLevels.Length && level > lastTierLevel)
+		{
+			chests += (level - lastTierLevel) / evolutionAdditionalChestLevels;
+		}
+		return chests;
 	}
 
 	public int GetEvolutionRewardsTierNumber()
 	{
-		throw new NotImplementedException("inventory");
+		return evolutionTierUnlockLevels.Length;
 	}
 
 	/// <summary>
@@ -865,7 +961,7 @@ public class GameManager
 	/// </summary>
 	public int GetEvolutionAdditionalChestLevels()
 	{
-		throw new NotImplementedException("inventory");
+		return evolutionAdditionalChestLevels;
 	}
 
 	/// <summary>
@@ -873,6 +969,6 @@ public class GameManager
 	/// </summary>
 	public int GetUnlockLevelForEvolutionTier(int tier)
 	{
-		throw new NotImplementedException("inventory");
+		return evolutionTierUnlockLevels[tier - 1];
 	}
 }

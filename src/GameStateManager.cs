@@ -257,6 +257,24 @@ public class GameStateManager
 		}
 		save["fuseGems"] = fuseGems;
 
+		// Progress: the power doublings of evolving, and each item's blessing (its record and
+		// rarity).
+		save["doublePowerCount"] = inventory.doublePowerCount;
+		JsonData itemBlessings = new JsonData();
+		itemBlessings.SetJsonType(JsonType.Object);
+		foreach (InventoryObject item in inventory.allUpgradableObjectsArray)
+		{
+			Blessing blessing = ((UpgradableObject)item).blessing;
+			if (blessing != null)
+			{
+				JsonData entry = new JsonData();
+				entry["id"] = blessing.id;
+				entry["type"] = blessing.type.ToString();
+				itemBlessings[item.ItemId] = entry;
+			}
+		}
+		save["itemBlessings"] = itemBlessings;
+
 		// Cloud: settings, cloud save, and what the cloud save shows of this save.
 		save["notificationsEnabled"] = NotificationsManager.Instance.ApplicationNotificationsEnabled;
 		save["cloudSaveEnabled"] = CloudSaveManager.Instance.Enabled;
@@ -290,6 +308,34 @@ public class GameStateManager
 		}
 		save["guildJoinDates"] = joins;
 		save["guildChatSeenAt"] = guilds.lastMessageStamp.ToBinary().ToString();
+
+		// Boss hunt: the guild's id and name (the hunt rewards not taken yet come back with it),
+		// those rewards, the gifts paid for (the gifting budget; receipts not among them are
+		// charged), and the fights.
+		save["guildId"] = guilds.lastGuildId;
+		save["guildName"] = guilds.lastGuildName;
+		JsonData huntRewards = new JsonData();
+		huntRewards.SetJsonType(JsonType.Array);
+		foreach (BossHuntReward reward in guilds.activeGuild != null ? guilds.activeGuild.pendingRewards : guilds.pendingRewards ?? new List<BossHuntReward>())
+		{
+			huntRewards.Add(reward.ToJSON());
+		}
+		save["bossHuntRewards"] = huntRewards;
+		JsonData gifts = new JsonData();
+		gifts.SetJsonType(JsonType.Array);
+		foreach (GuildManager.GiftEntry gift in guilds.issuedGifts)
+		{
+			JsonData entry = new JsonData();
+			entry["id"] = gift.giftId.ToString();
+			entry["issued"] = gift.issued.ToBinary().ToString();
+			entry["price"] = gift.price;
+			gifts.Add(entry);
+		}
+		save["guildGifts"] = gifts;
+		ChallengeManager challenges = ChallengeManager.Instance;
+		save["bossHuntInProgress"] = challenges.bossHuntInProgress ?? string.Empty;
+		save["bossHuntFights"] = challenges.nbFights;
+		save["bossHuntFightTime"] = (double)challenges.fightTime;
 
 		// Store: the free chest timer, the timed boosts and the other boosts, VIP points, the
 		// monthly card, and whether a purchase was made.
@@ -490,6 +536,16 @@ public class GameStateManager
 			inventory.gemsForFuse[i] = inventory.gems.Find(x => x.ItemId == fuseGem);
 		}
 
+		// Progress
+		inventory.doublePowerCount = Read(save, "doublePowerCount", 0);
+		foreach (InventoryObject item in inventory.allUpgradableObjectsArray)
+		{
+			UpgradableObject upgradable = (UpgradableObject)item;
+			JsonData entry = save.Keys.Contains("itemBlessings") && save["itemBlessings"].Keys.Contains(item.ItemId) ? save["itemBlessings"][item.ItemId] : null;
+			BlessingData data = entry == null ? null : inventory.blessings.blessings.Find(x => x.id == (string)entry["id"]);
+			upgradable.SetBlessing(data == null ? null : new Blessing(data, (BlessingData.Type)Enum.Parse(typeof(BlessingData.Type), (string)entry["type"])), false);
+		}
+
 		// Cloud
 		CloudSaveManager.Instance.Enabled = Read(save, "cloudSaveEnabled", false);
 		CloudSaveManager.Instance.SyncedSaveTime = DateTime.FromBinary(long.Parse(Read(save, "cloudSyncedAt", "0")));
@@ -517,6 +573,36 @@ public class GameStateManager
 			guilds.lastJoinDates.Add(DateTime.FromBinary(long.Parse((string)save["guildJoinDates"][i])));
 		}
 		guilds.lastMessageStamp = DateTime.FromBinary(long.Parse(Read(save, "guildChatSeenAt", "0")));
+
+		// Boss hunt
+		guilds.lastGuildId = Read(save, "guildId", string.Empty);
+		guilds.lastGuildName = Read(save, "guildName", string.Empty);
+		if (guilds.pendingRewards != null)
+		{
+			guilds.pendingRewards.Clear();
+			for (int i = 0; save.Keys.Contains("bossHuntRewards") && i < save["bossHuntRewards"].Count; i++)
+			{
+				guilds.pendingRewards.Add(BossHuntReward.FromJSON(save["bossHuntRewards"][i]));
+			}
+		}
+		guilds.issuedGifts = new List<GuildManager.GiftEntry>();
+		for (int i = 0; save.Keys.Contains("guildGifts") && i < save["guildGifts"].Count; i++)
+		{
+			JsonData entry = save["guildGifts"][i];
+			GuildManager.GiftEntry gift = new GuildManager.GiftEntry();
+			gift.giftId = long.Parse((string)entry["id"]);
+			gift.issued = DateTime.FromBinary(long.Parse((string)entry["issued"]));
+			gift.price = Read(entry, "price", 0.0);
+			guilds.issuedGifts.Add(gift);
+		}
+		ChallengeManager challenges = ChallengeManager.Instance;
+		challenges.bossHuntInProgress = Read(save, "bossHuntInProgress", string.Empty);
+		if (challenges.bossHuntInProgress.Length == 0)
+		{
+			challenges.bossHuntInProgress = null;
+		}
+		challenges.nbFights = Read(save, "bossHuntFights", 0);
+		challenges.fightTime = (float)Read(save, "bossHuntFightTime", 0.0);
 
 		// Store
 		BonusManager bonus = BonusManager.Instance;

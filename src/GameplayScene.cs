@@ -29,6 +29,10 @@ public class GameplayScene : MonoBehaviour
 	/// Opens the daily ads window.
 	/// </summary>
 	public UnityEngine.UI.Button dailyAdsButton;
+	/// <summary>
+	/// Opens the evolve window.
+	/// </summary>
+	public UnityEngine.UI.Button evolveButton;
 	public LevelText levelText;
 	public AbilityBar abilityBar;
 	public InventoryScreen inventoryScreen;
@@ -84,7 +88,7 @@ public class GameplayScene : MonoBehaviour
 	public VipHintWindow vipHintWindow;
 	public TournamentRewardsWindow tournamentRewardsWindow;
 	public EvolveWindow evolveWindow;
-	public ConfirmationWindow evolveDetailsWindow;
+	public EvolveRewardsWindow evolveDetailsWindow;
 	public DailyAdsWindow dailyAdsWindow;
 
 	public ObjectDetails objectDetailsWindow;
@@ -174,6 +178,7 @@ public class GameplayScene : MonoBehaviour
 		eventsButton.transform.SetParent(uiRoot, false);
 		eventsButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnEventsButton);
 		InitRetentionParts();
+		InitProgressParts();
 	}
 
 	private void Start()
@@ -882,6 +887,91 @@ public class GameplayScene : MonoBehaviour
 		FugitiveEntryView fugitive = Resources.Load<FugitiveEntryView>("Hud/Retention/FugitiveEntry");
 		retention.fugitiveThumb = fugitive.gameObject;
 		NestStoreParts(fugitive.actionBtn.gameObject, fugitive.actionLabel.transform);
+	}
+
+	/// <summary>
+	/// Progress: the HUD's evolve button opens the evolve window. The evolve window's parts as the
+	/// scene lays them out: its buttons (evolve with its label, reset stage with its price, back),
+	/// the stage blessing panel with three thumbs, its confirmation window over it, and its
+	/// complete window at the UI root (it stays after the evolve window closes), with its continue
+	/// and open-chests buttons; the rewards window's close button; the item panel's blessing
+	/// button; the skill description's unlock button; the skill unlock popup's three branch
+	/// backgrounds; the avatar tiles of the profile picker.
+	/// </summary>
+	private void InitProgressParts()
+	{
+		EvolveWindow evolve = evolveWindow;
+		evolveButton.transform.SetParent(uiRoot, false);
+		evolveButton.onClick.AddListener(evolve.Show);
+		AddLabel(evolveButton, Locale.GetString("EVOLUTION_CHAMBER"));
+		evolve.evolveButton.onClick.AddListener(evolve.OnEvolveButton);
+		NestStoreParts(evolve.evolveButton.gameObject, evolve.evolveLabel.transform);
+		evolve.resetStageButton.onClick.AddListener(evolve.OnResetStageButton);
+		AddLabel(evolve.resetStageButton, Locale.GetString("RESET_STAGE"));
+		NestStoreParts(evolve.resetStageButton.gameObject, evolve.resetStagePrice.transform);
+		evolve.backButton.onClick.AddListener(evolve.OnBackButton);
+		AddLabel(evolve.backButton, Locale.GetString("BACK"));
+		EvolveBlessingPanel blessings = evolve.blessingPanel;
+		blessings.thumbs = new GameObject[3];
+		for (int i = 0; i < blessings.thumbs.Length; i++)
+		{
+			blessings.thumbs[i] = blessings.transform.Find("Thumb" + i).gameObject;
+			blessings.thumbs[i].name = "ThumbPrefab";
+			blessings.thumbs[i].AddComponent<UnityEngine.UI.Button>();
+		}
+		BlessingDescription tooltip = blessings.tooltip;
+		tooltip.rarity = NewStoreText(tooltip.transform, "rarity");
+		tooltip.effect = NewStoreText(tooltip.transform, "effect");
+		tooltip.onEquipped = NewStoreText(tooltip.transform, "onEquipped");
+		tooltip.background = new GameObject("background", typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+		tooltip.background.transform.SetParent(tooltip.transform, false);
+		EvolveConfirmationWindow confirmation = evolve.evolveConfirmation;
+		confirmation.textTitle.text = Locale.GetString("EVOLUTION_CHAMBER").ToUpper();
+		confirmation.textContents.text = Locale.GetString("EVOLVE_CONFIRMATION");
+		confirmation.buttonOK.gameObject.SetActive(false);
+		Hide(confirmation);
+		EvolveCompleteWindow complete = evolve.evolveComplete;
+		complete.transform.SetParent(uiRoot, false);
+		AddModalWindow(complete);
+		Hide(complete);
+		UnityEngine.UI.Button continueButton = complete.continueButton.AddComponent<UnityEngine.UI.Button>();
+		continueButton.onClick.AddListener(complete.OnContinueButton);
+		AddLabel(continueButton, Locale.GetString("CONTINUE"));
+		// The open-chests button does nothing once Continue shows (the chests were opened).
+		AddLabel(NewButton(complete.transform, "openChestsButton", () =>
+		{
+			if (!complete.continueButton.activeSelf)
+			{
+				complete.OnOpenChestsButton();
+			}
+		}), Locale.GetString("OPEN_CHESTS"));
+		evolveDetailsWindow.closeButton.onClick.AddListener(evolveDetailsWindow.OnCloseButton);
+		AddLabel(evolveDetailsWindow.closeButton, Locale.GetString("CLOSE"));
+
+		// The item panel's blessing button is its blessing section's child "Button", holding its
+		// label. The blessing screen is made when the button opens it.
+		ObjectDetailsBlessing blessing = objectDetailsWindow.blessingPanel;
+		DestroyImmediate(blessing.blessingsScreen.gameObject);
+		blessing.blessingsScreen = null;
+		DestroyImmediate(blessing.blessingButton);
+		blessing.blessingButton = blessing.transform.Find("Button").gameObject;
+		blessing.blessingButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(blessing.OnButtonPressed);
+		NestStoreParts(blessing.blessingButton, blessing.buttonLabel.transform);
+
+		SkillDescription skill = skillDescriptionWindow;
+		skill.transform.SetParent(uiRoot, false);
+		skill.unlockForPointsBtn.onClick.AddListener(skill.OnUnlock);
+		NestStoreParts(skill.unlockForPoints, skill.unlockForPointsBtn.transform);
+		NestStoreParts(skill.unlockForPointsBtn.gameObject, skill.unlockForPointsLabel.transform);
+		SkillUnlockWindow unlock = Resources.Load<SkillUnlockWindow>("Hud/SkillUnlock");
+		// The popup plays its opening clip by itself; its end lets a tap close it.
+		unlock.GetComponent<Animator>().entryState = "show_animation";
+		unlock.skillBackgrounds = new GameObject[3];
+		for (int i = 0; i < unlock.skillBackgrounds.Length; i++)
+		{
+			unlock.skillBackgrounds[i] = unlock.transform.Find("Background" + i).gameObject;
+		}
+		Resources.Load<GameObject>("Hud/Profiles/ProfileImagePicker").GetComponent<ProfileImagePicker>().avatarPrefab = Resources.Load<GameObject>("Hud/Profiles/ProfileAvatar");
 	}
 
 	/// <summary>

@@ -114,7 +114,10 @@ public class Guild
 		return (double)value;
 	}
 
-	private static List<GuildMember> ReadMembers(JsonData list)
+	/// <summary>
+	/// Members as the server lists them (GameServer's GuildEndpoints.MembersJson).
+	/// </summary>
+	public static List<GuildMember> ReadMembers(JsonData list)
 	{
 		List<GuildMember> result = new List<GuildMember>();
 		for (int i = 0; i < list.Count; i++)
@@ -125,6 +128,7 @@ public class Guild
 			member.userID = (string)entry["user_id"];
 			member.nickname = (string)entry["nickname"];
 			member.armorId = (string)entry["armor_id"];
+			member.maxLevel = (int)entry["max_level"];
 			string role = (string)entry["role"];
 			member.role = role == "leader" ? GuildMember.Role.Leader : role == "officer" ? GuildMember.Role.Officer : GuildMember.Role.Member;
 			result.Add(member);
@@ -175,19 +179,70 @@ public class Guild
 		}
 	}
 
+	/// <summary>
+	/// {"rewards": [reward...]} from profile/blessing_rewards/claim: the boss hunt rewards the
+	/// server gave (once each), waiting for the player to take them.
+	/// </summary>
 	public void ParsePendingReward(JsonData data)
 	{
-		throw new NotImplementedException("guilds");
+		JsonData rewards = data["rewards"];
+		for (int i = 0; i < rewards.Count; i++)
+		{
+			pendingRewards.Add(BossHuntReward.FromJSON(rewards[i]));
+		}
+		if (rewards.Count > 0)
+		{
+			if (onBossHuntRewardsChanged != null)
+			{
+				onBossHuntRewardsChanged();
+			}
+			GameStateManager.Instance.SaveToFile();
+		}
 	}
 
+	/// <summary>
+	/// {"gifts": [gift...]} from guilds/gifts: the gifts guild mates sent that the player has not
+	/// opened yet.
+	/// </summary>
 	public void ParsePendingGifts(JsonData data)
 	{
-		throw new NotImplementedException("guilds");
+		if (data == null)
+		{
+			return;
+		}
+		pendingGifts = new List<JsonData>();
+		for (int i = 0; i < data["gifts"].Count; i++)
+		{
+			pendingGifts.Add(data["gifts"][i]);
+		}
+		if (onGiftsChanged != null)
+		{
+			onGiftsChanged();
+		}
 	}
 
+	/// <summary>
+	/// The player takes a pending reward: its shards and offerings (once).
+	/// </summary>
 	public void ConsumePendingReward(BossHuntReward reward)
 	{
-		throw new NotImplementedException("guilds");
+		if (!pendingRewards.Remove(reward))
+		{
+			return;
+		}
+		GuildManager.Instance.pendingRewards.Remove(reward);
+		InventoryManager inventory = InventoryManager.Instance;
+		inventory.TotalShards += reward.shards;
+		for (int i = 0; i < reward.offerings.Count && i < inventory.totalCatalysts.Length; i++)
+		{
+			inventory.totalCatalysts[i] += reward.offerings[i];
+		}
+		AnalyticsManager.Instance.SendHuntRewardClaimedEvent(reward);
+		if (onBossHuntRewardsChanged != null)
+		{
+			onBossHuntRewardsChanged();
+		}
+		GameStateManager.Instance.SaveToFile();
 	}
 
 	public static string RoleAsString(GuildMember.Role role)

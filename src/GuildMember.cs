@@ -23,4 +23,8 @@ public class GuildMember
 	public string armorId;
 	public Role role;
 	public int maxLevel;
+	/// <summary>
+	/// Cups won for the guild's boss hunt (its contributors).
+	/// </summary>
+	public int cups;
 }

@@ -35,10 +35,25 @@ public abstract class IGuildSubScreen : MonoBehaviour
 			}
 		}
 
+		// The buttons that the prefabs wire to the tabs' handlers are wired here.
 		InfoScreen info = this as InfoScreen;
 		if (info != null)
 		{
 			info.guildBonuses = NewBonusLabels(info.transform);
+			Wire(info.editButton, info.OnEditGuild);
+		}
+
+		MembersScreen members = this as MembersScreen;
+		if (members != null)
+		{
+			Wire(members.pendingRequestsButton, members.OnPendingRequests);
+		}
+
+		ChatScreen chat = this as ChatScreen;
+		if (chat != null)
+		{
+			Wire(chat.sendMessageButton, chat.OnSendMessage);
+			Wire(chat.loadMoreBtn, chat.OnRequestMoreMessages);
 		}
 
 		// The board's two toggles are one choice; it starts on the global board.
@@ -50,6 +65,15 @@ public abstract class IGuildSubScreen : MonoBehaviour
 			board.localLB.group = boards;
 			board.globalLB.isOn = true;
 		}
+	}
+
+	/// <summary>
+	/// Makes the button call the handler once, also when the tab is bound again.
+	/// </summary>
+	static void Wire(Button button, UnityEngine.Events.UnityAction handler)
+	{
+		button.onClick.RemoveListener(handler);
+		button.onClick.AddListener(handler);
 	}
 
 	/// <summary>

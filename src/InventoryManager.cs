@@ -965,9 +965,15 @@ public class InventoryManager
 		return skillPoints + skillPointsAssigned.Sum();
 	}
 
+	//credits that getting back one assigned skill point costs
+	public const int ResetCreditsPerSkillPoint = 5;
+
+	/// <summary>
+	/// Credits for getting back the given number of assigned points.
+	/// </summary>
 	public int GetResetSkillPointsCost(int points)
 	{
-		throw new NotImplementedException("inventory");
+		return points * ResetCreditsPerSkillPoint;
 	}
 
 	/// <summary>

@@ -61,6 +61,7 @@ public class LoginManager
 		form.AddField("device_id", GameStateManager.Instance.deviceId);
 		form.AddField("nickname", GameManager.Instance.nickname ?? "");
 		form.AddField("avatar", GameManager.Instance.avatarId ?? "");
+		form.AddField("max_level", MaxLevel());
 		UnityWebRequest request = UnityWebRequest.Post(RequestWrapper.baseUrl + "/login", form);
 		yield return request.Send();
 		isAuthenticating = false;
@@ -78,18 +79,29 @@ public class LoginManager
 	}
 
 	/// <summary>
-	/// Sends GameManager's nickname and avatarId to the server, then raises onPlayerProfileChanged.
+	/// Sends GameManager's nickname, avatarId and highest level to the server, then raises
+	/// onPlayerProfileChanged.
 	/// </summary>
 	public void RequestUpdateProfile()
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("nickname", GameManager.Instance.nickname ?? "");
 		form.AddField("avatar", GameManager.Instance.avatarId ?? "");
+		form.AddField("max_level", MaxLevel());
 		UnityWebRequest request = RequestWrapper.Post(RequestWrapper.baseUrl + "/profile/update", form);
 		if (request != null)
 		{
 			GameplayScene.Instance.StartCoroutine(UpdateProfileRequest(request));
 		}
+	}
+
+	/// <summary>
+	/// The highest level the player reached, as other players see it in the guild's member list.
+	/// </summary>
+	private static int MaxLevel()
+	{
+		GameManager game = GameManager.Instance;
+		return game.GetDisplayLevelForBountyLevel(game.maxBountyLevelReached);
 	}
 
 	private IEnumerator UpdateProfileRequest(UnityWebRequest request)

@@ -14,9 +14,15 @@ public class SkillItem : MonoBehaviour
 	public Text pointsLabel;
 	public GameObject lockedOverlay;
 
+	private void Awake()
+	{
+		GetComponent<Button>().onClick.AddListener(OnTap);
+	}
+
 	public void SetSkillTreeEntry(SkillTreeEntry entry)
 	{
 		_skillTreeEntry = entry;
+		name = entry.skill.ItemId;
 		icon.sprite = GraphicsManager.Instance.GetSkillSprite(entry.skill.iconFileName);
 		pointsLabel.text = entry.pointsToUnlock.ToString();
 	}

@@ -40,7 +40,8 @@ public class ServerMember
 
 /// <summary>
 /// One entry of a guild's chat. Type "message" (Text), "activity" (Activity: created, joined,
-/// left, kicked, promoted, demoted, leader) or "tier_change" (Difficulty).
+/// left, kicked, promoted, demoted, leader), "tier_change" (Difficulty), and from the boss hunt
+/// "hunt_started" (Difficulty), "boss_died" (RewardPercentage, RewardType) or "gift".
 /// </summary>
 public class ServerChatEntry
 {
@@ -51,6 +52,8 @@ public class ServerChatEntry
 	public string Text;
 	public string Activity;
 	public int Difficulty;
+	public double RewardPercentage;
+	public int RewardType;
 	public DateTime At;
 }
 
@@ -168,7 +171,7 @@ public class GuildEndpoints : IServerArea
 		return data;
 	}
 
-	static JsonData MembersJson(List<ServerMember> members)
+	internal static JsonData MembersJson(List<ServerMember> members)
 	{
 		JsonData list = new JsonData();
 		list.SetJsonType(JsonType.Array);
@@ -179,6 +182,7 @@ public class GuildEndpoints : IServerArea
 			entry["user_id"] = m.Player.UserID;
 			entry["nickname"] = m.Player.Nickname;
 			entry["armor_id"] = m.Player.Avatar;
+			entry["max_level"] = m.Player.MaxLevel;
 			entry["role"] = m.Role;
 			list.Add(entry);
 		}
@@ -238,9 +242,14 @@ public class GuildEndpoints : IServerArea
 		{
 			data["activity"] = e.Activity;
 		}
-		else if (e.Type == "tier_change")
+		else if (e.Type == "tier_change" || e.Type == "hunt_started")
 		{
 			data["difficulty"] = e.Difficulty;
+		}
+		else if (e.Type == "boss_died")
+		{
+			data["reward_percentage"] = e.RewardPercentage;
+			data["reward_type"] = e.RewardType;
 		}
 		return data;
 	}
@@ -643,7 +652,8 @@ public class GuildEndpoints : IServerArea
 	}
 
 	/// <summary>
-	/// Form text (a message), or type=tier_change with difficulty; answers as ?after=after.
+	/// Form text (a message), type=tier_change with difficulty, or type=boss_died with
+	/// reward_percentage and reward_type; answers as ?after=after.
 	/// </summary>
 	private ServerResponse SendChat(ServerRequest request)
 	{
@@ -655,6 +665,12 @@ public class GuildEndpoints : IServerArea
 		if (request.FormField("type") == "tier_change")
 		{
 			Post(guild, "tier_change", request.Player).Difficulty = IntField(request, "difficulty");
+		}
+		else if (request.FormField("type") == "boss_died")
+		{
+			ServerChatEntry died = Post(guild, "boss_died", request.Player);
+			double.TryParse(request.FormField("reward_percentage"), NumberStyles.Float, CultureInfo.InvariantCulture, out died.RewardPercentage);
+			died.RewardType = IntField(request, "reward_type");
 		}
 		else
 		{

@@ -17,8 +17,8 @@ public class LoginEndpoints : IServerArea
 	}
 
 	/// <summary>
-	/// Form device_id (nickname, avatar optional): the device's player, made on its first
-	/// login; a nickname or avatar sent is stored.
+	/// Form device_id (nickname, avatar, max_level optional): the device's player, made on its
+	/// first login; a nickname, avatar or level sent is stored.
 	/// </summary>
 	private ServerResponse Login(ServerRequest request)
 	{
@@ -41,6 +41,7 @@ public class LoginEndpoints : IServerArea
 			player.Avatar = avatar;
 		}
 
+		ReadMaxLevel(request, player);
 		JsonData data = Profile(player);
 		data["token"] = player.Token;
 		data["banned"] = player.Banned;
@@ -49,7 +50,7 @@ public class LoginEndpoints : IServerArea
 	}
 
 	/// <summary>
-	/// Form nickname, avatar: stored on the caller's player.
+	/// Form nickname, avatar (max_level optional): stored on the caller's player.
 	/// </summary>
 	private ServerResponse UpdateProfile(ServerRequest request)
 	{
@@ -61,7 +62,20 @@ public class LoginEndpoints : IServerArea
 
 		request.Player.Nickname = nickname;
 		request.Player.Avatar = request.FormField("avatar") ?? request.Player.Avatar;
+		ReadMaxLevel(request, request.Player);
 		return ServerResponse.Json(Profile(request.Player));
+	}
+
+	/// <summary>
+	/// Form max_level (optional): the player's highest level, shown to guild members.
+	/// </summary>
+	private static void ReadMaxLevel(ServerRequest request, ServerPlayer player)
+	{
+		int level;
+		if (int.TryParse(request.FormField("max_level"), out level))
+		{
+			player.MaxLevel = level;
+		}
 	}
 
 	private ServerResponse Time(ServerRequest request)

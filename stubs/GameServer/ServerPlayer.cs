@@ -10,5 +10,6 @@ public class ServerPlayer
 	public string Token;
 	public string Nickname;
 	public string Avatar;
+	public int MaxLevel;
 	public bool Banned;
 }

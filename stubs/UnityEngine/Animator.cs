@@ -19,6 +19,24 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 
+		// The state its controller enters when the object is shown (the controller assets are not written
+		// here, so the code that lays out a prefab names it); null: none. Stand-in only.
+		public string entryState;
+		bool m_Entered;
+
+		internal void SyncEntry(bool active)
+		{
+			if (active && !m_Entered && entryState != null && m_Enabled)
+			{
+				m_Entered = true;
+				Play(entryState);
+			}
+			else if (!active)
+			{
+				m_Entered = false;
+			}
+		}
+
 		public void Play(string stateName)
 		{
 			Play(stateName, -1, 0f);

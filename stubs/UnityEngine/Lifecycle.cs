@@ -158,6 +158,11 @@ namespace UnityEngine
 			}
 			foreach (Component c in go.m_Components.ToArray())
 			{
+				Animator animator = c as Animator;
+				if (animator != null && !animator.m_Destroyed)
+				{
+					animator.SyncEntry(go.activeInHierarchy);
+				}
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_Destroyed || !ReferenceEquals(mb.m_GameObject, go))
 				{

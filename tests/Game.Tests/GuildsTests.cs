@@ -183,6 +183,7 @@ public class GuildsTests
 	public void APrivateGuildCreatedOnTheScreenTakesJoinRequests()
 	{
 		GuildManager guilds = StartUnlocked();
+		InventoryManager.Instance.totalCredits = 250;
 		GameplayScene.Instance.OnGuildButton();
 		Shown<GuildPreScreen>().OnCreateGuild();
 		HostCommands.Execute("type guildName gate");
@@ -255,11 +256,23 @@ public class GuildsTests
 
 		GuildScreen.Spawn(guilds.activeGuild, "members");
 		Until(() => guilds.activeGuild.pendingRequests.Count == 1);
-		GuildScreen.GetSubScreen<MembersScreen>().OnPendingRequests();
+		HostCommands.Execute("click pendingRequestsButton");
 		GuildPendingJoinRequests popup = Shown<GuildPendingJoinRequests>();
 		popup.container.GetChild(0).Find("Accept").GetComponent<Button>().Press();
 		Refreshed(() => guilds.activeGuild.members.Count == 2 && guilds.activeGuild.pendingRequests.Count == 0);
 		Assert.Equal("GATE", (string)asking.Guild()["name"]);
+	}
+
+	[Fact]
+	public void AMembersHighestLevelReachesTheGuild()
+	{
+		GuildManager guilds = StartUnlocked();
+		GuildManager.Instance.StartCoroutine(guilds.CreateGuild(new GuildData { name = "LEVELS", description = "", bannerId = "ABYSS", shieldId = "BIO" }, null));
+		Until(() => guilds.activeGuild != null);
+
+		GameManager.Instance.nickname = "Climber";
+		LoginManager.Instance.RequestUpdateProfile();
+		Refreshed(() => guilds.activeGuild.localPlayer.maxLevel == GameManager.Instance.maxBountyLevelReached);
 	}
 
 	[Fact]
