@@ -191,8 +191,8 @@ public class ChallengeScreen : IGuildSubScreen
 			return;
 		}
 		ChallengeManager.Instance.OnPlayerBailedFight();
-		game.currentLevel.CleanupLevel();
 		GuildHudStack.CloseAll();
+		game.PlaySinglePlayer();
 	}
 
 	/// <summary>

@@ -545,15 +545,15 @@ public class GameManager
 		}
 		if (currentGameMode == GameMode.BossChallenge)
 		{
-			// Boss hunt: the kill takes a life of the guild's hunt; the guild window shows it, and
-			// the bounty comes back when it closes.
-			currentLevel.CleanupLevel();
+			// Boss hunt: the kill takes a life of the guild's hunt; back to the bounty, with the
+			// guild window showing the hunt.
 			ChallengeManager.Instance.BossKilled();
+			PlaySinglePlayer();
 			if (GuildManager.Instance.activeGuild != null)
 			{
 				GuildScreen.Spawn(GuildManager.Instance.activeGuild, "battle");
-				return;
 			}
+			return;
 		}
 		if (currentGameMode != GameMode.SinglePlayer)
 		{

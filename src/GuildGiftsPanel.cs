@@ -53,17 +53,23 @@ public class GuildGiftsPanel : MonoBehaviour
 				CSVData gift = row;
 				Button button = new GameObject(row["id"], typeof(RectTransform), typeof(Button)).GetComponent<Button>();
 				button.transform.SetParent(container, false);
-				Text label = new GameObject("label", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-				label.transform.SetParent(button.transform, false);
-				label.text = Locale.GetString("GUILD_GIFTS_SEND", CommonUtils.GetBonusObjectNameLocalized(GiftContent(Item(row)), true), row["price"]);
+				Label(button, Locale.GetString("GUILD_GIFTS_SEND", CommonUtils.GetBonusObjectNameLocalized(GiftContent(Item(row)), true), row["price"]));
 				button.onClick.AddListener(() => OnSendGift(gift));
 			}
+			Label(pendingButton, Locale.GetString("GUILD_GIFTS_SEE"));
 			pendingButton.onClick.AddListener(OnPendingGifts);
 		}
 		Guild guild = GuildManager.Instance.activeGuild;
 		int waiting = guild != null ? guild.pendingGifts.Count : 0;
 		pendingLabel.text = Locale.GetString("GUILD_GIFTS_COUNT", waiting);
 		pendingButton.gameObject.SetActive(waiting > 0);
+	}
+
+	private static void Label(Button button, string text)
+	{
+		Text label = new GameObject("label", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+		label.transform.SetParent(button.transform, false);
+		label.text = text;
 	}
 
 	private static JsonData Item(CSVData row)

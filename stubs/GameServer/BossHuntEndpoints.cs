@@ -101,7 +101,7 @@ public class BossHuntServerState
 ///   GET /guilds/boss_hunt/rewards - [{tier, lives, reward_percentage, shards, offering_tier}].
 ///   POST /profile/boss_hunt/buy_fight, /profile/boss_hunt/watch_ad - a fight now (the client
 ///       pays), or an ad that brings the next free fight nearer: the timer.
-///   POST /profile/blessing_rewards/claim - {rewards: [{hunt_id, tier, shards, offerings]}, each
+///   POST /profile/blessing_rewards/claim - {rewards: [{hunt_id, tier, shards, offerings}]}, each
 ///       given once.
 ///   POST /guilds/gifts/create (item: JSON with a price) - {ok, receipt: {id, item, gifted_at}};
 ///   GET /guilds/gifts - {gifts: [{id, from, item, gifted_at}]} not opened yet by the caller;
@@ -115,7 +115,7 @@ public class BossHuntEndpoints : IServerArea
 	public const int MaxTier = 5;
 	public const int MaxAds = 3;
 	public static readonly TimeSpan HuntLength = TimeSpan.FromHours(24);
-	public static readonly TimeSpan RestLength = TimeSpan.FromHours(1);
+	public static readonly TimeSpan RestLength = TimeSpan.FromMinutes(5);
 	public static readonly TimeSpan FightCooldown = TimeSpan.FromHours(8);
 	static readonly string[] RewardTypes = { "tap_damage", "life", "minion_damage" };
 	// Cups to reach a tier, hours it takes off the wait between fights, lives it takes (negative).

@@ -50,6 +50,17 @@ public class BossHuntTests
 	}
 
 	/// <summary>
+	/// Each test starts with no guild on the server.
+	/// </summary>
+	public BossHuntTests()
+	{
+		lock (TestGame.Server.State)
+		{
+			TestGame.Server.State.Area<GuildServerState>().Guilds.Clear();
+		}
+	}
+
+	/// <summary>
 	/// A new game with guilds unlocked, leading a new guild that a mate joined, on the guild
 	/// window's battle tab with the hunt shown.
 	/// </summary>
@@ -111,11 +122,9 @@ public class BossHuntTests
 	{
 		Assert.True(Tab().fightButton.Press());
 		Until(() => GameManager.Instance.currentGameMode == GameMode.BossChallenge && GameManager.Instance.currentLevel != null);
-		int n = 0;
 		Until(() =>
 		{
-			string o = HostCommands.Execute("GameplayScene.OnTap");
-			if (n++ % 50 == 0) { Level l = GameManager.Instance.currentLevel; Monster m = l != null ? l.GetCurrentMonster() : null; Console.WriteLine(o + " mode " + GameManager.Instance.currentGameMode + " monster " + (m == null ? "null" : m.monsterID + " " + m.currentLife + "/" + m.totalLife + " " + m.monsterType) + " hero " + InventoryManager.Instance.currentLife + " failed " + (l != null && l.levelFailed) + " fulfilled " + (l != null && l.levelObjectiveFulfilled)); }
+			HostCommands.Execute("GameplayScene.OnTap");
 			return GuildScreen.Instance != null;
 		});
 	}
@@ -131,15 +140,157 @@ public class BossHuntTests
 
 		Tab().fightButton.Press();
 		Assert.True(GameplayScene.Instance.notEnoughCredits.gameObject.activeSelf);
-		Assert.Equal(GameMode.BossChallenge, GameManager.Instance.currentGameMode);
-		Assert.Null(GameManager.Instance.currentLevel);
+		Assert.Equal(GameMode.SinglePlayer, GameManager.Instance.currentGameMode);
 
 		InventoryManager.Instance.totalCredits = 120;
 		Tab().fightButton.Press();
 		Assert.Equal(120.0, (double)InventoryManager.Instance.totalCredits);
-		Until(() => GameManager.Instance.currentLevel != null);
+		Until(() => GameManager.Instance.currentGameMode == GameMode.BossChallenge);
 		Assert.Equal(70.0, (double)InventoryManager.Instance.totalCredits);
-		Assert.Equal(GameMode.BossChallenge, GameManager.Instance.currentGameMode);
+		Assert.True(ChallengeManager.Instance.challengeModeOn);
 		Assert.Equal(1, ChallengeManager.Instance.currentBossHunt.timer.fightsBought);
+
+		// Bailing out: back to the bounty, out of challenge mode.
+		GuildScreen.Spawn(GuildManager.Instance.activeGuild, "battle");
+		Engine.Tick();
+		Tab().bailButton.Press();
+		Assert.Equal(GameMode.SinglePlayer, GameManager.Instance.currentGameMode);
+		Assert.Null(ChallengeManager.Instance.activeChallenge);
+		Assert.False(ChallengeManager.Instance.challengeModeOn);
+		Assert.Null(GuildScreen.Instance);
+	}
+
+	[Fact]
+	public void AKillTakesALife_TheLastOneWinsTheHunt()
+	{
+		Mate mate = StartInAGuild("SLAYERS");
+		Assert.Equal(2, (int)mate.Kill()["lives_left"]);
+		mate.Kill();
+		Refreshed(() => ChallengeManager.Instance.currentBossHunt.livesLeft == 1);
+		Engine.Tick();
+		string id = ChallengeManager.Instance.currentBossHunt.bossHuntID;
+
+		FightAndKill();
+		Until(() => ChallengeManager.Instance.currentBossHunt.status == BossHuntStatus.Won && ChallengeManager.Instance.currentBossHunt.livesLeft == 0);
+		ItemType bonus = ChallengeManager.Instance.currentBossHunt.rewardType;
+		Until(() => GuildManager.Instance.activeGuild.chat.elements.Exists(x => x is ChatBossHuntEvent));
+		ChatBossHuntEvent died = (ChatBossHuntEvent)GuildManager.Instance.activeGuild.chat.elements.Find(x => x is ChatBossHuntEvent);
+		Assert.Equal(2.0, died.rewardPercentage);
+		Assert.Equal(bonus, died.rewardType);
+		Refreshed(() => ChallengeManager.Instance.previousBossHunt != null);
+		Assert.Equal(id, ChallengeManager.Instance.previousBossHunt.bossHuntID);
+		Assert.Equal(BossHuntStatus.Upcoming, ChallengeManager.Instance.currentBossHunt.status);
+		Refreshed(() => GuildManager.Instance.activeGuild.bossHuntsWon == 1);
+		Assert.Equal(2.0, GuildManager.Instance.GetCurrentGuildBonus(bonus));
+	}
+
+	[Fact]
+	public void TheLeaderChangesTheDifficulty_TheGuildHearsOfIt()
+	{
+		Mate mate = StartInAGuild("CLIMBERS");
+		Tab().harderButton.Press();
+		Until(() => ChallengeManager.Instance.currentBossHunt.tier == 2);
+		Assert.Equal(6, ChallengeManager.Instance.currentBossHunt.totalLives);
+		Until(() => GuildManager.Instance.activeGuild.chat.elements.Exists(x => x is ChatBossHuntTierChange));
+		Assert.True(mate.Call("POST", "/guilds/boss_hunt/difficulty", "difficulty=1").Keys.Contains("error"));
+	}
+
+	[Fact]
+	public void AHuntRewardIsTakenFromTheChatOnce_EvenAfterARestart()
+	{
+		Mate mate = StartInAGuild("WINNERS");
+		string data = Engine.PersistentDataPath;
+		for (int i = 0; i < 3; i++)
+		{
+			mate.Kill();
+		}
+		Refreshed(() => GuildManager.Instance.activeGuild.pendingRewards.Count == 1);
+		Engine.Pause(true);
+		TestGame.Start(data);
+		GuildManager guilds = GuildManager.Instance;
+		Until(() => guilds.unlocked);
+		Refreshed(() => guilds.activeGuild != null);
+		GuildScreen.Spawn(guilds.activeGuild, "chat");
+		Engine.Tick();
+
+		ChatScreen chat = GuildScreen.GetSubScreen<ChatScreen>();
+		Button take = chat.msgContainer.Find("BHReward/SeeButton").GetComponent<Button>();
+		Assert.Equal(Locale.GetString("GUILD_MESSAGE_BH_PINNED", 1, 50), chat.msgContainer.Find("BHReward/Label").GetComponent<Text>().text);
+		take.Press();
+		Assert.Equal(50.0, InventoryManager.Instance.TotalShards);
+		Assert.Equal(1, InventoryManager.Instance.totalCatalysts[0]);
+		take.Press();
+		Refreshed(() => true);
+		Engine.Advance(1f);
+		Assert.Empty(guilds.activeGuild.pendingRewards);
+		Assert.Equal(50.0, InventoryManager.Instance.TotalShards);
+	}
+
+	[Fact]
+	public void AGiftPastTheBudgetIsRefused_AMatesGiftIsOpenedOnce()
+	{
+		Mate mate = StartInAGuild("GIVERS");
+		GuildManager guilds = GuildManager.Instance;
+		GuildScreen.Instance.OnCloseButton();
+		InventoryManager.Instance.totalCredits = 500;
+		HostCommands.Execute("InventoryScreen.OnShowChestScreen");
+		Engine.Advance(0.5f);
+
+		HostCommands.Execute("click gift_credits");
+		Assert.Equal(Locale.GetString("GUILD_GIFTS_BUDGET"), GameplayScene.Instance.confirmationWindow.textContents.text);
+		Assert.Equal(500.0, (double)InventoryManager.Instance.totalCredits);
+
+		mate.Call("POST", "/guilds/gifts/create", "item=" + Uri.EscapeDataString("{\"type\":\"credits\",\"number\":20,\"price\":100}"));
+		Refreshed(() => guilds.activeGuild.pendingGifts.Count == 1);
+		Engine.Advance(0.5f);
+		HostCommands.Execute("click pendingButton");
+		HostCommands.Execute("click Open");
+		Until(() => InventoryManager.Instance.totalCredits == 520);
+		Refreshed(() => guilds.activeGuild.pendingGifts.Count == 0);
+
+		// A gift made on another device (not among this one's) is charged when its receipt comes.
+		bool sent = false;
+		guilds.StartCoroutine(guilds.CreateGift(JsonMapper.ToObject("{\"type\":\"credits\",\"number\":20,\"price\":100}"), ok => sent = ok));
+		Until(() => sent);
+		guilds.issuedGifts.Clear();
+		guilds.StartCoroutine(guilds.GetGuildGiftReceipts());
+		Until(() => InventoryManager.Instance.totalCredits == 420);
+		guilds.StartCoroutine(guilds.GetGuildGiftReceipts());
+		Engine.Advance(0.5f);
+		Assert.Equal(420.0, (double)InventoryManager.Instance.totalCredits);
+	}
+
+	[Fact]
+	public void PausingBeforeTheNextHuntRemindsOfIt()
+	{
+		Mate mate = StartInAGuild("SLEEPERS");
+		for (int i = 0; i < 3; i++)
+		{
+			mate.Kill();
+		}
+		Refreshed(() => ChallengeManager.Instance.currentBossHunt.status == BossHuntStatus.Upcoming);
+		Engine.Pause(true);
+		NotificationManager.Scheduled reminder = NotificationManager.Pending.Find(x => x.Id == "guilds_next_fight");
+		Assert.True(Math.Abs((reminder.FireTime - ChallengeManager.Instance.currentBossHunt.startTime).TotalSeconds) < 5);
+		Engine.Pause(false);
+		Assert.DoesNotContain(NotificationManager.Pending, x => x.Id.StartsWith("guilds_"));
+	}
+
+	[Fact]
+	public void TheCupTiersReachedShowUnlocked_TheOthersLocked()
+	{
+		StartInAGuild("CUPS");
+		lock (TestGame.Server.State)
+		{
+			BossHuntServerState hunts = TestGame.Server.State.Area<BossHuntServerState>();
+			hunts.Current.First(x => x.Key.Name == "CUPS").Value.Cups = 7;
+		}
+		Refreshed(() => ChallengeManager.Instance.currentBossHunt.currentCups == 7);
+		Engine.Tick();
+		Tab().cupRewardsButton.Press();
+		CupRewardsInfo info = GameplayScene.Instance.uiRoot.Find("CupRewardsInfo(Clone)").GetComponent<CupRewardsInfo>();
+		Assert.True(info.unlockedMarkers[0].activeSelf);
+		Assert.True(info.lockedMarkers[1].activeSelf);
+		Assert.False(info.unlockedMarkers[1].activeSelf);
 	}
 }
