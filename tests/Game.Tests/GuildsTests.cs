@@ -305,7 +305,13 @@ public class GuildsTests
 		chat.OnSendMessage();
 		Until(() => guilds.activeGuild.chat.elements.Exists(x => x is ChatMessage));
 		JsonData seen = other.Call("GET", "/guilds/chat")["messages"];
-		Assert.Equal("hello from the game", (string)seen[seen.Count - 1]["text"]);
+		// Other entries (a hunt that started) may follow the message.
+		bool found = false;
+		for (int i = 0; i < seen.Count; i++)
+		{
+			found |= seen[i].Keys.Contains("text") && (string)seen[i]["text"] == "hello from the game";
+		}
+		Assert.True(found);
 
 		other.Call("POST", "/guilds/chat/send", "text=hi+there");
 		Until(() => Children<ChatMessageView>(chat.msgContainer).Exists(x => x.message.text == "hi there"));
