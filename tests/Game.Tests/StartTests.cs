@@ -1,0 +1,45 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The start: the scene boots as the host builds it, and a save is read back at the next start.
+/// </summary>
+[Collection("Engine")]
+public class StartTests
+{
+	[Fact]
+	public void TheSceneBootsWithNoErrorAndShowsTheFirstScreen()
+	{
+		TestGame.Start();
+		// The server answers in real time.
+		for (int i = 0; i < 200 && !LoginManager.Instance.isAuthenticated; i++)
+		{
+			System.Threading.Thread.Sleep(20);
+			Engine.Tick();
+		}
+		Assert.True(NetworkWatcher.Instance.hasInternet);
+		Assert.True(LoginManager.Instance.isAuthenticated);
+		Assert.Empty(Engine.Errors);
+		string screen = HostCommands.Execute("show");
+		Assert.Contains("goldText: 0", screen);
+		Assert.Contains("label: Level 1", screen);
+	}
+
+	[Fact]
+	public void WhatIsSavedComesBackAtTheNextStart()
+	{
+		string data = TestGame.NewDataFolder();
+		TestGame.Start(data);
+		GameManager.Instance.BountyLevel = 4;
+		GameManager.Instance.maxBountyLevelReached = 4;
+		GameManager.Instance.nickname = "Keeper";
+		InventoryManager.Instance.totalGold = 1234;
+		Engine.Pause(true);
+
+		TestGame.Start(data);
+		Assert.Equal(4, GameManager.Instance.BountyLevel);
+		Assert.Equal("Keeper", GameManager.Instance.nickname);
+		Assert.Equal(1234, (double)InventoryManager.Instance.totalGold);
+		Assert.Contains("label: Level 4", HostCommands.Execute("show"));
+	}
+}
