@@ -8,6 +8,7 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The guild boss hunt and gifts as a player meets them, with a guild mate as a plain HTTP client
@@ -81,20 +82,6 @@ public class BossHuntTests
 		Until(() => ChallengeManager.Instance.currentBossHunt != null);
 		Engine.Tick();
 		return mate;
-	}
-
-	/// <summary>
-	/// Frames until the condition holds (the server answers in real time).
-	/// </summary>
-	static void Until(Func<bool> condition)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(clock.ElapsedMilliseconds < 15000, "timed out");
-			Engine.Tick();
-			System.Threading.Thread.Sleep(1);
-		}
 	}
 
 	/// <summary>

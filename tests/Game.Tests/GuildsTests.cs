@@ -8,6 +8,7 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// Guilds as a player meets them, with the other players as plain HTTP clients of the server.
@@ -74,20 +75,6 @@ public class GuildsTests
 		Until(() => guilds.unlocked);
 		Refreshed(() => guilds.IsReady());
 		return guilds;
-	}
-
-	/// <summary>
-	/// Frames until the condition holds (the server answers in real time).
-	/// </summary>
-	static void Until(Func<bool> condition)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
-			Engine.Tick();
-			System.Threading.Thread.Sleep(1);
-		}
 	}
 
 	/// <summary>

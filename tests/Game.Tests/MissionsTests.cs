@@ -3,6 +3,7 @@ using System.Diagnostics;
 using Logic;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// Missions, the retention screen and the daily fugitive, played through the scene as the host
@@ -117,18 +118,5 @@ public class MissionsTests
 			HostCommands.Execute("GameplayScene.OnTap");
 		}
 		Assert.True(condition());
-	}
-
-	/// <summary>
-	/// Frames until the condition holds (the server answers in real time).
-	/// </summary>
-	static void Until(Func<bool> condition)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
-			Engine.Tick();
-		}
 	}
 }

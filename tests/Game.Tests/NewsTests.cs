@@ -9,6 +9,7 @@ using Firebase.Storage;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class NewsTests
 {
@@ -111,15 +112,5 @@ public class NewsTests
 		{
 			writer.Write(text);
 		}
-	}
-
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 1000 && !done(); i++)
-		{
-			Engine.Tick();
-			Thread.Sleep(5);
-		}
-		Assert.True(done());
 	}
 }

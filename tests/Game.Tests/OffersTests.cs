@@ -5,6 +5,7 @@ using Facebook.Unity;
 using Logic;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// Offers and ads, played through the scene as the host drives it: special offers, bundles, daily
@@ -147,16 +148,5 @@ public class OffersTests
 		GameManager.Instance.maxBountyLevelReached = GameManager.Instance.GetFeatureUnlockLevel("dailyAds");
 		HostCommands.Execute("click dailyAdsButton");
 		return data;
-	}
-
-	static void Until(Func<bool> condition)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
-			Engine.Tick();
-			System.Threading.Thread.Sleep(1);
-		}
 	}
 }

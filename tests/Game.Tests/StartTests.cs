@@ -11,14 +11,8 @@ public class StartTests
 	public void TheSceneBootsWithNoErrorAndShowsTheFirstScreen()
 	{
 		TestGame.Start();
-		// The server answers in real time.
-		for (int i = 0; i < 200 && !LoginManager.Instance.isAuthenticated; i++)
-		{
-			System.Threading.Thread.Sleep(20);
-			Engine.Tick();
-		}
+		TestGame.Until(() => LoginManager.Instance.isAuthenticated);
 		Assert.True(NetworkWatcher.Instance.hasInternet);
-		Assert.True(LoginManager.Instance.isAuthenticated);
 		Assert.Empty(Engine.Errors);
 		string screen = HostCommands.Execute("show");
 		Assert.Contains("goldText: 0", screen);

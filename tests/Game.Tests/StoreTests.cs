@@ -7,6 +7,7 @@ using Logic;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The store, played through the scene as the host drives it: chests, boosts, real-money packs
@@ -194,19 +195,5 @@ public class StoreTests
 		Until(() => screen.chestOpen);
 		HostCommands.Execute("OpenChestScreen.OnTap");
 		Assert.False(screen.gameObject.activeSelf);
-	}
-
-	/// <summary>
-	/// Frames until the condition holds (the server answers in real time).
-	/// </summary>
-	static void Until(Func<bool> condition)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
-			Engine.Tick();
-			System.Threading.Thread.Sleep(1);
-		}
 	}
 }

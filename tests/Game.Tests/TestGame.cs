@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -60,6 +61,20 @@ public static class TestGame
 		GameplayScene scene = SceneSetup.Build();
 		Engine.Advance(1f);
 		return scene;
+	}
+
+	/// <summary>
+	/// Frames until the condition holds (the server answers in real time).
+	/// </summary>
+	public static void Until(Func<bool> condition)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(clock.ElapsedMilliseconds < 15000, "timed out");
+			Engine.Tick();
+			System.Threading.Thread.Sleep(1);
+		}
 	}
 
 	public static string NewDataFolder()
