@@ -725,20 +725,7 @@ public class GameManager
 	/// </summary>
 	public void PlayTournament()
 	{
-		if (currentLevel != null && currentGameMode == GameMode.SinglePlayer)
-		{
-			singlePlayerBountyInProgress = currentLevel;
-			Monster monster = currentLevel.GetCurrentMonster();
-			if (monster != null)
-			{
-				monster.CleanupMonster();
-			}
-			currentLevel.levelInProgress = false;
-		}
-		else if (currentLevel != null)
-		{
-			currentLevel.CleanupLevel();
-		}
+		LeaveCurrentLevel();
 		currentGameMode = GameMode.Tournament;
 		LoadActors();
 		if (currentTournamentLocation == null)
@@ -755,6 +742,25 @@ public class GameManager
 	/// </summary>
 	public void PlayBossChallenge()
 	{
+		LeaveCurrentLevel();
+		currentGameMode = GameMode.BossChallenge;
+		ChallengeManager.Instance._real_challengeModeOn = true;
+		InventoryManager.Instance.UpdateCurrentObjectsAccordingToGameMode(true, true);
+		ChallengeManager.Instance.challengeCurrentTime = 0;
+		LoadActors();
+
+		Location location = CreateLocationForBountyLevel(BountyLevel);
+		location.bossIndex = ChallengeManager.GetCurrentBossID();
+		location.numberOfMonsters = 1;
+		location.locationReward = null;
+		StartLevel(location, 0);
+	}
+
+	/// <summary>
+	/// Before another mode's stage: the bounty waits at its monster; another mode's level ends.
+	/// </summary>
+	private void LeaveCurrentLevel()
+	{
 		if (currentGameMode == GameMode.SinglePlayer && currentLevel != null)
 		{
 			Monster monster = currentLevel.GetCurrentMonster();
@@ -769,17 +775,6 @@ public class GameManager
 		{
 			currentLevel.CleanupLevel();
 		}
-		currentGameMode = GameMode.BossChallenge;
-		ChallengeManager.Instance._real_challengeModeOn = true;
-		InventoryManager.Instance.UpdateCurrentObjectsAccordingToGameMode(true, true);
-		ChallengeManager.Instance.challengeCurrentTime = 0;
-		LoadActors();
-
-		Location location = CreateLocationForBountyLevel(BountyLevel);
-		location.bossIndex = ChallengeManager.GetCurrentBossID();
-		location.numberOfMonsters = 1;
-		location.locationReward = null;
-		StartLevel(location, 0);
 	}
 
 	/// <summary>
@@ -802,20 +797,7 @@ public class GameManager
 		{
 			return;
 		}
-		if (currentGameMode == GameMode.SinglePlayer && currentLevel != null)
-		{
-			Monster monster = currentLevel.GetCurrentMonster();
-			if (monster != null)
-			{
-				monster.CleanupMonster();
-			}
-			currentLevel.levelInProgress = false;
-			singlePlayerBountyInProgress = currentLevel;
-		}
-		else if (currentLevel != null)
-		{
-			currentLevel.CleanupLevel();
-		}
+		LeaveCurrentLevel();
 		currentGameMode = GameMode.SpecialEvent;
 		LoadActors();
 
