@@ -19,25 +19,10 @@ public class BossHuntTests
 	/// <summary>
 	/// Another player, logged in on its own, calling the endpoints as the game does.
 	/// </summary>
-	sealed class Mate
+	sealed class Mate : RemotePlayer
 	{
-		static readonly HttpClient http = new HttpClient();
-		readonly string token;
-
-		public Mate(string nickname)
+		public Mate(string nickname) : base(nickname)
 		{
-			token = (string)Call("POST", "/login", "device_id=" + Guid.NewGuid().ToString("N") + "&nickname=" + nickname)["token"];
-		}
-
-		public JsonData Call(string method, string path, string form = null)
-		{
-			HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), TestGame.Server.Url + path);
-			if (form != null)
-			{
-				message.Content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
-			}
-			message.Headers.Authorization = token == null ? null : new AuthenticationHeaderValue("Bearer", token);
-			return JsonMapper.ToObject(http.Send(message).Content.ReadAsStringAsync().Result);
 		}
 
 		/// <summary>

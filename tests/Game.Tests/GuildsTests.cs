@@ -18,27 +18,10 @@ public class GuildsTests
 	/// <summary>
 	/// Another player: a login of its own, then the guild endpoints as the game calls them.
 	/// </summary>
-	sealed class OtherPlayer
+	sealed class OtherPlayer : RemotePlayer
 	{
-		static readonly HttpClient http = new HttpClient();
-		string token;
-		public readonly string Nickname;
-
-		public OtherPlayer(string nickname)
+		public OtherPlayer(string nickname) : base(nickname)
 		{
-			Nickname = nickname;
-			token = (string)Call("POST", "/login", "device_id=" + Guid.NewGuid().ToString("N") + "&nickname=" + nickname)["token"];
-		}
-
-		public JsonData Call(string method, string path, string form = null)
-		{
-			HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), TestGame.Server.Url + path);
-			if (form != null)
-			{
-				message.Content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
-			}
-			message.Headers.Authorization = token == null ? null : new AuthenticationHeaderValue("Bearer", token);
-			return JsonMapper.ToObject(http.Send(message).Content.ReadAsStringAsync().Result);
 		}
 
 		public string CreateGuild(string name, bool closed = false)
