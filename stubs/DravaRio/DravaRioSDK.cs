@@ -36,28 +36,10 @@ namespace DravaRio
 			RewardedVideo
 		}
 
-		/// <summary>One call as the game made it: the SDK method's name and its arguments.</summary>
-		public sealed class Call
-		{
-			public readonly string Method;
-			public readonly object[] Args;
-
-			public Call(string method, params object[] args)
-			{
-				Method = method;
-				Args = args;
-			}
-
-			public override string ToString()
-			{
-				return Method + "(" + string.Join(", ", Args) + ")";
-			}
-		}
-
 		private static DravaRioSDK instance;
 
 		/// <summary>Every tracking call, oldest first.</summary>
-		public static readonly List<Call> Sent = new List<Call>();
+		public static readonly List<RecordedCall> Sent = new List<RecordedCall>();
 
 		/// <summary>The player's custom properties as last set.</summary>
 		public static readonly Dictionary<string, string> CustomProperties = new Dictionary<string, string>();
@@ -110,52 +92,52 @@ namespace DravaRio
 
 		public void TrackGameProgression(string checkpointName, Dictionary<string, object> customData, bool sendNow)
 		{
-			Sent.Add(new Call("TrackGameProgression", checkpointName, customData, sendNow));
+			Sent.Add(new RecordedCall("TrackGameProgression", checkpointName, customData, sendNow));
 		}
 
 		public void TrackFtueCompleted(Dictionary<string, object> customData, bool sendNow)
 		{
-			Sent.Add(new Call("TrackFtueCompleted", customData, sendNow));
+			Sent.Add(new RecordedCall("TrackFtueCompleted", customData, sendNow));
 		}
 
 		public void TrackFtueStep(string stepName, int stepNumber, int ftueVersion, Dictionary<string, object> customData, bool sendNow)
 		{
-			Sent.Add(new Call("TrackFtueStep", stepName, stepNumber, ftueVersion, customData, sendNow));
+			Sent.Add(new RecordedCall("TrackFtueStep", stepName, stepNumber, ftueVersion, customData, sendNow));
 		}
 
 		public void TrackGameCurrencyChange(string reason, List<EconomyWrapper> economyChanges, string itemId, int itemAmount, string location, Dictionary<string, object> customData)
 		{
-			Sent.Add(new Call("TrackGameCurrencyChange", reason, economyChanges, itemId, itemAmount, location, customData));
+			Sent.Add(new RecordedCall("TrackGameCurrencyChange", reason, economyChanges, itemId, itemAmount, location, customData));
 		}
 
 		public void TrackClaimedReward(string rewardType, string rewardId, List<EconomyWrapper> economyChanges, int rewardLevel, Dictionary<string, object> customData, bool sendNow)
 		{
-			Sent.Add(new Call("TrackClaimedReward", rewardType, rewardId, economyChanges, rewardLevel, customData, sendNow));
+			Sent.Add(new RecordedCall("TrackClaimedReward", rewardType, rewardId, economyChanges, rewardLevel, customData, sendNow));
 		}
 
 		public void TrackIapStore(IapStoreActions action, string location, Dictionary<string, object> customData, bool sendNow)
 		{
-			Sent.Add(new Call("TrackIapStore", action, location, customData, sendNow));
+			Sent.Add(new RecordedCall("TrackIapStore", action, location, customData, sendNow));
 		}
 
 		public void TrackConnect(ConnectedNetworks network, string networkUserId, string networkUserName, Dictionary<string, object> networkData, Dictionary<string, object> customData, bool sendNow)
 		{
-			Sent.Add(new Call("TrackConnect", network, networkUserId, networkUserName, networkData, customData, sendNow));
+			Sent.Add(new RecordedCall("TrackConnect", network, networkUserId, networkUserName, networkData, customData, sendNow));
 		}
 
 		public void TrackCSEvent(CSEventNames eventName, Dictionary<string, object> customData)
 		{
-			Sent.Add(new Call("TrackCSEvent", eventName, customData));
+			Sent.Add(new RecordedCall("TrackCSEvent", eventName, customData));
 		}
 
 		public void TrackAdEvent(AdEvents adEvent, AdTypes adType, string adNetwork, string location, string placement, List<EconomyWrapper> economyChanges, Dictionary<string, object> customData)
 		{
-			Sent.Add(new Call("TrackAdEvent", adEvent, adType, adNetwork, location, placement, economyChanges, customData));
+			Sent.Add(new RecordedCall("TrackAdEvent", adEvent, adType, adNetwork, location, placement, economyChanges, customData));
 		}
 
 		public void TrackCustomEvent(string eventName, Dictionary<string, object> customData, List<EconomyWrapper> economyChanges, bool sendNow)
 		{
-			Sent.Add(new Call("TrackCustomEvent", eventName, customData, economyChanges, sendNow));
+			Sent.Add(new RecordedCall("TrackCustomEvent", eventName, customData, economyChanges, sendNow));
 		}
 	}
 }

@@ -19,26 +19,8 @@ namespace Facebook.Unity
 
 	public sealed class FB
 	{
-		/// <summary>One call as the game made it: the SDK method's name and its arguments.</summary>
-		public sealed class Call
-		{
-			public readonly string Method;
-			public readonly object[] Args;
-
-			public Call(string method, params object[] args)
-			{
-				Method = method;
-				Args = args;
-			}
-
-			public override string ToString()
-			{
-				return Method + "(" + string.Join(", ", Args) + ")";
-			}
-		}
-
 		/// <summary>Every app event and purchase logged, oldest first.</summary>
-		public static readonly List<Call> Sent = new List<Call>();
+		public static readonly List<RecordedCall> Sent = new List<RecordedCall>();
 
 		private FB()
 		{
@@ -77,12 +59,12 @@ namespace Facebook.Unity
 
 		public static void LogAppEvent(string logEvent, float? valueToSum, Dictionary<string, object> parameters)
 		{
-			Sent.Add(new Call("LogAppEvent", logEvent, valueToSum, parameters));
+			Sent.Add(new RecordedCall("LogAppEvent", logEvent, valueToSum, parameters));
 		}
 
 		public static void LogPurchase(float logPurchase, string currency, Dictionary<string, object> parameters)
 		{
-			Sent.Add(new Call("LogPurchase", logPurchase, currency, parameters));
+			Sent.Add(new RecordedCall("LogPurchase", logPurchase, currency, parameters));
 		}
 
 		private static GraphResult GraphRequest(string query, HttpMethod method)

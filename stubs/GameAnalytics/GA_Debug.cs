@@ -8,11 +8,11 @@ namespace GameAnalyticsSDK.Events
 	public static class GA_Debug
 	{
 		/// <summary>Every log handed over, oldest first: Method "HandleLog", Args (logString, stackTrace, type).</summary>
-		public static readonly List<GameAnalytics.Call> Sent = new List<GameAnalytics.Call>();
+		public static readonly List<RecordedCall> Sent = new List<RecordedCall>();
 
 		public static void HandleLog(string logString, string stackTrace, LogType type)
 		{
-			Sent.Add(new GameAnalytics.Call("HandleLog", logString, stackTrace, type));
+			Sent.Add(new RecordedCall("HandleLog", logString, stackTrace, type));
 		}
 	}
 }

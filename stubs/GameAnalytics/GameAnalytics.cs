@@ -21,55 +21,37 @@ namespace GameAnalyticsSDK
 
 	public static class GameAnalytics
 	{
-		/// <summary>One call as the game made it: the SDK method's name and its arguments.</summary>
-		public sealed class Call
-		{
-			public readonly string Method;
-			public readonly object[] Args;
-
-			public Call(string method, params object[] args)
-			{
-				Method = method;
-				Args = args;
-			}
-
-			public override string ToString()
-			{
-				return Method + "(" + string.Join(", ", Args) + ")";
-			}
-		}
-
 		/// <summary>Every event sent, oldest first.</summary>
-		public static readonly List<Call> Sent = new List<Call>();
+		public static readonly List<RecordedCall> Sent = new List<RecordedCall>();
 
 		public static void NewDesignEvent(string eventName)
 		{
-			Sent.Add(new Call("NewDesignEvent", eventName));
+			Sent.Add(new RecordedCall("NewDesignEvent", eventName));
 		}
 
 		public static void NewDesignEvent(string eventName, float eventValue)
 		{
-			Sent.Add(new Call("NewDesignEvent", eventName, eventValue));
+			Sent.Add(new RecordedCall("NewDesignEvent", eventName, eventValue));
 		}
 
 		public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01, string progression02)
 		{
-			Sent.Add(new Call("NewProgressionEvent", progressionStatus, progression01, progression02));
+			Sent.Add(new RecordedCall("NewProgressionEvent", progressionStatus, progression01, progression02));
 		}
 
 		public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01, int score)
 		{
-			Sent.Add(new Call("NewProgressionEvent", progressionStatus, progression01, score));
+			Sent.Add(new RecordedCall("NewProgressionEvent", progressionStatus, progression01, score));
 		}
 
 		public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId)
 		{
-			Sent.Add(new Call("NewResourceEvent", flowType, currency, amount, itemType, itemId));
+			Sent.Add(new RecordedCall("NewResourceEvent", flowType, currency, amount, itemType, itemId));
 		}
 
 		public static void NewBusinessEventGooglePlay(string currency, int amount, string itemType, string itemId, string cartType, string receipt, string signature)
 		{
-			Sent.Add(new Call("NewBusinessEventGooglePlay", currency, amount, itemType, itemId, cartType, receipt, signature));
+			Sent.Add(new RecordedCall("NewBusinessEventGooglePlay", currency, amount, itemType, itemId, cartType, receipt, signature));
 		}
 	}
 }
