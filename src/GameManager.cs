@@ -296,12 +296,14 @@ public class GameManager
 
 	/// <summary>
 	/// Abilities: Nuke does this many shots' damage, Rage multiplies the damage, Focus adds this
-	/// critical chance (percent), Overdrive fires this many shots a second.
+	/// critical chance (percent), Overdrive fires this many shots a second; the auto-tap boost taps
+	/// this many times a second.
 	/// </summary>
 	public double NukeDamageMultiplier = 50;
 	public double RageDamageMultiplier = 2;
 	public double FocusCriticalChance = 50;
 	public double OverdriveShotsPerSecond = 10;
+	public double AutoTapShotsPerSecond = 5;
 
 	/// <summary>
 	/// Seconds a hero or pet shot flies, and a monster shot.
@@ -567,6 +569,7 @@ public class GameManager
 		}
 		BountyLevel++;
 		maxBountyLevelReached = Math.Max(maxBountyLevelReached, BountyLevel);
+		InventoryManager.Instance.UnlockAbilities();
 		bossReached = false;
 		monsterIndexSinglePlayer = 0;
 		InventoryManager.Instance.lifeRatioSinglePlayerMode = 0;

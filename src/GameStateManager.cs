@@ -485,6 +485,7 @@ public class GameStateManager
 		{
 			ability.charges = save.Keys.Contains("abilityCharges") ? Read(save["abilityCharges"], ability.ItemId, 0) : 0;
 		}
+		inventory.UnlockAbilities();
 
 		if (save.Keys.Contains("gemStacks"))
 		{

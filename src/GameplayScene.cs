@@ -47,9 +47,10 @@ public class GameplayScene : MonoBehaviour
 	/// </summary>
 	public Transform heroPosition;
 	/// <summary>
-	/// The gold counter (under the coins panel).
+	/// The gold and credits counters (under the coins panel).
 	/// </summary>
 	public UnityEngine.UI.Text goldText;
+	public UnityEngine.UI.Text creditsText;
 	public UnityEngine.UI.Text monsterNameText;
 	public UnityEngine.UI.Text monsterLifeText;
 	public UnityEngine.UI.Text heroLifeText;
@@ -1082,6 +1083,7 @@ public class GameplayScene : MonoBehaviour
 	private void InitStageParts()
 	{
 		goldText.transform.SetParent(coinsPanel.transform, false);
+		creditsText.transform.SetParent(coinsPanel.transform, false);
 		foreach (Component part in new Component[] { coinsPanel.transform, levelText, monsterNameText, monsterLifeText, heroLifeText, fightBossButton, bonusMonsterButton, bonusMessageText, hitEffect.transform, dialogBubble, nicknameInput, nicknameButton, tutorialPointer })
 		{
 			part.transform.SetParent(uiRoot, false);
@@ -1214,8 +1216,8 @@ public class GameplayScene : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The HUD: gold, the hero's life, the monster's name and life, the fight-boss button (once
-	/// the boss was reached, while the stage holds before it) and the bonus monster.
+	/// The HUD: gold and credits, the hero's life, the monster's name and life, the fight-boss
+	/// button (once the boss was reached, while the stage holds before it) and the bonus monster.
 	/// </summary>
 	private void RefreshStageTexts()
 	{
@@ -1225,6 +1227,7 @@ public class GameplayScene : MonoBehaviour
 		Monster monster = level != null ? level.GetCurrentMonster() : null;
 
 		goldText.text = CommonUtils.FormatNumber(inventory.totalGold);
+		creditsText.text = CommonUtils.FormatNumber(inventory.totalCredits);
 		heroLifeText.text = level != null ? string.Format("{0} {1}/{2}", Locale.GetString("LIFE_SHORT"), CommonUtils.FormatNumber(Math.Ceiling(inventory.currentLife)), CommonUtils.FormatNumber(Math.Ceiling(inventory.totalLife))) : "";
 		bool monsterShown = monster != null && monster.IsAlive;
 		monsterNameText.text = monsterShown ? Locale.GetString(monster.monsterName) : "";

@@ -15,6 +15,7 @@ public class Hero
 
 	private float autoAttackTimer;
 	private float autoFireTimer;
+	private float autoTapTimer;
 
 	/// <summary>
 	/// Makes one figure per weapon skeleton; each holds the gun art of its weapons (normal and
@@ -203,8 +204,8 @@ public class Hero
 	}
 
 	/// <summary>
-	/// The hero's auto attack (shots a second from the heroAutoAttack skill) and Overdrive's rapid
-	/// fire.
+	/// The hero's auto attack (shots a second from the heroAutoAttack skill), Overdrive's rapid
+	/// fire and the auto-tap boost's taps.
 	/// </summary>
 	public void Update(float delta)
 	{
@@ -225,6 +226,16 @@ public class Hero
 			if (autoFireTimer >= 1 / GameManager.Instance.OverdriveShotsPerSecond)
 			{
 				autoFireTimer = 0;
+				Shoot();
+			}
+		}
+
+		if (InventoryManager.Instance.AutoTapBoostActive)
+		{
+			autoTapTimer += delta;
+			if (autoTapTimer >= 1 / GameManager.Instance.AutoTapShotsPerSecond)
+			{
+				autoTapTimer = 0;
 				Shoot();
 			}
 		}

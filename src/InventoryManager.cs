@@ -1052,6 +1052,18 @@ public class InventoryManager
 		}
 	}
 
+	/// <summary>
+	/// Each ability opens at its level of GameDesign/featureUnlocks (the ability id is the feature),
+	/// from the highest bounty level reached, which the save keeps.
+	/// </summary>
+	public void UnlockAbilities()
+	{
+		foreach (Ability ability in abilities)
+		{
+			ability.IsUnlocked = GameManager.Instance.IsFeatureUnlocked(ability.ItemId);
+		}
+	}
+
 	#endregion
 
 	#region Boost activation

@@ -95,6 +95,48 @@ public class StageTests
 		Assert.Contains("goldText: " + CommonUtils.FormatNumber(gold + drop), HostCommands.Execute("show"));
 	}
 
+	[Fact]
+	public void NukeOpensAtItsLevel_ItHitsTheMonster_ThenItCoolsDown()
+	{
+		TestGame.Start(null, false);
+		PlayIntro();
+		int level = GameManager.Instance.GetFeatureUnlockLevel("Nuke");
+		Assert.True(GameManager.Instance.BountyLevel < level);
+		Assert.False(Nuked());
+
+		TapUntil(() => GameManager.Instance.BountyLevel == level);
+		Assert.True(Nuked());
+		Assert.False(Nuked());
+	}
+
+	[Fact]
+	public void TheAutoTapBoostShootsTheMonsterWithNoTap()
+	{
+		TestGame.Start(null, false);
+		PlayIntro();
+		Monster monster = GameManager.Instance.currentLevel.GetCurrentMonster();
+		double life = monster.currentLife;
+		Engine.Advance(1f);
+		double lostWithoutBoost = life - monster.currentLife;
+
+		HostCommands.Execute("InventoryManager.ActivateAutoTapBoost 1");
+		life = monster.currentLife;
+		Engine.Advance(1f);
+		Assert.True(life - monster.currentLife > lostWithoutBoost + InventoryManager.Instance.currentWeapon.Damage);
+	}
+
+	/// <summary>
+	/// Whether GameplayScene.OnAbility Nuke killed the next monster that comes (a fresh one: at
+	/// these levels the blast is more than its life).
+	/// </summary>
+	static bool Nuked()
+	{
+		Until(() => GameManager.Instance.currentLevel.GetCurrentMonster() != null && GameManager.Instance.currentLevel.GetCurrentMonster().IsAlive, 5);
+		Monster monster = GameManager.Instance.currentLevel.GetCurrentMonster();
+		HostCommands.Execute("GameplayScene.OnAbility Nuke");
+		return !monster.IsAlive;
+	}
+
 	/// <summary>
 	/// Through the intro to the first stage after it.
 	/// </summary>

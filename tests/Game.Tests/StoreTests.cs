@@ -41,10 +41,12 @@ public class StoreTests
 	public void ACreditsChestPurchaseSpendsCreditsAndAddsItsItems()
 	{
 		OpenStore(1000);
+		Assert.Contains("creditsText: 1,000", HostCommands.Execute("show"));
 		HostCommands.Execute("StoreScreen.OnMysteryChestPressed");
 		HostCommands.Execute("ChestConfirmation.OnYESButton");
 
 		Assert.Equal(1000 - StoreManager.Instance.mysteryChestCost, (double)InventoryManager.Instance.totalCredits);
+		Assert.Contains("creditsText: " + CommonUtils.FormatNumber(1000 - StoreManager.Instance.mysteryChestCost), HostCommands.Execute("show"));
 		OpenChestScreen screen = GameplayScene.Instance.openMysteryChestScreen;
 		List<BonusObject> items = OpenedChestItems(screen);
 		// Its first slot is equipment, which flies to the inventory (as gems do) before it counts.
