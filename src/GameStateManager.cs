@@ -221,6 +221,7 @@ public class GameStateManager
 			entry["level"] = upgradable.GetRealCurrentLevel();
 			entry["duplicates"] = upgradable.duplicates;
 			entry["skillPointsToCollect"] = upgradable.skillPointsToCollect;
+			entry["legendary"] = upgradable.isLegendary;
 			JsonData gems = new JsonData();
 			gems.SetJsonType(JsonType.Array);
 			foreach (Gem gem in upgradable.gemsNormalMode)
@@ -274,9 +275,21 @@ public class GameStateManager
 			}
 		}
 		save["itemBlessings"] = itemBlessings;
+		// Progress: the unlocked portraits and whether each was viewed.
+		JsonData avatars = new JsonData();
+		avatars.SetJsonType(JsonType.Array);
+		foreach (ProfileAvatarManager.SaveInfo info in GraphicsManager.Instance.avatars.ComputeSaveData())
+		{
+			JsonData entry = new JsonData();
+			entry["id"] = info.id;
+			entry["viewed"] = info.viewed;
+			avatars.Add(entry);
+		}
+		save["avatars"] = avatars;
 
 		// Cloud: settings, cloud save, and what the cloud save shows of this save.
 		save["notificationsEnabled"] = NotificationsManager.Instance.ApplicationNotificationsEnabled;
+		save["locale"] = Locale.GetCurrentLocale();
 		save["cloudSaveEnabled"] = CloudSaveManager.Instance.Enabled;
 		save["cloudSyncedAt"] = CloudSaveManager.Instance.SyncedSaveTime.ToBinary().ToString();
 		save["deviceName"] = DravaRio.TPDeviceInfo.DeviceModel;
@@ -516,6 +529,7 @@ public class GameStateManager
 				item.currentLevel = (int)entry["level"];
 				item.duplicates = (int)entry["duplicates"];
 				item.skillPointsToCollect = (int)entry["skillPointsToCollect"];
+				item.isLegendary = Read(entry, "legendary", false);
 				for (int slot = 0; slot < entry["gems"].Count && slot < item.gemsNormalMode.Count; slot++)
 				{
 					Gem gem = inventory.gems.Find(x => x.ItemId == (string)entry["gems"][slot]);
@@ -545,11 +559,23 @@ public class GameStateManager
 			BlessingData data = entry == null ? null : inventory.blessings.blessings.Find(x => x.id == (string)entry["id"]);
 			upgradable.SetBlessing(data == null ? null : new Blessing(data, (BlessingData.Type)Enum.Parse(typeof(BlessingData.Type), (string)entry["type"])), false);
 		}
+		// Progress: the unlocked portraits, before UpdateUnlockStatus applies them.
+		ProfileAvatarManager avatars = GraphicsManager.Instance.avatars;
+		avatars.saveData.Clear();
+		for (int i = 0; save.Keys.Contains("avatars") && i < save["avatars"].Count; i++)
+		{
+			ProfileAvatarManager.SaveInfo info = new ProfileAvatarManager.SaveInfo();
+			info.id = (string)save["avatars"][i]["id"];
+			info.viewed = (bool)save["avatars"][i]["viewed"];
+			avatars.saveData.Add(info);
+		}
+		avatars.UpdateUnlockStatus();
 
 		// Cloud
 		CloudSaveManager.Instance.Enabled = Read(save, "cloudSaveEnabled", false);
 		CloudSaveManager.Instance.SyncedSaveTime = DateTime.FromBinary(long.Parse(Read(save, "cloudSyncedAt", "0")));
 		NotificationsManager.Instance.ApplicationNotificationsEnabled = Read(save, "notificationsEnabled", false);
+		Locale.SetLocale(Read(save, "locale", ""));
 
 		// News
 		NewsManager news = NewsManager.Instance;

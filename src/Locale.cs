@@ -152,4 +152,14 @@ public static class Locale
 		currentLocale = (currentLocale + 1) % locales.Count;
 		NotificationCenter.PostNotification("localeChanged");
 	}
+
+	/// <summary>
+	/// Switches to the named language column (the saved one); a name not in the table gives the
+	/// first.
+	/// </summary>
+	public static void SetLocale(string locale)
+	{
+		Load();
+		currentLocale = System.Math.Max(0, locales.IndexOf(locale));
+	}
 }

@@ -36,4 +36,30 @@ public class StartTests
 		Assert.Equal(1234, (double)InventoryManager.Instance.totalGold);
 		Assert.Contains("label: Level 4", HostCommands.Execute("show"));
 	}
+
+	[Fact]
+	public void TheLanguageLegendaryItemsAndUnlockedPortraitsComeBackAtTheNextStart()
+	{
+		string data = TestGame.NewDataFolder();
+		TestGame.Start(data);
+		try
+		{
+			HostCommands.Execute("click settingsButton");
+			HostCommands.Execute("SettingsWindow.OnLanguageButton");
+			HostCommands.Execute("CheatsWindow_v2.OnSetAllLegendary");
+			HostCommands.Execute("CheatsWindow_v2.UnlockRandomAvatar");
+			Engine.Pause(true);
+			// A new process starts in the first language.
+			Locale.SetLocale("en_US");
+
+			TestGame.Start(data);
+			Assert.Contains("label: Nivel 1", HostCommands.Execute("show"));
+			Assert.True(InventoryManager.Instance.currentWeapon.isLegendary);
+			Assert.Contains(GraphicsManager.Instance.avatars.GetAllAvatars(), x => x.unlocked && x.category != ProfileAvatar.Category.Armor);
+		}
+		finally
+		{
+			Locale.SetLocale("en_US");
+		}
+	}
 }
