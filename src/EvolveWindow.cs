@@ -87,6 +87,8 @@ public class EvolveWindow : ModalWindow
 
 		EvolveCompleteWindow.startStage = startStage;
 		EvolveCompleteWindow.endStage = game.evolutionStage;
+		// The confirmation closes first: its hide clip would not run under the hidden window.
+		evolveConfirmation.gameObject.SetActive(false);
 		gameObject.SetActive(false);
 		// Over the HUD, under the chest screen that it opens.
 		evolveComplete.transform.SetAsLastSibling();

@@ -46,6 +46,7 @@ public class FugitiveEntryView : MonoBehaviour
         // height rather than the unscaled prefab height.
         size.y = scaler.localScale.y * scaler.rect.height;
         thisRect.sizeDelta = size;
+        actionBtn.onClick.AddListener(OnAction);
     }
 
     public void Populate(Fugitive fugitive, RetentionScreen parent)

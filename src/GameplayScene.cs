@@ -167,6 +167,14 @@ public class GameplayScene : MonoBehaviour
 		// The HUD's settings button opens the settings window.
 		settingsButton.transform.SetParent(uiRoot, false);
 		settingsButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(settingsWindow.OnShow);
+		// The cloud save window's texts inside the mode that shows them; the GDPR screen's text
+		// inside its text panel, hidden until a text opens.
+		CloudSaveWindow cloud = cloudSaveWindow;
+		NestStoreParts(cloud.enabledParent, cloud.timestamp.transform);
+		NestStoreParts(cloud.conflictParent, cloud.remoteSaveDevice.transform, cloud.remoteSaveTime.transform, cloud.remoteSaveStage.transform, cloud.remoteSaveLevel.transform, cloud.localSaveDevice.transform, cloud.localSaveTime.transform, cloud.localSaveStage.transform, cloud.localSaveLevel.transform);
+		GDPRScreen gdpr = Resources.Load<GDPRScreen>("Hud/GDPRScreen");
+		NestStoreParts(gdpr.textPanel, gdpr.textTitle.transform, gdpr.contentParent, gdpr.scrollRect.transform);
+		gdpr.textPanel.SetActive(false);
 		// The HUD's guild button opens the guilds; its badge carries the count.
 		guildButton.transform.SetParent(uiRoot, false);
 		guildButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnGuildButton);
@@ -887,6 +895,12 @@ public class GameplayScene : MonoBehaviour
 		FugitiveEntryView fugitive = Resources.Load<FugitiveEntryView>("Hud/Retention/FugitiveEntry");
 		retention.fugitiveThumb = fugitive.gameObject;
 		NestStoreParts(fugitive.actionBtn.gameObject, fugitive.actionLabel.transform);
+		// The portrait sits in its own frame, which past days hide.
+		GameObject portraitFrame = new GameObject("portraitFrame", typeof(RectTransform));
+		portraitFrame.transform.SetParent(fugitive.transform, false);
+		NestStoreParts(portraitFrame, fugitive.monsterPortrait.transform);
+		AddLabel(fugitive.claimed.transform, Locale.GetString("CLAIMED"));
+		fugitive.claimed.SetActive(false);
 	}
 
 	/// <summary>
@@ -949,7 +963,8 @@ public class GameplayScene : MonoBehaviour
 		AddLabel(evolveDetailsWindow.closeButton, Locale.GetString("CLOSE"));
 
 		// The item panel's blessing button is its blessing section's child "Button", holding its
-		// label. The blessing screen is made when the button opens it.
+		// label; the blessing's texts and icon sit in the section's active group. The blessing
+		// screen is made when the button opens it.
 		ObjectDetailsBlessing blessing = objectDetailsWindow.blessingPanel;
 		DestroyImmediate(blessing.blessingsScreen.gameObject);
 		blessing.blessingsScreen = null;
@@ -957,6 +972,7 @@ public class GameplayScene : MonoBehaviour
 		blessing.blessingButton = blessing.transform.Find("Button").gameObject;
 		blessing.blessingButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(blessing.OnButtonPressed);
 		NestStoreParts(blessing.blessingButton, blessing.buttonLabel.transform);
+		NestStoreParts(blessing.activeParent, blessing.rarity.transform, blessing.effect.transform, blessing.onEquipped.transform, blessing.skillIcon.transform);
 
 		SkillDescription skill = skillDescriptionWindow;
 		skill.transform.SetParent(uiRoot, false);

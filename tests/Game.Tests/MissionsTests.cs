@@ -77,6 +77,31 @@ public class MissionsTests
 	}
 
 	[Fact]
+	public void TheDailyListsFightButtonStartsTheFugitiveFight()
+	{
+		TestGame.Start(SavedGame(1, 10));
+		Until(() => NetworkWatcher.Instance.hasInternet);
+		HostCommands.Execute("click retentionButton");
+		HostCommands.Execute("click fugitiveButton");
+		Assert.Equal("", HostCommands.Execute("click actionBtn"));
+		Assert.Equal(GameMode.SpecialEvent, GameManager.Instance.currentGameMode);
+	}
+
+	[Fact]
+	public void AfterAClaimTheDailyListKeepsTheClaimedDay()
+	{
+		TestGame.Start(SavedGame(1, 10));
+		Until(() => NetworkWatcher.Instance.hasInternet);
+		Engine.Run(() => FugitiveManager.Instance.OnTodaysFugitiveKilled());
+		HostCommands.Execute("click retentionButton");
+		HostCommands.Execute("click fugitiveButton");
+		string shown = HostCommands.Execute("show");
+		Assert.Equal(28, shown.Split("FugitiveEntry(Clone)").Length - 1);
+		Assert.Contains("dayLabel: DAY 1", shown);
+		Assert.True(RetentionScreen.Instance.fugitiveContainer.GetChild(0).GetComponent<FugitiveEntryView>().claimed.activeInHierarchy);
+	}
+
+	[Fact]
 	public void TheRetentionScreenClosesOffline_AndDoesNotOpen()
 	{
 		TestGame.Start(SavedGame(1, 1));

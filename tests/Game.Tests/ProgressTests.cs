@@ -147,6 +147,27 @@ public class ProgressTests
 	}
 
 	[Fact]
+	public void AnUnblessedItemsPanelShowsNoBlessing()
+	{
+		StartAtLevel(25);
+		Inventory.TotalShards = 50;
+		Run("CheatsWindow_v2.OnUnlockItems", "click weaponsButton", "click \"" + Inventory.currentWeapon.ItemId + "/upgradeCostLabel\"", "wait 0.5", "click blessingPanel/Button", "BlessingScreen.OnCommonRoll", "BlessingScreen.OnCloseButton", "ObjectDetails.OnTap");
+		Run("click \"Fire Weapon 1/upgradeCostLabel\"", "wait 0.5");
+		Assert.DoesNotContain("rarity:", HostCommands.Execute("show"));
+	}
+
+	[Fact]
+	public void ASecondEvolutionInTheSameSessionRaisesTheStageAgain()
+	{
+		StartAtLevel(10);
+		string[] evolve = { "click evolveButton", "click evolveWindow/evolveButton", "wait 0.5", "EvolveConfirmationWindow.OnYESButton", "wait 0.5" };
+		Run(evolve);
+		Game.BountyLevel = 10;
+		Run(evolve);
+		Assert.Equal(3, Game.evolutionStage);
+	}
+
+	[Fact]
 	public void EvolvingRaisesTheEvolutionStageAndGrantsItsChests()
 	{
 		StartAtLevel(9);
