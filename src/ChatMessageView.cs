@@ -42,7 +42,7 @@ public class ChatMessageView : MonoBehaviour {
 
         var guild = GuildManager.Instance.activeGuild;
         if(guild != null) {
-            var member = guild.members.Find(x => x.userID == cm.userId);
+            var member = guild.GetMemberById(cm.userId);
             if(member != null) {
                 // The player's own messages use local profile data rather than the guild member
                 // record.

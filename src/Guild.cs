@@ -151,9 +151,12 @@ public class Guild
 		return members.Find(x => x.role == GuildMember.Role.Leader);
 	}
 
+	/// <summary>
+	/// The member of that player's user id, as a chat message names its sender.
+	/// </summary>
 	public GuildMember GetMemberById(string memberId)
 	{
-		return members.Find(x => x.id == memberId);
+		return members.Find(x => x.userID == memberId);
 	}
 
 	/// <summary>

@@ -244,19 +244,21 @@ public class MultiplayerManager
 	}
 
 	/// <summary>
-	/// Damage per second of an arena minion: the hero's life (armor) over arenaSecondsToKillHero.
+	/// Damage per second of an arena minion: the hero's arena reference life (armor, without skill
+	/// points) over arenaSecondsToKillHero.
 	/// </summary>
 	public double calculateBaseDPSForArena()
 	{
-		return InventoryManager.Instance.currentArmor.Life / arenaSecondsToKillHero;
+		return InventoryManager.Instance.currentArmor.GetPowerValueForArenaReference(false) / arenaSecondsToKillHero;
 	}
 
 	/// <summary>
-	/// Life of an arena minion: arenaShotsPerMonster shots of the current weapon.
+	/// Life of an arena minion: arenaShotsPerMonster shots of the current weapon's arena reference
+	/// damage (without skill points).
 	/// </summary>
 	public double calculateBaseLifeForArena()
 	{
-		return InventoryManager.Instance.currentWeapon.Damage * arenaShotsPerMonster;
+		return InventoryManager.Instance.currentWeapon.GetPowerValueForArenaReference(false) * arenaShotsPerMonster;
 	}
 
 	/// <summary>

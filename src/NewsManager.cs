@@ -272,9 +272,10 @@ public class NewsManager : MonoBehaviour
 
 					// remove the previously marked objects
 					localToRemove.ForEach(x => {
-						// Each dropped item's cached image is deleted before the item leaves the
-						// list.
-						GraphicsManager.Instance.SaveLocalNewsfeedImage(x.textureAddress, null);
+						// Each dropped item's cached image, if it has one, is deleted before the
+						// item leaves the list.
+						if (!string.IsNullOrEmpty(x.textureAddress))
+							GraphicsManager.Instance.SaveLocalNewsfeedImage(x.textureAddress, null);
 						news.Remove(x);
 					});
 

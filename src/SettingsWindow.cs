@@ -209,6 +209,10 @@ public class SettingsWindow : ModalWindow {
 	public void OnMusicButton() {
 		SoundManager.Instance.PlayInterfaceTapSound();
 		GameManager.Instance.musicVolume = (GameManager.Instance.musicVolume + 1) % 4;
+		// PlayMusic does nothing at 0, so Off stops the music; the next setting starts it again.
+		if(GameManager.Instance.musicVolume == 0) {
+			SoundManager.Instance.StopMusic();
+		}
 		SoundManager.Instance.PlayMusic();
 		UpdateButtons();
 	}

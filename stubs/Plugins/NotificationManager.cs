@@ -1,5 +1,6 @@
 // Stand-in for the local-notification plugin's NotificationManager (the native Android/iOS plugin is not
-// available here). It keeps the list of scheduled notifications instead of handing them to the system.
+// available here). It keeps the list of scheduled notifications instead of handing them to the system,
+// and prints a log line for each one scheduled or cancelled.
 // Android shows local notifications without asking, so the app counts as registered from the start.
 using System;
 using System.Collections.Generic;
@@ -39,11 +40,15 @@ public static class NotificationManager
 	{
 		CancelLocalNotification(id);
 		Pending.Add(new Scheduled(id, title, text, DateTime.Now.AddSeconds(delaySeconds)));
+		UnityEngine.Debug.Log("[NotificationManager] Scheduled " + id + " in " + delaySeconds + " s");
 	}
 
 	public static void CancelLocalNotification(string id)
 	{
-		Pending.RemoveAll(n => n.Id == id);
+		if (Pending.RemoveAll(n => n.Id == id) > 0)
+		{
+			UnityEngine.Debug.Log("[NotificationManager] Cancelled " + id);
+		}
 	}
 
 	public static void RegisterForNotifications()

@@ -31,9 +31,10 @@ namespace UnityEngine
 		public static string dataPath { get { return Engine.DataPath; } }
 		public static string version { get { return Engine.Version; } }
 
-		// Nothing is opened here; the url is recorded in Engine.OpenedUrls.
+		// Nothing is opened here; the url is printed as a log line and recorded in Engine.OpenedUrls.
 		public static void OpenURL(string url)
 		{
+			Debug.Log("[Application] OpenURL " + url);
 			lock (Engine.OpenedUrls)
 			{
 				Engine.OpenedUrls.Add(url);

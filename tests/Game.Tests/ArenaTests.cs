@@ -138,6 +138,22 @@ public class ArenaTests
 		Assert.Equal(credits + 500, (double)InventoryManager.Instance.totalCredits);
 	}
 
+	[Fact]
+	public void SkillPointsLeaveTheArenaMonstersLifeAsItIsWithout()
+	{
+		StartAtArena(TestGame.NewDataFolder());
+		double life = MultiplayerManager.Instance.calculateBaseLifeForArena();
+		InventoryManager.Instance.skillPoints = 1;
+		HostCommands.Execute("click skillsButton");
+		HostCommands.Execute("SkillsScreen.OnAddAttackPoint");
+		Assert.Equal(1, InventoryManager.Instance.skillPointsAssigned[(int)SkillType.Attack]);
+
+		HostCommands.Execute("click arenaButton");
+		HostCommands.Execute("click playButton");
+		Assert.Equal(GameMode.Tournament, GameManager.Instance.currentGameMode);
+		Assert.Equal(life, MultiplayerManager.Instance.GetArenaMonsterLife(), 6);
+	}
+
 	/// <summary>
 	/// A new game past the intro, at a level that opens the arena and the events, logged in, with
 	/// the tournament fetched; the arena window open.

@@ -29,10 +29,13 @@ public class CloudTests
 		Assert.Equal("Low", soundLabel.text);
 		Assert.Equal("interface_tap", GameObject.Find("AudioSourceSFX").GetComponent<AudioSource>().lastPlayedClip.name);
 
+		AudioSource music = GameObject.Find("AudioSourceMusic").GetComponent<AudioSource>();
+		Assert.True(music.isPlaying);
 		HostCommands.Execute("SettingsWindow.OnMusicButton");
 		Assert.Equal(0, GameManager.Instance.musicVolume);
+		Assert.False(music.isPlaying);
 		HostCommands.Execute("SettingsWindow.OnMusicButton");
-		Assert.True(GameObject.Find("AudioSourceMusic").GetComponent<AudioSource>().isPlaying);
+		Assert.True(music.isPlaying);
 
 		try
 		{

@@ -51,6 +51,27 @@ public class NewsTests
 	}
 
 	[Fact]
+	public void ASyncThatDropsAnItemWithoutAnImageKeepsSyncing()
+	{
+		AddNews("id=noimage&title=No+image");
+		AddNews("id=kept&title=Kept");
+		TestGame.Start();
+		GameManager.Instance.maxBountyLevelReached = GameManager.Instance.GetFeatureUnlockLevel("news");
+		Until(() => NewsManager.Instance.news.Exists(x => x.id == "noimage"));
+
+		lock (TestGame.Server.State)
+		{
+			TestGame.Server.State.Area<NewsState>().Items.RemoveAll(x => (string)x["id"] == "noimage");
+		}
+		Engine.Run(NewsManager.Instance.InvalidateToCStamp);
+		Until(() => !NewsManager.Instance.news.Exists(x => x.id == "noimage"));
+		AddNews("id=later&title=Later");
+		Engine.Run(NewsManager.Instance.InvalidateToCStamp);
+		Until(() => NewsManager.Instance.news.Exists(x => x.id == "later"));
+		Assert.Contains(NewsManager.Instance.news, x => x.id == "kept");
+	}
+
+	[Fact]
 	public void ADlcPackOfAHigherVersionDownloadsAndRegisters_ALowerVersionDoesNot()
 	{
 		FirebaseStorage.LocalRoot = TestGame.NewDataFolder();
