@@ -73,14 +73,6 @@ public class Ability : InventoryObject
 	}
 
 	/// <summary>
-	/// Seconds left of the ability's effect.
-	/// </summary>
-	public double GetRemainingDuration()
-	{
-		return remainingDuration;
-	}
-
-	/// <summary>
 	/// The duration of one activation; the ability duration boost doubles it.
 	/// </summary>
 	public double GetActiveDuration()

@@ -25,11 +25,6 @@ public class GameEventsManager
 		}
 	}
 
-	public static void ResetInstance()
-	{
-		_instance = null;
-	}
-
 	public GameEvent currentEvent;
 	public GameEvent previousEvent;
 	public bool forceRefresh;

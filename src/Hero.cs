@@ -29,7 +29,6 @@ public class Hero
 				GameObject figure = new GameObject("hero_" + heroGraphicalObjects.Count);
 				figure.SetActive(false);
 				HeroGraphicalObject graphics = figure.AddComponent<HeroGraphicalObject>();
-				graphics.skeletonDataName = "hero_" + heroGraphicalObjects.Count;
 				heroGraphicalObjects.Add(graphics);
 			}
 			Spine.Skeleton skeleton = heroGraphicalObjects[weapon.skeletonIndex].GetSpineSkeleton();
@@ -39,13 +38,11 @@ public class Hero
 	}
 
 	/// <summary>
-	/// Shows the equipped weapon and armor on the hero: the weapon's skeleton, with the armor as
-	/// its skin.
+	/// Shows the equipped weapon on the hero: the weapon's skeleton.
 	/// </summary>
 	public void UpdateCurrentEquipment()
 	{
 		Weapon weapon = InventoryManager.Instance.currentWeapon;
-		Armor armor = InventoryManager.Instance.currentArmor;
 		if (weapon == null || weapon.skeletonIndex >= heroGraphicalObjects.Count)
 		{
 			return;
@@ -56,7 +53,6 @@ public class Hero
 			heroGraphicalObjects[i].gameObject.SetActive(i == weapon.skeletonIndex);
 		}
 		GraphicalObject = heroGraphicalObjects[weapon.skeletonIndex];
-		GraphicalObject.skin = armor != null ? armor.modelName : null;
 		GraphicalObject.PlayAnimation("idle");
 	}
 

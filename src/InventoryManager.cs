@@ -149,7 +149,6 @@ public class InventoryManager
 	public DateTime goldBoostExpiry
 	{
 		get { return goldBoostExpiryDate; }
-		set { goldBoostExpiryDate = value; }
 	}
 
 	public bool AutoTapBoostActive

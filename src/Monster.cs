@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A monster of a stage: its row of the monster table, its figure, and the level and type the
-/// stage gives it when it comes up.
+/// A monster of a stage: its name and element from the monster table, its figure, and the level
+/// and type the stage gives it when it comes up.
 /// </summary>
 public class Monster
 {
@@ -21,17 +21,11 @@ public class Monster
 	private float attackTimer;
 
 	/// <summary>
-	/// The monster's row of the monster table.
-	/// </summary>
-	public CSVData parameters;
-
-	/// <summary>
 	/// Reads the monster's row: its name and its element (column "element", an ElementType name;
 	/// none when empty).
 	/// </summary>
 	public void LoadMonster(CSVData data)
 	{
-		parameters = data;
 		monsterName = data["monsterName"];
 		monsterElement = ElementType.None;
 		string element = data["element"];

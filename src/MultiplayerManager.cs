@@ -26,11 +26,6 @@ public class MultiplayerManager
 		}
 	}
 
-	public static void ResetInstance()
-	{
-		_instance = null;
-	}
-
 	public MultiplayerManager()
 	{
 		LoadGameDesignData();

@@ -4,9 +4,6 @@
 /// </summary>
 public class SpineGraphicalObject : TBGraphicalObject
 {
-	public string skeletonDataName;
-	public string skin;
-
 	private Spine.Skeleton skeleton;
 
 	public Spine.Skeleton GetSpineSkeleton()

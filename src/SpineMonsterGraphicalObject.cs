@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A monster's figure: made hidden from its skeleton and skin names (or from a downloaded prefab),
+/// A monster's figure: made hidden, named after its skeleton (or from a downloaded prefab),
 /// shown by the stage when the monster spawns.
 /// </summary>
 public class SpineMonsterGraphicalObject : SpineGraphicalObject
@@ -10,8 +10,6 @@ public class SpineMonsterGraphicalObject : SpineGraphicalObject
 	{
 		GameObject go = new GameObject(skeletonDataName);
 		SpineMonsterGraphicalObject monster = go.AddComponent<SpineMonsterGraphicalObject>();
-		monster.skeletonDataName = skeletonDataName;
-		monster.skin = skin;
 		go.SetActive(false);
 		return monster;
 	}
@@ -19,7 +17,6 @@ public class SpineMonsterGraphicalObject : SpineGraphicalObject
 	public static SpineMonsterGraphicalObject CreateMonsterGraphicalObject(SpineMonsterGraphicalObject template, string skin)
 	{
 		SpineMonsterGraphicalObject monster = Instantiate(template);
-		monster.skin = skin;
 		monster.gameObject.SetActive(false);
 		return monster;
 	}

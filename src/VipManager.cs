@@ -60,11 +60,6 @@ public class VipManager
 		return level;
 	}
 
-	public int GetVipLevelCount()
-	{
-		return Levels.Count;
-	}
-
 	public long GetPointsForVipLevel(int vipLevel)
 	{
 		return Levels[vipLevel - 1].IntValue("points");

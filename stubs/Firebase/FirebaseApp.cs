@@ -30,11 +30,6 @@ namespace Firebase
 
 	public sealed class InitializationException : Exception
 	{
-		internal InitializationException(InitResult result, string message) : base(message)
-		{
-			InitResult = result;
-		}
-
 		public InitResult InitResult { get; private set; }
 	}
 }

@@ -98,7 +98,7 @@ public class BossHuntServerState
 ///   POST /guilds/boss_hunt/kill - the caller's boss kill, with a fight available: the hunt.
 ///   POST /guilds/boss_hunt/difficulty (difficulty 1..MaxTier) - the leader's: the current hunt
 ///       and the next ones take that tier (lives taken stay taken): the hunt.
-///   GET /guilds/boss_hunt/rewards - [{tier, lives, reward_percentage, shards, offering_tier}].
+///   GET /guilds/boss_hunt/rewards - [{tier, shards}].
 ///   POST /profile/boss_hunt/buy_fight, /profile/boss_hunt/watch_ad - a fight now (the client
 ///       pays), or an ad that brings the next free fight nearer: the timer.
 ///   POST /profile/blessing_rewards/claim - {rewards: [{hunt_id, tier, shards, offerings}]}, each
@@ -443,10 +443,7 @@ public class BossHuntEndpoints : IServerArea
 		{
 			JsonData entry = new JsonData();
 			entry["tier"] = tier;
-			entry["lives"] = LivesPerTier * tier;
-			entry["reward_percentage"] = RewardPercentage(tier);
 			entry["shards"] = RewardShards(tier);
-			entry["offering_tier"] = tier;
 			list.Add(entry);
 		}
 		return ServerResponse.Json(list);

@@ -57,8 +57,6 @@ namespace UnityEngine.Purchasing
 			m_Products = products;
 		}
 
-		public Product[] all { get { return m_Products.ToArray(); } }
-
 		public Product WithID(string id)
 		{
 			return m_Products.Find(p => p.definition.id == id);

@@ -17,14 +17,6 @@ namespace UnityEngine.EventSystems
 				m_EventSystems.RemoveAll(e => e == null);
 				return m_EventSystems.Count > 0 ? m_EventSystems[0] : null;
 			}
-			set
-			{
-				m_EventSystems.Remove(value);
-				if (value != null)
-				{
-					m_EventSystems.Insert(0, value);
-				}
-			}
 		}
 
 		public GameObject currentSelectedGameObject

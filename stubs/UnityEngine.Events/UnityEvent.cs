@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events.UnityEvent and UnityEvent<T0> (the Unity engine is not available here).
+// Stand-in for UnityEngine.Events.UnityEvent (the Unity engine is not available here).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -17,45 +17,12 @@ namespace UnityEngine.Events
 			listeners.Remove(call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		public void Invoke()
 		{
 			// A copy, so listeners may add or remove listeners while being called.
 			foreach (UnityAction call in listeners.ToArray())
 			{
 				call();
-			}
-		}
-	}
-
-	public class UnityEvent<T0>
-	{
-		private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-		public void AddListener(UnityAction<T0> call)
-		{
-			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
-		public void Invoke(T0 arg0)
-		{
-			foreach (UnityAction<T0> call in listeners.ToArray())
-			{
-				call(arg0);
 			}
 		}
 	}

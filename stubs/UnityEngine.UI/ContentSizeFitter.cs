@@ -12,7 +12,6 @@ namespace UnityEngine.UI
 			PreferredSize
 		}
 
-		public FitMode horizontalFit { get; set; }
 		public FitMode verticalFit { get; set; }
 	}
 }

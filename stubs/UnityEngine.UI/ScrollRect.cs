@@ -20,7 +20,6 @@ namespace UnityEngine.UI
 				}
 				return m_Viewport;
 			}
-			set { m_Viewport = value; }
 		}
 
 		public RectTransform content
@@ -33,7 +32,6 @@ namespace UnityEngine.UI
 				}
 				return m_Content;
 			}
-			set { m_Content = value; }
 		}
 
 		// No layout runs here, so the position is kept as set; 1 is the top.

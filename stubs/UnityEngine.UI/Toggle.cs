@@ -1,18 +1,11 @@
 // Stand-in for UnityEngine.UI.Toggle (the Unity engine is not available here).
-using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
 	public class Toggle : Selectable
 	{
-		public class ToggleEvent : UnityEvent<bool>
-		{
-		}
-
 		private bool m_IsOn;
 		private ToggleGroup m_Group;
-
-		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
 		// Setting the group registers the toggle in it, as the scene's wiring does in Unity.
 		public ToggleGroup group
@@ -51,7 +44,6 @@ namespace UnityEngine.UI
 				{
 					m_Group.NotifyToggleOn(this);
 				}
-				onValueChanged.Invoke(m_IsOn);
 			}
 		}
 

@@ -28,10 +28,5 @@ namespace UnityEngine
 		{
 			return position;
 		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			return position;
-		}
 	}
 }

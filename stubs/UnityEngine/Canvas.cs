@@ -1,20 +1,10 @@
-// Stand-in for UnityEngine.Canvas (the Unity engine is not available here). Nothing is drawn; before each
-// frame's end (and on ForceUpdateCanvases) willRenderCanvases is raised, where UI layout can update.
+// Stand-in for UnityEngine.Canvas (the Unity engine is not available here). Nothing is drawn.
 namespace UnityEngine
 {
 	public sealed class Canvas : Behaviour
 	{
-		public delegate void WillRenderCanvases();
-
-		public static event WillRenderCanvases willRenderCanvases;
-
 		public static void ForceUpdateCanvases()
 		{
-			WillRenderCanvases handler = willRenderCanvases;
-			if (handler != null)
-			{
-				handler();
-			}
 		}
 	}
 }

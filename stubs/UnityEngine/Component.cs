@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Component (the Unity engine is not available here).
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -31,11 +29,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return m_GameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return m_GameObject.GetComponent(type);
 		}
 	}
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
 		internal static bool s_InEndOfFrame;
 		static string s_ResourcesRoot;
 		static string s_PersistentDataPath;
-		static string s_DataPath;
 
 		// Simulated seconds per frame.
 		public static float FrameStep { get; set; } = 1f / 30f;
@@ -76,14 +75,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (s_DataPath != null)
-				{
-					return s_DataPath;
-				}
 				string env = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 				return string.IsNullOrEmpty(env) ? Path.Combine(PersistentDataPath, "Data") : env;
 			}
-			set { s_DataPath = value; }
 		}
 
 		// Application.version.
@@ -101,11 +95,9 @@ namespace UnityEngine
 		// Placeholder objects this deep (or deeper) get no placeholders of their own (Placeholders.cs).
 		public static int PlaceholderDepth { get; set; } = 3;
 
-		// Tasks queued to this scheduler run on the frame thread during the next Tick (or the current one, when
-		// queued while Tick runs queued work). Code run by Tick or Run sees it as TaskScheduler.Current, so a
-		// ContinueWith without a scheduler also comes back to the frame thread.
-		public static TaskScheduler Scheduler { get { return s_Scheduler; } }
-
+		// Actions posted here run on the frame thread during the next Tick (or the current one, when posted
+		// while Tick runs queued work). Code run by Tick or Run sees the frame scheduler as
+		// TaskScheduler.Current, so a ContinueWith without a scheduler also comes back to the frame thread.
 		public static void Post(Action action)
 		{
 			Task.Factory.StartNew(() =>
@@ -121,7 +113,7 @@ namespace UnityEngine
 			}, CancellationToken.None, TaskCreationOptions.None, s_Scheduler);
 		}
 
-		// Runs the action now as frame-thread work (TaskScheduler.Current is Scheduler while it runs).
+		// Runs the action now as frame-thread work (TaskScheduler.Current is the frame scheduler while it runs).
 		public static void Run(Action action)
 		{
 			if (t_InFrame)
@@ -257,7 +249,6 @@ namespace UnityEngine
 			Coroutines.Resume();
 			Animator.EndClips();
 			SendToRunning("LateUpdate");
-			Canvas.ForceUpdateCanvases();
 			s_InEndOfFrame = true;
 			Coroutines.Resume();
 			s_InEndOfFrame = false;

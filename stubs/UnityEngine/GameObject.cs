@@ -15,10 +15,6 @@ namespace UnityEngine
 		internal bool m_Placeholder;
 		internal int m_Depth;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name) : this(name, false)
 		{
 		}

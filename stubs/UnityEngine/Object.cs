@@ -19,11 +19,6 @@ namespace UnityEngine
 		// Destroyed objects, and components that were never added to a GameObject, are "null" as in Unity.
 		internal virtual bool IsAlive { get { return !m_Destroyed; } }
 
-		public int GetInstanceID()
-		{
-			return m_InstanceId;
-		}
-
 		public static bool operator ==(Object x, Object y)
 		{
 			bool xNull = (object)x == null || !x.IsAlive;

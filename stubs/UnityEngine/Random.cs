@@ -1,14 +1,9 @@
-// Stand-in for UnityEngine.Random (the Unity engine is not available here): a seeded System.Random.
+// Stand-in for UnityEngine.Random (the Unity engine is not available here): a System.Random.
 namespace UnityEngine
 {
 	public static class Random
 	{
 		static System.Random s_Random = new System.Random();
-
-		public static void InitState(int seed)
-		{
-			s_Random = new System.Random(seed);
-		}
 
 		// min inclusive, max exclusive; min when the range is empty.
 		public static int Range(int min, int max)
@@ -21,7 +16,5 @@ namespace UnityEngine
 		{
 			return min + (float)s_Random.NextDouble() * (max - min);
 		}
-
-		public static float value { get { return (float)s_Random.NextDouble(); } }
 	}
 }

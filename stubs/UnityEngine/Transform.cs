@@ -17,7 +17,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return m_Parent; }
-			set { SetParent(value, true); }
 		}
 
 		public int childCount { get { return m_Children.Count; } }

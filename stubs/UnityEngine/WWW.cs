@@ -27,11 +27,6 @@ namespace UnityEngine
 			get { return !m_Done; }
 		}
 
-		public bool isDone
-		{
-			get { return m_Done; }
-		}
-
 		// Null when the load worked.
 		public string error
 		{

@@ -52,20 +52,14 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_Predicate(); } }
 	}
 
-	// The coroutine runner polls isDone once per frame. Stand-ins in this assembly complete it either
-	// with a done-check given to the constructor or by calling SetDone().
+	// The coroutine runner polls isDone once per frame. Stand-ins in this assembly complete it by
+	// calling SetDone().
 	public class AsyncOperation : YieldInstruction
 	{
-		readonly Func<bool> m_IsDone;
 		bool m_Done;
 
 		public AsyncOperation()
 		{
-		}
-
-		internal AsyncOperation(Func<bool> isDone)
-		{
-			m_IsDone = isDone;
 		}
 
 		internal void SetDone()
@@ -73,7 +67,6 @@ namespace UnityEngine
 			m_Done = true;
 		}
 
-		public bool isDone { get { return m_Done || (m_IsDone != null && m_IsDone()); } }
-		public float progress { get { return isDone ? 1f : 0f; } }
+		public bool isDone { get { return m_Done; } }
 	}
 }
