@@ -1,5 +1,5 @@
 // Stand-in for DravaRio.DravaRioSDK (the DravaRio analytics SDK is not available here).
-// Nothing is sent anywhere.
+// Its tracking and player-property calls are taken and dropped: nothing is sent anywhere.
 // Setting: GAME_DRAVARIO_TEST_DEVICE ("1" or "true" marks this device as a test device; default: not one).
 using System;
 using System.Collections.Generic;
