@@ -208,32 +208,28 @@ public class Hero
 		double autoAttacksPerSecond = GameManager.Instance.currentHeroAutoAttackPerSecond;
 		if (autoAttacksPerSecond > 0)
 		{
-			autoAttackTimer += delta;
-			if (autoAttackTimer >= 1 / autoAttacksPerSecond)
-			{
-				autoAttackTimer = 0;
-				Shoot();
-			}
+			ShootAtRate(ref autoAttackTimer, autoAttacksPerSecond, delta);
 		}
-
 		if (InventoryManager.Instance.getAutoFireAbility().IsActive)
 		{
-			autoFireTimer += delta;
-			if (autoFireTimer >= 1 / GameManager.Instance.OverdriveShotsPerSecond)
-			{
-				autoFireTimer = 0;
-				Shoot();
-			}
+			ShootAtRate(ref autoFireTimer, GameManager.Instance.OverdriveShotsPerSecond, delta);
 		}
-
 		if (InventoryManager.Instance.AutoTapBoostActive)
 		{
-			autoTapTimer += delta;
-			if (autoTapTimer >= 1 / GameManager.Instance.AutoTapShotsPerSecond)
-			{
-				autoTapTimer = 0;
-				Shoot();
-			}
+			ShootAtRate(ref autoTapTimer, GameManager.Instance.AutoTapShotsPerSecond, delta);
+		}
+	}
+
+	/// <summary>
+	/// Counts the timer on and shoots once it reaches one shot's interval at that rate.
+	/// </summary>
+	private void ShootAtRate(ref float timer, double shotsPerSecond, float delta)
+	{
+		timer += delta;
+		if (timer >= 1 / shotsPerSecond)
+		{
+			timer = 0;
+			Shoot();
 		}
 	}
 }
