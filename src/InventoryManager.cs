@@ -609,21 +609,9 @@ public class InventoryManager
 				currentItemNormalMode.Remove(type);
 			}
 			UpgradableObject obj = GetInventoryItemOfType(id, type) as UpgradableObject;
-			if (obj == null)
+			if (obj != null)
 			{
-				continue;
-			}
-			switch (type)
-			{
-				case ItemType.Weapon:
-					currentWeapon = (Weapon)obj;
-					break;
-				case ItemType.Armor:
-					currentArmor = (Armor)obj;
-					break;
-				case ItemType.Robot:
-					currentRobot = (Robot)obj;
-					break;
+				SetCurrentObject(obj);
 			}
 		}
 		if (equipGems)
