@@ -267,9 +267,9 @@ public class ProfileAvatarManager
 		// fallback
 		if(doFallback)
 		{
-			// Recursion ends because defaultAvatar has no "L_" prefix; if it is absent from the
-			// lists the nested call falls back again without end.
-			return GetAvatar(defaultAvatar);
+			// The nested call does not fall back again, so without a default portrait in the lists
+			// it returns the bare default entry.
+			return GetAvatar(defaultAvatar, false);
 		}
 		
 		return defaultEntry;
@@ -297,12 +297,10 @@ public class ProfileAvatarManager
             }
 		}
 
-		// For non-armor categories, lockedOnly false returns an empty list because the filter
-		// requires lockedOnly.
 		List<ProfileAvatar> entries = new List<ProfileAvatar>();
 		avatars.ForEach(x => 
 		{ 
-			if(x.category == category && lockedOnly && !x.unlocked)
+			if(x.category == category && (!lockedOnly || !x.unlocked))
 			{ 
 				entries.Add(x); 
 			} 

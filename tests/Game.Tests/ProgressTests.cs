@@ -245,4 +245,15 @@ public class ProgressTests
 		Assert.Equal("Zed", player.Nickname);
 		Assert.Equal(Game.avatarId, player.Avatar);
 	}
+
+	[Fact]
+	public void PortraitsOfACategoryAreListed_AnUnknownOneFallsBackToTheDefault()
+	{
+		StartAtLevel(5);
+		ProfileAvatarManager avatars = GraphicsManager.Instance.avatars;
+		Assert.NotEmpty(avatars.GetAvatarsForCategory(ProfileAvatar.Category.LegendaryChest, false));
+
+		// Before the armor portraits are loaded, the default one is not there either.
+		Assert.Equal(ProfileAvatarManager.defaultAvatar, new ProfileAvatarManager().GetAvatar("nobody").id);
+	}
 }
