@@ -2313,7 +2313,8 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
 	
 	/// <summary>
 	/// Returns the gem taken at drag start to its stack, whatever its source, and stops any running
-	/// auto-fill.
+	/// auto-fill or fused-gem move. While those run, the dropped gem already sits in its fuse slot,
+	/// so only a gem still moving goes back.
 	/// </summary>
 	public void CancelGemDrag()
 	{
@@ -2322,9 +2323,14 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
             return;
         }
 
-        draggingGem.stackSize++;
+        if (!autoDragInProgress || LeanTween.isTweening(draggingGemVisual))
+        {
+            draggingGem.stackSize++;
+        }
+        LeanTween.cancel(draggingGemVisual);
 		draggingGemVisual.SetActive(false);
 		draggingGem = null;
+        autoDragInProgress = false;
 
         if (autoCompleteFuseSlotsCoroutine != null)
         {

@@ -59,7 +59,9 @@ public class PerkInstance {
 		if (skill != null && skill.perkName != null) {
 			double value = skillValue;
 			if (this.skill.isSkillMultiplying) {
-				value *= 100;
+				// Rounded to hundredths first: 0.29 * 100 is 28.999..., which the int cast below
+				// would show as 28.
+				value = System.Math.Round(value * 100, 2);
 			}
 
 			string text = Locale.GetString(this.skill.perkName);

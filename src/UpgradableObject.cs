@@ -280,7 +280,7 @@ public abstract class UpgradableObject : InventoryObject {
 			NotificationCenter.PostNotification("objectUnlocked",this);
 		}
 		//collecting something already unlocked, transform it in an upgrade if we can
-		else if (currentLevel < maxLevel || IsMaxTier())
+		else if (GetRealCurrentLevel() < maxLevel || IsMaxTier())
 		{
 			duplicates += 1;
 			NotificationCenter.PostNotification("duplicateCollected", this);
@@ -540,15 +540,15 @@ public abstract class UpgradableObject : InventoryObject {
 			return false;
 		}
 		// Side effect: calling this check clears stored duplicates once the tier's level cap is
-		// reached.
-		if(currentLevel >= maxLevel && !IsMaxTier() && duplicates > 0)
+		// reached. The cap is checked on the stored level, not on the challenge mode's override.
+		if(GetRealCurrentLevel() >= maxLevel && !IsMaxTier() && duplicates > 0)
 		{
 			//we are at max level in this tier with already enough duplicates, don't keep the duplicates
 			duplicates = 0;
 		}
 		// Either a duplicate or enough gold pays for the upgrade, and the level cap must not be
 		// reached.
-		return (InventoryManager.Instance.totalGold >= upgradeCost || duplicates >0 ) && (currentLevel < maxLevel || IsMaxTier());
+		return (InventoryManager.Instance.totalGold >= upgradeCost || duplicates >0 ) && (GetRealCurrentLevel() < maxLevel || IsMaxTier());
 	}
 
     /// <summary>
@@ -587,7 +587,7 @@ public abstract class UpgradableObject : InventoryObject {
 		// power and not the stale value.
 		double prevPowerValue = GetCurrentPowerValue();
 		
-		currentLevel ++;
+		_currentLevel ++;
 		
 		SoundManager.Instance.PlayLevelUpSound();
 		
@@ -604,7 +604,7 @@ public abstract class UpgradableObject : InventoryObject {
 		
 		foreach (PerkInstance pi in perks) {
 			//perk unclocked, we want to know that.
-			if(pi.unlockLevel == currentLevel)
+			if(pi.unlockLevel == GetRealCurrentLevel())
 			{
 				notificationInfo = new Hashtable();
 				notificationInfo.Add("perkProperties",pi);

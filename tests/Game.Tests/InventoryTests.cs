@@ -31,9 +31,10 @@ public class InventoryTests
 	}
 
 	/// <summary>
-	/// A drag of the gem of a cell to a point, as the touch sends it to the cell.
+	/// A drag of the gem of a cell to a point, as the touch sends it to the cell, and a second for
+	/// what it starts (unless settle is false).
 	/// </summary>
-	static void Drag(GemCell from, Vector3 to)
+	static void Drag(GemCell from, Vector3 to, bool settle = true)
 	{
 		Engine.Run(() =>
 		{
@@ -43,7 +44,10 @@ public class InventoryTests
 			from.OnDrag(touch);
 			from.OnEndDrag(touch);
 		});
-		HostCommands.Execute("wait 1");
+		if (settle)
+		{
+			HostCommands.Execute("wait 1");
+		}
 	}
 
 	[Fact]
@@ -177,6 +181,31 @@ public class InventoryTests
 	}
 
 	[Fact]
+	public void ATabTappedWhileTheFuseSlotsFillLeavesTheDroppedGemPlaced_DragsWorkAgain()
+	{
+		InventoryScreen screen = StartWithTabs();
+		Gem gem = Inventory.GetGem(GemType.Power, 1);
+		gem.stackSize = 1;
+		HostCommands.Execute("click weaponsButton");
+		HostCommands.Execute("click gemsButton");
+		GemCell stack = screen.gemsWindow.GetGemCell(GemType.Power, 0);
+
+		// The last gem of the stack goes into a fuse slot; the other tab is tapped at once.
+		Drag(stack, screen.gemsWindow.fuseCells[0].transform.position, false);
+		HostCommands.Execute("click armorsButton");
+		HostCommands.Execute("wait 1");
+		Assert.Same(gem, Inventory.gemsForFuse[0]);
+		Assert.Equal(0, gem.stackSize);
+
+		gem.stackSize = 1;
+		HostCommands.Execute("click weaponsButton");
+		HostCommands.Execute("click gemsButton");
+		Transform slot = screen.weaponScrollView.GetInventoryEntries().First(entry => entry.name == Inventory.currentWeapon.ItemId).transform.Find("gemSlotsParent/GemSlot0");
+		Drag(stack, slot.position);
+		Assert.Same(gem, Inventory.currentWeapon.gems[0]);
+	}
+
+	[Fact]
 	public void QuickFuseMergesTheStackThreeByThree()
 	{
 		InventoryScreen screen = StartWithTabs();
@@ -251,6 +280,38 @@ public class InventoryTests
 		Assert.Same(gem, normal.gems[0]);
 		Assert.Equal(0, gem.stackSize);
 		Assert.Equal("Fire Weapon 1", Inventory.currentItemChallengeMode[ItemType.Weapon]);
+	}
+
+	[Fact]
+	public void ChallengeModeKeepsTheStoredLevelsAndDuplicates()
+	{
+		StartWithTabs();
+		Cheats.Instance.localChallengeTier = 2;
+		ChallengeManager.Instance.ResetCurrentChallengeModel();
+		Weapon weapon = Inventory.currentWeapon;
+		weapon.currentLevel = 5;
+		UpgradableObject armor = Inventory.currentArmor;
+		armor.currentLevel = 5;
+		armor.duplicates = 1;
+		ChallengeManager.Instance.challengeModeOn = true;
+
+		// A tier 1 duplicate in a tier 2 challenge raises the stored level by one.
+		HostCommands.Execute("InventoryManager.collectInventoryObject \"Generic Weapon 1\"");
+		Assert.Equal(6, weapon.GetRealCurrentLevel());
+
+		// A challenge tier item counts as capped, but its duplicate below the real cap is kept.
+		Cheats.Instance.localChallengeTier = 1;
+		ChallengeManager.Instance.ResetCurrentChallengeModel();
+		armor.IsUpgradePossible();
+		Assert.Equal(1, armor.duplicates);
+	}
+
+	[Fact]
+	public void AMultiplyingPerkShowsItsWholePercent()
+	{
+		StartWithTabs();
+		PerkInstance perk = new PerkInstance { skill = Inventory.currentWeapon.perks[0].skill, skillValue = 0.29 };
+		Assert.Equal("+29%", perk.PerkInstanceValueString());
 	}
 
 	[Fact]
