@@ -64,8 +64,8 @@ public class Bundle
     }
 
     /// <summary>
-    /// Any legendary chest among the configured items selects the guaranteed-legendary text.
-    /// Activate requires this key to exist before it starts the bundle.
+    /// Any legendary chest among the configured items selects the guaranteed-legendary text; null
+    /// slots are skipped. Activate requires this key to exist before it starts the bundle.
     /// </summary>
     private string descriptionStringId
     {
@@ -73,7 +73,7 @@ public class Bundle
         {
             foreach (BonusObject item in items)
             {
-                if (item.bonusType == BonusType.LegendaryChest)
+                if (item != null && item.bonusType == BonusType.LegendaryChest)
                 {
                     return "LEGENDARY_ITEM_GUARANTEED";
                 }
@@ -287,13 +287,18 @@ public class Bundle
     /// <summary>
     /// Opens at most one chest screen: the first chest type in items that the player currently
     /// holds. chestsToOpen is the player's whole stock of that type, not just the bundle's share.
-    /// Inside the switch, continue moves on to the next item.
+    /// Null slots are skipped. Inside the switch, continue moves on to the next item.
     /// </summary>
     public void OpenChests(int nbChests)
     {
         // Open bundle's chests
         foreach (BonusObject item in items)
         {
+            if (item == null)
+            {
+                continue;
+            }
+
             switch (item.bonusType)
             {
                 case BonusType.MysteryChest:
@@ -332,7 +337,7 @@ public class Bundle
     }
 
     /// <summary>
-    /// True only between activation and expiration, with both ends excluded, and while purchases
+    /// True only from activation until expiration, expiration excluded, and while purchases
     /// remain.
     /// </summary>
     public bool IsActive()
@@ -349,7 +354,7 @@ public class Bundle
         }
 
         DateTime now = DateTime.Now;
-        if (activationDate < now && expirationDate > now)
+        if (activationDate <= now && expirationDate > now)
         {
             return true;
         }
@@ -473,11 +478,17 @@ public class BundlesManager
                     continue;
                 }
 
-                Bundle bundle = GetBundleForBundleId(bundleId);
-                if (bundle == null)
+                // The slot is read into a new bundle, so a slot that fails a check below leaves the
+                // listed bundle as it was. A listed bundle's fallback and state carry over.
+                Bundle listedBundle = GetBundleForBundleId(bundleId);
+                Bundle bundle = new Bundle();
+                bundle.bundleId = bundleId;
+                if (listedBundle != null)
                 {
-                    bundle = new Bundle();
-                    bundle.bundleId = bundleId;
+                    bundle.fallbackItem = listedBundle.fallbackItem;
+                    bundle.activationDate = listedBundle.activationDate;
+                    bundle.nbPurchases = listedBundle.nbPurchases;
+                    bundle.isExpired = listedBundle.isExpired;
                 }
 
                 // Parse locale - Mandatory
@@ -607,10 +618,14 @@ public class BundlesManager
                 bundle.priority = SwrveManager.Instance.GetBundleParameter<int>(i, "priority", 100);                
                 bundle.multiplier = SwrveManager.Instance.GetBundleParameter<float>(i, "multiplier", 1);
 
-                // All parameters validated for new bundle to add, store it in list (if already in list, we will have overwritter with new values)
-                if (GetBundleForBundleId(bundleId) == null)
+                // All parameters validated: a new bundle is added, a listed one is replaced
+                if (listedBundle == null)
                 {
                     bundles.Add(bundle);                         
+                }
+                else
+                {
+                    bundles[bundles.IndexOf(listedBundle)] = bundle;
                 }        
             }
             catch (Exception ex)
@@ -660,13 +675,21 @@ public class BundlesManager
                 string itemQuantityParamName = string.Format("item_number_{0}", i + 1);
 
                 BonusType bonusType = BonusManager.Instance.BonusTypeFromBonusString(csv[itemTypeParamName]);
-                int itemQuantity = csv.IntValue(itemQuantityParamName);
 
                 if (bonusType != BonusType.None)
                 {
                     BonusObject item = new BonusObject();
                     item.bonusType = bonusType;
-                    item.bonusNumber = itemQuantity;
+                    // As in the backend slots, the number column carries the inventory id of these
+                    // types.
+                    if (bonusType == BonusType.ProfilePortrait || bonusType == BonusType.Artefact || bonusType == BonusType.Object)
+                    {
+                        item.inventoryItemId = csv[itemQuantityParamName];
+                    }
+                    else
+                    {
+                        item.bonusNumber = csv.IntValue(itemQuantityParamName);
+                    }
                     item.isStaticBonus = true;
                     bundle.items[i] = item;
                 }
@@ -686,7 +709,10 @@ public class BundlesManager
             bundle.maxLevel = csv.IntValue("max_level");
             bundle.minTierUnlocked = csv.IntValue("tier_unlocked");
 
-            bundles.Add(bundle);
+            if (GetBundleForBundleId(id) == null)
+            {
+                bundles.Add(bundle);
+            }
         }       
     }
 

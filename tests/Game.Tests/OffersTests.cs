@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Facebook.Unity;
 using Logic;
@@ -58,6 +59,32 @@ public class OffersTests
 		Assert.Equal(2, bundle.nbPurchases);
 		Assert.False(bundle.IsActive());
 		Assert.Null(BundlesManager.Instance.GetActiveBundle());
+	}
+
+	[Fact]
+	public void ATableBundleWithAnUnknownItemAndAnArtefactStartsAndIsBought()
+	{
+		OpenStore(1000, 1);
+		BundlesManager bundles = BundlesManager.Instance;
+		Bundle welcome = bundles.GetBundleForBundleId("welcome");
+		welcome.nbPurchases = welcome.maxPurchases;
+		// A row of the bundles table whose first item type the game does not know.
+		string root = TestGame.NewDataFolder();
+		Directory.CreateDirectory(Path.Combine(root, "GameDesign"));
+		File.WriteAllText(Path.Combine(root, "GameDesign", "bundles.csv"), File.ReadLines(Path.Combine(TestGame.ResourcesRoot, "GameDesign", "bundles.csv")).First()
+			+ "\nrelics,welcome,24,relic,1,mystery_chest,1,artefact,damage_artefact,100,,0,1,0,0,0,0,0\n");
+		Engine.ResourcesRoot = root;
+		bundles.LoadBundlesFromCSV();
+		Engine.ResourcesRoot = TestGame.ResourcesRoot;
+		Bundle bundle = bundles.GetBundleForBundleId("relics");
+		bundle.isEnabled = true;
+
+		Engine.Advance(0.5f);
+		Assert.Same(bundle, bundles.GetActiveBundle());
+		HostCommands.Execute("click Bundle(Clone)/buyButton");
+		Assert.Equal(1, bundle.nbPurchases);
+		Assert.True(InventoryManager.Instance.artefactsDictionary["damage_artefact"].IsUnlocked);
+		Assert.True(GameplayScene.Instance.openMysteryChestScreen.gameObject.activeSelf);
 	}
 
 	[Fact]
