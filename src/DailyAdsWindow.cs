@@ -258,6 +258,9 @@ public class DailyAdsWindow : ModalWindow
 	public void OnCollect()
 	{
 		VipManager.Instance.currentVipPoints += 1;
+		// Cleared as in OnWatchAd: a change of boost whose ad gave no reward must not turn this
+		// collect into a switch.
+		changeBoostInProgress = false;
 
 		OnAdWatched();
 

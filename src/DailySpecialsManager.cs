@@ -28,6 +28,10 @@ public class DailySpecialsManager {
 	/// here between OnMoreOfferInfo and OnMoreInfoPromptResult.
 	/// </summary>
 	private int purchaseInProgressIdx = -1;
+	/// <summary>
+	/// The offer shown by the open prompt, so a set renewed meanwhile is not bought in its place.
+	/// </summary>
+	private BonusObject purchaseInProgressOffer;
 			
 	public DailySpecialsManager() {
 		offerRefreshTimeMinutes = 60 * SwrveManager.Instance.GetDailySpecialParameter<int>("refreshIntervalHours", 8);
@@ -381,6 +385,7 @@ public class DailySpecialsManager {
 		}
 		
 		purchaseInProgressIdx = offerIdx;
+		purchaseInProgressOffer = offerBonusObject;
 		if (offerBonusObject.bonusType == BonusType.Object || offerBonusObject.bonusType == BonusType.Artefact) {
 			// show popup for items
 			GameplayScene.Instance.equipmentConfirmation.ShowForItem(offerBonusObject.inventoryItemId, GetOfferPrice(offerIdx), OnMoreInfoPromptResult);
@@ -390,7 +395,7 @@ public class DailySpecialsManager {
 	}
 	
 	public void OnMoreInfoPromptResult(bool optionYESChosen) {		
-		if (!optionYESChosen) {
+		if (!optionYESChosen || GetOffer(purchaseInProgressIdx) != purchaseInProgressOffer) {
 			return;
 		}
 		// BuyOffer also returns true when it only showed a message (offline, clock tampered, IAP

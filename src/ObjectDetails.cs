@@ -773,6 +773,10 @@ public class ObjectDetails : MonoBehaviour
                 targetObject.Upgrade();
                 RefreshPerkItems();
                 _animator.Play("object_details_levelup", -1, 0);
+                if(targetObject.secondaryElement != ElementType.None)
+                {
+                    UpdateElementColorAndText();
+                }
                 AnalyticsManager.Instance.SendItemUpgradedEvent(targetObject);
             }
             else

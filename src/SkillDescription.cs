@@ -29,6 +29,7 @@ public class SkillDescription : MonoBehaviour {
 			skillName.text = Locale.GetString(skill.skill.skillName).ToUpper();
 			skillDescription.text = CommonUtils.GetDescriptionForSkillTreeEntry(skill);
 			if(skill.skill.isSkillBonusValue) {
+				skillRequirement.gameObject.SetActive(true);
 				skillRequirement.text = Locale.GetString("DOES_NOT_APPLY_ARENA");
 				unlockForPoints.SetActive(false);
 			} else if(skill.pointsToUnlock <= InventoryManager.Instance.skillPointsAssigned[(int)skill.skillType]) {

@@ -171,6 +171,9 @@ public class StoreScreen : MonoBehaviour
 
     void OnEnable()
     {
+        // A chest scroll cut off by the screen's deactivation ended with its coroutine.
+        scrollingStarted = false;
+
         if (!StoreManager.Instance.productsInitialized)
         {
             StoreManager.Instance.InitializeProducts();
@@ -893,8 +896,9 @@ public class StoreScreen : MonoBehaviour
 
     bool scrollingStarted = false;
     /// <summary>
-    /// True from a chest scroll request until its tween ends. Only the chest scroll sets the flag;
-    /// the other scrolls are seen only once their tween runs.
+    /// True from a chest scroll request until its tween ends; another scroll request, or the
+    /// screen showing again after a deactivation, drops a request still waiting. Only the chest
+    /// scroll sets the flag; the other scrolls are seen only once their tween runs.
     /// </summary>
     public bool IsScrolling()
     {
@@ -921,6 +925,7 @@ public class StoreScreen : MonoBehaviour
     public void ScrollToCredits() 
     {
         StopAllCoroutines();
+        scrollingStarted = false;
         StartCoroutine(ScrollToCreditsDelayed());
     }
 
@@ -934,6 +939,7 @@ public class StoreScreen : MonoBehaviour
     public void ScrollToMonthlyCard() 
     {
         StopAllCoroutines();
+        scrollingStarted = false;
         StartCoroutine(ScrollToMonthlyCardDelayed());
     }
 
