@@ -547,8 +547,8 @@ public abstract class UpgradableObject : InventoryObject {
 			duplicates = 0;
 		}
 		// Either a duplicate or enough gold pays for the upgrade, and the level cap must not be
-		// reached.
-		return (InventoryManager.Instance.totalGold >= upgradeCost || duplicates >0 ) && (GetRealCurrentLevel() < maxLevel || IsMaxTier());
+		// reached, neither by the stored level nor by the challenge mode's override.
+		return (InventoryManager.Instance.totalGold >= upgradeCost || duplicates >0 ) && (currentLevel < maxLevel && GetRealCurrentLevel() < maxLevel || IsMaxTier());
 	}
 
     /// <summary>
