@@ -88,7 +88,8 @@ public class EvolveRewardsWindow : ModalWindow
 	{
 		SoundManager.Instance.PlayInterfaceTapSound();
 
-		// Closing skips the hide animation.
+		// Closing skips the hide animation, and ends a show animation that the close cut short.
 		gameObject.SetActive(false);
+		animInProgress = false;
 	}
 }

@@ -197,6 +197,22 @@ public class ProgressTests
 	}
 
 	[Fact]
+	public void TheTierTableClosedByTheBackKeyWhileItOpensOpensAgain()
+	{
+		StartAtLevel(10);
+		Run("click evolveButton", "click evolveWindow/evolveButton", "wait 0.5");
+		EvolveRewardsWindow table = GameplayScene.Instance.evolveDetailsWindow;
+		// The back key goes down in the frame that would end the show clip.
+		Engine.Run(() => table.Show());
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Tick();
+		Assert.False(table.Visible);
+
+		Engine.Run(() => table.Show());
+		Assert.True(table.Visible);
+	}
+
+	[Fact]
 	public void TheStageResetChargesCredits()
 	{
 		StartAtLevel(7);
