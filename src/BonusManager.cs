@@ -338,11 +338,12 @@ public class BonusManager
                 }
                 else
                 {
-                    // Give instead previous amount of gold.
+                    // Give instead previous amount of gold: one gold bonus for each charge, as one drop.
+                    double goldValue = 0;
                     for (int numGoldBonus = 0; numGoldBonus < bonusValue; numGoldBonus++) {
-                        double goldValue = bm.GetGoldBonus(adShown);
-                        bonus = ConstructGoldBonus(goldValue, true, adShown);
+                        goldValue += bm.GetGoldBonus(adShown);
                     }
+                    bonus = ConstructGoldBonus(goldValue, true, adShown);
                 }
             }
             else

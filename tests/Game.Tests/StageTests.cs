@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using GameAnalyticsSDK;
+using Logic;
 using UnityEngine;
 using Xunit;
 
@@ -96,6 +98,26 @@ public class StageTests
 	}
 
 	[Fact]
+	public void AnAdsChargeOfAStillLockedAbilityPaysThatManyGoldBonuses()
+	{
+		TestGame.Start(null, false);
+		PlayIntro();
+		GameManager.Instance.maxBountyLevelReached = GameManager.Instance.GetFeatureUnlockLevel("startAds");
+		BonusMonster alien = GameManager.Instance.bonusMonster;
+		// The alien's roll is an ad, and the roll after the ad an Overdrive charge (Overdrive opens later).
+		OnlyChance(alien.GetChances(BonusMonster.ChanceSet.SinglePlayer), "movie");
+		OnlyChance(alien.GetChances(BonusMonster.ChanceSet.SinglePlayerAfterAd), "Overdrive");
+		double gold = InventoryManager.Instance.totalGold;
+		double drop = alien.bonusValuesAfterAd["Overdrive"] * alien.GetGoldBonus(true);
+
+		Engine.Run(() => { alien.Spawn(); alien.Hit(alien.position); });
+		Assert.Contains("textTitle: " + CommonUtils.GetBonusObjectDescription(BonusType.GoldBig, drop, null).ToUpper(), HostCommands.Execute("show"));
+		HostCommands.Execute("ConfirmationWindow.OnYESButton");
+		Engine.Advance(2f);
+		Assert.Equal(gold + drop, (double)InventoryManager.Instance.totalGold);
+	}
+
+	[Fact]
 	public void NukeOpensAtItsLevel_ItHitsTheMonster_ThenItCoolsDown()
 	{
 		TestGame.Start(null, false);
@@ -150,6 +172,14 @@ public class StageTests
 		Engine.Advance(0.2f);
 		Tap(1);
 		Until(() => !GameManager.Instance.StartGameTutorialInProgress && GameManager.Instance.currentLevel != null && GameManager.Instance.currentLevel.GetCurrentMonster() != null && GameManager.Instance.currentLevel.GetCurrentMonster().IsAlive, 5);
+	}
+
+	static void OnlyChance(Dictionary<string, double> chances, string bonus)
+	{
+		foreach (string key in new List<string>(chances.Keys))
+		{
+			chances[key] = key == bonus ? 1 : 0;
+		}
 	}
 
 	static void Tap(int count)
