@@ -102,6 +102,11 @@ public class MissionManager
 			}
 		}
 
+		// With every mission reached, the last one is the one finished before the (null) target.
+		if (incomplete == null && missions.Count > 0) {
+			previousMission = missions [missions.Count - 1];
+		}
+
 		// The completion screen shows only when the target changes during runtime, not on the
 		// first check; with all missions reached the target becomes null.
 		if (incomplete != currentMission) {

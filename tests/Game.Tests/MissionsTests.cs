@@ -35,6 +35,19 @@ public class MissionsTests
 	}
 
 	[Fact]
+	public void TheLastMissionReachedIsTheOneTheCompletionScreenShows()
+	{
+		TestGame.Start(SavedGame(39, 39), false);
+		Mission last = MissionManager.Instance.missions[MissionManager.Instance.missions.Count - 1];
+		Assert.Equal(last, MissionManager.Instance.currentMission);
+
+		HostCommands.Execute("GameManager.GoToNextLevel");
+		Assert.NotNull(MissionCompleteScreen.Instance);
+		Assert.Contains("completedRequirement: (" + last.GetRequirement() + ")", HostCommands.Execute("show"));
+		Assert.Equal(last, MissionManager.Instance.previousMission);
+	}
+
+	[Fact]
 	public void TheFugitivesKillPaysTheDaysReward_TheNextFightWaitsForTheServersNextDay()
 	{
 		// Unlocked at the fugitive mission's level (10); fought at bounty level 1.
