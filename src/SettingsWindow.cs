@@ -168,6 +168,14 @@ public class SettingsWindow : ModalWindow {
 			notificationsStatus.textId = "OFF";
 		}
 
+		if(GameManager.Instance.alienAdsEnabled) {
+			alienAdsButton.sprite = buttonOnSprite;
+			alienAdsStatus.textId = "ON";
+		} else {
+			alienAdsButton.sprite = buttonOffSprite;
+			alienAdsStatus.textId = "OFF";
+		}
+
 		if(GameManager.Instance.autoContinue) {
 			autoContinueButton.sprite = buttonOnSprite;
 			autoContinueStatus.textId = "ON";

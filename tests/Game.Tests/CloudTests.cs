@@ -52,6 +52,20 @@ public class CloudTests
 	}
 
 	[Fact]
+	public void TheAlienAdsButtonShowsItsSetting()
+	{
+		GameplayScene scene = TestGame.Start();
+		GameManager.Instance.alienAdsEnabled = false;
+		HostCommands.Execute("click settingsButton");
+		Text adsLabel = scene.settingsWindow.alienAdsStatus.GetComponent<Text>();
+		Assert.Equal("Off", adsLabel.text);
+
+		HostCommands.Execute("SettingsWindow.OnAlienAdsButton");
+		Assert.True(GameManager.Instance.alienAdsEnabled);
+		Assert.Equal("On", adsLabel.text);
+	}
+
+	[Fact]
 	public void NotificationsOffCancelsEveryReminder_OnSchedulesThemAgain()
 	{
 		GameplayScene scene = TestGame.Start();
