@@ -90,8 +90,9 @@ public class Pointer : MonoBehaviour
 		}
 
 		// The clip's completion event posts "tutorialCompleted" for the current tutorial and hides
-		// the pointer.
+		// the pointer; it runs even after a show that stopped the animation.
 		_animator.Play("show_temporary", -1, 0);
+		_animator.speed = 1;
 	}
 
 	public void Hide ()

@@ -212,6 +212,23 @@ public class InventoryTests
 	}
 
 	[Fact]
+	public void TheArtefactTutorialsShortPointerEndsIt_AlsoAfterAHeldPointer()
+	{
+		Pointer pointer = StartWithTabs().tutorialPointer;
+		GameManager.Instance.startGameTutorial = null;
+		HostCommands.Execute("InventoryManager.collectInventoryObject damage_artefact");
+		// The gem tutorials hold the pointer still.
+		Engine.Run(() => pointer.ShowWithMessage("TUT_BLUE_GEMS", true));
+		HostCommands.Execute("wait 0.5");
+		Assert.Equal("artefacts", TutorialManager.Instance.GetCurrentTutorial());
+
+		HostCommands.Execute("click artefactsButton");
+		HostCommands.Execute("wait 0.5");
+		Assert.False(TutorialManager.Instance.TutorialPending("artefacts"));
+		Assert.False(pointer.Visible);
+	}
+
+	[Fact]
 	public void LockedOrCappedItemsAreNotUpgraded()
 	{
 		StartWithTabs();
