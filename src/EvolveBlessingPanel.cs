@@ -82,11 +82,8 @@ public class EvolveBlessingPanel : MonoBehaviour
 			thumbs[i].SetActive(false);
 		}
 
-		// Hide the second row to center two blessings.
-		if (thumbIndex == 2)
-		{
-			transform.Find("Rewards/Blessings/Row2").gameObject.SetActive(false);
-		}
+		// Hide the second row to center two blessings; any other number shows it (again).
+		transform.Find("Rewards/Blessings/Row2").gameObject.SetActive(thumbIndex != 2);
 	}
 
 
