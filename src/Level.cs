@@ -140,7 +140,8 @@ private	List<int> monsterLevels;
 		foreach (float probability in probabilities)
 		{
 			double realProb = probability * 100;
-			total += realProb;
+			// The total sums the truncated weights, so the roll always lands in one of them.
+			total += (int)realProb;
 		 
 			probs.Add((int)realProb);
 		}
