@@ -212,9 +212,8 @@ public class RetentionScreen : ModalWindow {
                 activeEntry = fEntry;
             }
 
-            // This fallback only fires when the last slot is non-null; if it is null and no day
-            // matched, activeFugitive stays null.
-            if (activeEntry == null && i == FugitiveManager.Instance.entries.Count - 1) {
+            // If no entry matches the day, the last non-null entry becomes active.
+            if (activeEntry == null && i == FugitiveManager.Instance.entries.FindLastIndex(x => x != null)) {
                 activeEntry = fEntry;
             }
         }

@@ -115,6 +115,19 @@ public class MissionsTests
 	}
 
 	[Fact]
+	public void TheFugitiveTabOpensWithTodaysAndTheLastDayLeftOut()
+	{
+		TestGame.Start(SavedGame(1, 10));
+		Until(() => NetworkWatcher.Instance.hasInternet);
+		// Days whose reward rows could not be read are left out of the list.
+		FugitiveManager.Instance.entries[0] = null;
+		FugitiveManager.Instance.entries[27] = null;
+		HostCommands.Execute("click retentionButton");
+		Assert.Equal("", HostCommands.Execute("click fugitiveButton"));
+		Assert.Equal(26, HostCommands.Execute("show").Split("FugitiveEntry(Clone)").Length - 1);
+	}
+
+	[Fact]
 	public void TheRetentionScreenClosesOffline_AndDoesNotOpen()
 	{
 		TestGame.Start(SavedGame(1, 1));
