@@ -294,7 +294,7 @@ public class CheatsWindow : MonoBehaviour
 
     public void OnDropGoldBig()
     {
-        InventoryManager.Instance.totalGold *= 500000000;
+        InventoryManager.Instance.totalGold += 500000000;
     }
 
     public void OnDropCredits()

@@ -102,6 +102,8 @@ public class EvolveBlessingPanel : MonoBehaviour
 		string skillFileName = data.skill.iconFileName;
 		icon.sprite = graphics.GetSkillSprite(skillFileName, true);
 
+		// The thumb is shown again at each evolution: only this blessing's tap stays.
+		button.onClick.RemoveAllListeners();
 		button.onClick.AddListener(() =>
 		{
 			Blessing blessing = new Blessing(data, type);

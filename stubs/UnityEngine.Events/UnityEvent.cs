@@ -17,6 +17,11 @@ namespace UnityEngine.Events
 			listeners.Remove(call);
 		}
 
+		public void RemoveAllListeners()
+		{
+			listeners.Clear();
+		}
+
 		public void Invoke()
 		{
 			// A copy, so listeners may add or remove listeners while being called.
