@@ -82,11 +82,8 @@ public class EvolveBlessingPanel : MonoBehaviour
 			thumbs[i].SetActive(false);
 		}
 
-		// Hide the second row to center two blessings.
-		if (thumbIndex == 2)
-		{
-			transform.Find("Rewards/Blessings/Row2").gameObject.SetActive(false);
-		}
+		// Hide the second row to center two blessings; any other number shows it (again).
+		transform.Find("Rewards/Blessings/Row2").gameObject.SetActive(thumbIndex != 2);
 	}
 
 
@@ -105,6 +102,8 @@ public class EvolveBlessingPanel : MonoBehaviour
 		string skillFileName = data.skill.iconFileName;
 		icon.sprite = graphics.GetSkillSprite(skillFileName, true);
 
+		// The thumb is shown again at each evolution: only this blessing's tap stays.
+		button.onClick.RemoveAllListeners();
 		button.onClick.AddListener(() =>
 		{
 			Blessing blessing = new Blessing(data, type);

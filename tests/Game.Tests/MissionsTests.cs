@@ -35,6 +35,19 @@ public class MissionsTests
 	}
 
 	[Fact]
+	public void TheLastMissionReachedIsTheOneTheCompletionScreenShows()
+	{
+		TestGame.Start(SavedGame(39, 39), false);
+		Mission last = MissionManager.Instance.missions[MissionManager.Instance.missions.Count - 1];
+		Assert.Equal(last, MissionManager.Instance.currentMission);
+
+		HostCommands.Execute("GameManager.GoToNextLevel");
+		Assert.NotNull(MissionCompleteScreen.Instance);
+		Assert.Contains("completedRequirement: (" + last.GetRequirement() + ")", HostCommands.Execute("show"));
+		Assert.Equal(last, MissionManager.Instance.previousMission);
+	}
+
+	[Fact]
 	public void TheFugitivesKillPaysTheDaysReward_TheNextFightWaitsForTheServersNextDay()
 	{
 		// Unlocked at the fugitive mission's level (10); fought at bounty level 1.
@@ -99,6 +112,19 @@ public class MissionsTests
 		Assert.Equal(28, shown.Split("FugitiveEntry(Clone)").Length - 1);
 		Assert.Contains("dayLabel: DAY 1", shown);
 		Assert.True(RetentionScreen.Instance.fugitiveContainer.GetChild(0).GetComponent<FugitiveEntryView>().claimed.activeInHierarchy);
+	}
+
+	[Fact]
+	public void TheFugitiveTabOpensWithTodaysAndTheLastDayLeftOut()
+	{
+		TestGame.Start(SavedGame(1, 10));
+		Until(() => NetworkWatcher.Instance.hasInternet);
+		// Days whose reward rows could not be read are left out of the list.
+		FugitiveManager.Instance.entries[0] = null;
+		FugitiveManager.Instance.entries[27] = null;
+		HostCommands.Execute("click retentionButton");
+		Assert.Equal("", HostCommands.Execute("click fugitiveButton"));
+		Assert.Equal(26, HostCommands.Execute("show").Split("FugitiveEntry(Clone)").Length - 1);
 	}
 
 	[Fact]
