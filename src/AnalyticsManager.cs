@@ -1290,11 +1290,11 @@ public class AnalyticsManager
 
         Dictionary<string, System.Object> jsonCondition = new Dictionary<string, System.Object>();
         // The boss name is fixed. The tier, challenge and remaining lives come from the current
-        // hunt and challenge.
+        // hunt and challenge, and are null without them (the hunt is gone once the guild is left).
         jsonCondition["boss_name"] = "The Yellow King";
-        jsonCondition["tier"] = ChallengeManager.Instance.currentBossHunt.tier;
-        jsonCondition["challenge_name"] = ChallengeManager.Instance.currentChallenge.challengeID;
-        jsonCondition["lives_remaining"] = ChallengeManager.Instance.currentBossHunt.livesLeft;
+        jsonCondition["tier"] = ChallengeManager.Instance.currentBossHunt?.tier;
+        jsonCondition["challenge_name"] = ChallengeManager.Instance.currentChallenge?.challengeID;
+        jsonCondition["lives_remaining"] = ChallengeManager.Instance.currentBossHunt?.livesLeft;
 
         string guildFightId = string.Empty;
 

@@ -520,13 +520,14 @@ public class ChallengeManager
     }
 
     /// <summary>
-    /// Requires currentBossHunt. The fight's challenge is cleared at once, and the backend's
-    /// updated status is applied later in OnBossKillRegistered.
+    /// The fight's challenge is cleared at once, and the backend's updated status is applied later
+    /// in OnBossKillRegistered. Without a current hunt (the guild was left during the fight) no
+    /// hunt is in progress.
     /// </summary>
     public void BossKilled()
     {        
         GuildManager.Instance.StartCoroutine(GuildManager.Instance.SendBossKilled(OnBossKillRegistered));
-        bossHuntInProgress = currentBossHunt.bossHuntID;
+        bossHuntInProgress = currentBossHunt?.bossHuntID;
         activeChallenge = null;
         GameStateManager.Instance.SaveToFile(false);
     }

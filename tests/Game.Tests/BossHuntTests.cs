@@ -132,6 +132,40 @@ public class BossHuntTests
 		Assert.Null(GuildScreen.Instance);
 	}
 
+	/// <summary>
+	/// A fight started, then the guild left from its window while the fight goes on.
+	/// </summary>
+	static void FightThenLeave(string guild)
+	{
+		StartInAGuild(guild);
+		Assert.True(Tab().fightButton.Press());
+		Until(() => GameManager.Instance.currentGameMode == GameMode.BossChallenge && GameManager.Instance.currentLevel != null);
+		bool left = false;
+		GuildManager.Instance.StartCoroutine(GuildManager.Instance.LeaveGuild(() => left = true));
+		Until(() => left);
+	}
+
+	[Fact]
+	public void AFightLostAfterLeavingTheGuildIsStillReported()
+	{
+		FightThenLeave("DESERTERS");
+		InventoryManager.Instance.currentLife = 0.001;
+		Until(() => GameManager.Instance.currentLevel.levelFailed);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ABossKilledAfterLeavingTheGuildLeadsBackToTheStage()
+	{
+		FightThenLeave("RUNAWAYS");
+		Until(() =>
+		{
+			HostCommands.Execute("GameplayScene.OnTap");
+			return GameManager.Instance.currentGameMode == GameMode.SinglePlayer;
+		});
+		Assert.Empty(Engine.Errors);
+	}
+
 	[Fact]
 	public void AKillTakesALife_TheLastOneWinsTheHunt()
 	{
