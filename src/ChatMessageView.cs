@@ -93,8 +93,8 @@ public class ChatMessageView : MonoBehaviour {
     }
 
     void OnProfileChanged() {
-        if(cm.userName != null && cm.userName.Length > 0) {
-            nickname.text = cm.userName;
+        if(GameManager.Instance.nickname != null && GameManager.Instance.nickname.Length > 0) {
+            nickname.text = GameManager.Instance.nickname;
         }
         else {
             nickname.text = "Unnamed Tapper";

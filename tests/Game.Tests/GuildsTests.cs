@@ -291,6 +291,23 @@ public class GuildsTests
 	}
 
 	[Fact]
+	public void ThePlayersOwnMessagesTakeTheNewNickname()
+	{
+		GuildManager guilds = StartUnlocked();
+		GuildManager.Instance.StartCoroutine(guilds.CreateGuild(new GuildData { name = "NAMES", description = "", bannerId = "ABYSS", shieldId = "BIO" }, null));
+		Until(() => guilds.activeGuild != null);
+		GuildScreen.Spawn(guilds.activeGuild, "chat");
+		ChatScreen chat = GuildScreen.GetSubScreen<ChatScreen>();
+		chat.messageInput.text = "mine";
+		chat.OnSendMessage();
+		Until(() => Children<ChatMessageView>(chat.msgContainer).Count == 1);
+
+		GameManager.Instance.nickname = "Renamed";
+		LoginManager.Instance.RequestUpdateProfile();
+		Until(() => Children<ChatMessageView>(chat.msgContainer)[0].nickname.text == "Renamed");
+	}
+
+	[Fact]
 	public void ALeaderPromotesThenKicksAnotherPlayer()
 	{
 		GuildManager guilds = StartUnlocked();
