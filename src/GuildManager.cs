@@ -1652,8 +1652,8 @@ public class GuildManager : MonoBehaviour
                     {
                         // With AssumeUniversal and no AdjustToUniversal, the parsed GMT time comes
                         // back as local time. That keeps it comparable with DateTime.Now in
-                        // CheckGiftingBudget.
-                        entry.issued = DateTime.ParseExact(receipt["gifted_at"].ToString(), "ddd, dd MMM yyyy HH:mm:ss 'GMT'", null, System.Globalization.DateTimeStyles.AssumeUniversal);
+                        // CheckGiftingBudget. The day and month names are English on any device.
+                        entry.issued = DateTime.ParseExact(receipt["gifted_at"].ToString(), "ddd, dd MMM yyyy HH:mm:ss 'GMT'", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal);
                     }
                     catch(Exception exc)
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -264,6 +265,33 @@ public class BossHuntTests
 		guilds.StartCoroutine(guilds.GetGuildGiftReceipts());
 		Engine.Advance(0.5f);
 		Assert.Equal(420.0, (double)InventoryManager.Instance.totalCredits);
+	}
+
+	[Fact]
+	public void AGiftReceiptKeepsItsDateOnAFrenchDevice()
+	{
+		StartInAGuild("DATES");
+		GuildManager guilds = GuildManager.Instance;
+		bool sent = false;
+		guilds.StartCoroutine(guilds.CreateGift(JsonMapper.ToObject("{\"type\":\"credits\",\"number\":20,\"price\":100}"), ok => sent = ok));
+		Until(() => sent);
+		lock (TestGame.Server.State)
+		{
+			TestGame.Server.State.Area<BossHuntServerState>().Gifts.Last().At = DateTime.UtcNow.AddDays(-3);
+		}
+		guilds.issuedGifts.Clear();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		try
+		{
+			guilds.StartCoroutine(guilds.GetGuildGiftReceipts());
+			Until(() => guilds.issuedGifts.Count == 1);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.True(guilds.issuedGifts[0].issued < DateTime.Now.AddDays(-2));
 	}
 
 	[Fact]
