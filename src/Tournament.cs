@@ -104,10 +104,11 @@ public class Tournament
 			serverStatus	= TournamentStatus.Closed;
 			return;	//Closed for maintenance!
 		}
-		// AssumeUniversal reads the text as UTC and returns local time, which matches the
-		// DateTime.Now comparisons in UpdateTournament. Any other layout throws.
-		startDate 		= DateTime.ParseExact(data["startTime"].ToString(), "yyyy_MM_dd_HH_mm_ss", null, DateTimeStyles.AssumeUniversal);
-		endDate 		= DateTime.ParseExact(data["endTime"].ToString(), "yyyy_MM_dd_HH_mm_ss", null, DateTimeStyles.AssumeUniversal);
+		// AssumeUniversal reads the text as UTC (Gregorian years, whatever the device's calendar) and
+		// returns local time, which matches the DateTime.Now comparisons in UpdateTournament. Any
+		// other layout throws.
+		startDate 		= DateTime.ParseExact(data["startTime"].ToString(), "yyyy_MM_dd_HH_mm_ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+		endDate 		= DateTime.ParseExact(data["endTime"].ToString(), "yyyy_MM_dd_HH_mm_ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
 
 		//ARENA CHEATS
 		if (Cheats.Instance.arenaEndRank >= 0)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -57,6 +58,22 @@ public class ArenaTests
 		TestGame.Start(data);
 		Until(() => MultiplayerManager.Instance.currentTournament != null && MultiplayerManager.Instance.currentTournament.TournamentJoined);
 		Assert.Equal(1, MultiplayerManager.Instance.currentTournament.currentScore);
+	}
+
+	[Fact]
+	public void ATournamentIsOpenOnADeviceWithABuddhistCalendar()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+		try
+		{
+			StartAtArena(TestGame.NewDataFolder());
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(TournamentStatus.Active, MultiplayerManager.Instance.currentTournament.status);
 	}
 
 	[Fact]
