@@ -129,7 +129,7 @@ public class CreateGuildScreen : BaseGuildPopup {
             return;
         }
 
-        // An empty level requirement is saved as 0.
+        // An empty level requirement is saved as 0, and so is one that is not a whole number.
         if(levelRequirement.text.Length == 0) {
             levelRequirement.text = "0";
         }
@@ -138,7 +138,7 @@ public class CreateGuildScreen : BaseGuildPopup {
         data.name = guildName.text;
         data.description = guildDescription.text;
         data.isPrivate = closed;
-        data.levelRequirement = int.Parse(levelRequirement.text);
+        int.TryParse(levelRequirement.text, out data.levelRequirement);
         data.bannerId = chosenBanner;
         data.shieldId = chosenShield;
         if(guildToEdit == null) {
