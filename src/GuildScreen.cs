@@ -146,6 +146,7 @@ public class GuildScreen : ModalWindow
         if (!anyToggle)
         {
             OnCloseButton();
+            return;
         }
 
         // These checks run every frame, so losing the connection or tampering with the clock
