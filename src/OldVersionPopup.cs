@@ -34,6 +34,11 @@ public class OldVersionPopup : MonoBehaviour
 
     public void OnClose()
     {
+        // Ignored while a clip plays, so the show clip is not cut off and the hide clip is not
+        // restarted.
+        if (_animInProgress)
+            return;
+
         _animator.Play("hide_animation", -1, 0f);
         _animInProgress = true;
     }
