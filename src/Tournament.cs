@@ -114,7 +114,7 @@ public class Tournament
 		if (Cheats.Instance.arenaEndRank >= 0)
 		{
 			endDate = DateTime.Now;
-			endDate.AddHours(-2);
+			endDate = endDate.AddHours(-2);
 
 			bucketIndex = 1;
 			currentRank = Cheats.Instance.arenaEndRank;
