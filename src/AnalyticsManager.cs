@@ -1243,7 +1243,7 @@ public class AnalyticsManager
         {
             { "lte_rewards", lte_rewards },
             { "cups_gained", string.Empty + totalCups },
-            { "cup_balance", string.Empty + MultiplayerManager.Instance.arenaPoints.ToString()},
+            { "cup_balance", string.Empty + lte.GetPlayerScore()},
             { "rank", string.Empty + rank }
         };
 
