@@ -105,6 +105,12 @@ public class EventViewPrevious : MonoBehaviour
 			else
 			{
 				topLoading.SetActive(true);
+				// A request still running for an earlier call is dropped, so only one reply fills
+				// the rows.
+				if (ongoingRequest != null)
+				{
+					StopCoroutine(ongoingRequest);
+				}
 				ongoingRequest = StartCoroutine(GetEventTop());
 			}
 		}
