@@ -351,7 +351,8 @@ public class GuildManager : MonoBehaviour
                         {
                             Guild guild = new Guild();
                             guild.FromJSON(response["guild"]);
-                            SetActiveGuild(guild);
+                            // Entering "active" is announced by UpdateMembershipStatus below.
+                            SetActiveGuild(guild, cachedStatus != "active");
                         }
                         else
                         {
