@@ -69,7 +69,7 @@ public class BossHuntTimer
 		try
 		{
 			string dateStr = root["next_fight_at"].ToString();
-        	nextFightTime = DateTime.ParseExact(dateStr, "yyyy_MM_dd_HH_mm_ss", null, System.Globalization.DateTimeStyles.AssumeUniversal);
+        	nextFightTime = DateTime.ParseExact(dateStr, "yyyy_MM_dd_HH_mm_ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal);
 			adsWatched = (int)root["ads_watched"];
 			canWatchAds = (bool)root["can_watch_ads"];
 			fightsBought = (int)root["fights_bought"];

@@ -158,7 +158,8 @@ public class DLCManager : MonoBehaviour {
         // lastSync starts at its default, so the first Update after Initialize syncs immediately.
         if ((System.DateTime.Now - lastSync).TotalSeconds > syncPeriod && NetworkWatcher.Instance.hasInternet) {
             syncing = true;
-            tocFileRef.GetMetadataAsync().ContinueWith(OnMetaRetrieved);
+            // The callbacks touch the engine and the sync fields, so they run on the main thread.
+            tocFileRef.GetMetadataAsync().ContinueWith(OnMetaRetrieved, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 
@@ -182,7 +183,7 @@ public class DLCManager : MonoBehaviour {
             // Held in cachedTimeStamp and committed to lastModified only after downloads succeed,
             // so a failed download is retried on the next sync.
             cachedTimeStamp = meta.UpdatedTimeMillis;
-            tocFileRef.GetBytesAsync(maxDownloadSize).ContinueWith(OnToCRetrieved);
+            tocFileRef.GetBytesAsync(maxDownloadSize).ContinueWith(OnToCRetrieved, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
         } else {
             // Load updated information
             List<CSVData> data = LoadToCFile();

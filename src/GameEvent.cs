@@ -112,8 +112,8 @@ public class GameEvent
 			case "pending": gameEvent.status = Status.PendingResult; break;
 			default: gameEvent.status = Status.Created; break;
 		}
-		gameEvent.startDate = DateTime.ParseExact((string)data["startTime"], "yyyy_MM_dd_HH_mm_ss", null, DateTimeStyles.AssumeUniversal);
-		gameEvent.endDate = DateTime.ParseExact((string)data["endTime"], "yyyy_MM_dd_HH_mm_ss", null, DateTimeStyles.AssumeUniversal);
+		gameEvent.startDate = DateTime.ParseExact((string)data["startTime"], "yyyy_MM_dd_HH_mm_ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+		gameEvent.endDate = DateTime.ParseExact((string)data["endTime"], "yyyy_MM_dd_HH_mm_ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
 		int previousMaxRank = 0;
 		for (int i = 0; i < data["tiers"].Count; i++)
 		{

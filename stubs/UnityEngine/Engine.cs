@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop (the Unity engine is not available here). The host and the
-// tests drive the engine through this class: frames, simulated time, the frame thread's task scheduler,
-// the scene's root objects and the settings that Unity would take from the device.
+// tests drive the engine through this class: frames, simulated time, the frame thread's task scheduler
+// and synchronization context, the scene's root objects and the settings that Unity would take from the device.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -17,6 +17,7 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
 		static readonly FrameScheduler s_Scheduler = new FrameScheduler();
+		static readonly FrameContext s_Context = new FrameContext();
 		[ThreadStatic]
 		static bool t_InFrame;
 		internal static double s_Time;
@@ -122,6 +123,8 @@ namespace UnityEngine
 				return;
 			}
 			t_InFrame = true;
+			SynchronizationContext outer = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(s_Context);
 			try
 			{
 				Task task = new Task(action);
@@ -134,6 +137,7 @@ namespace UnityEngine
 			finally
 			{
 				t_InFrame = false;
+				SynchronizationContext.SetSynchronizationContext(outer);
 			}
 		}
 
@@ -351,6 +355,15 @@ namespace UnityEngine
 				current = next;
 			}
 			return current;
+		}
+
+		// Unity's main-thread synchronization context: what is posted to it runs on the frame thread.
+		sealed class FrameContext : SynchronizationContext
+		{
+			public override void Post(SendOrPostCallback d, object state)
+			{
+				Engine.Post(() => d(state));
+			}
 		}
 
 		sealed class FrameScheduler : TaskScheduler
