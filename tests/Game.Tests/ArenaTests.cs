@@ -61,7 +61,7 @@ public class ArenaTests
 	}
 
 	[Fact]
-	public void ATournamentIsOpenOnADeviceWithABuddhistCalendar()
+	public void TheTournamentAndTheLeagueAreOpenOnADeviceWithABuddhistCalendar()
 	{
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("th-TH");
@@ -74,6 +74,7 @@ public class ArenaTests
 			CultureInfo.CurrentCulture = culture;
 		}
 		Assert.Equal(TournamentStatus.Active, MultiplayerManager.Instance.currentTournament.status);
+		Assert.True(GameEventsManager.Instance.currentEvent.endDate > DateTime.Now);
 	}
 
 	[Fact]
