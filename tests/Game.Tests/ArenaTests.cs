@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -63,16 +62,7 @@ public class ArenaTests
 	[Fact]
 	public void TheTournamentAndTheLeagueAreOpenOnADeviceWithABuddhistCalendar()
 	{
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("th-TH");
-		try
-		{
-			StartAtArena(TestGame.NewDataFolder());
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = culture;
-		}
+		TestGame.InCulture("th-TH", () => StartAtArena(TestGame.NewDataFolder()));
 		Assert.Equal(TournamentStatus.Active, MultiplayerManager.Instance.currentTournament.status);
 		Assert.True(GameEventsManager.Instance.currentEvent.endDate > DateTime.Now);
 	}

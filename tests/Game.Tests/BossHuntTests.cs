@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -280,17 +279,11 @@ public class BossHuntTests
 			TestGame.Server.State.Area<BossHuntServerState>().Gifts.Last().At = DateTime.UtcNow.AddDays(-3);
 		}
 		guilds.issuedGifts.Clear();
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
-		try
+		TestGame.InCulture("fr-FR", () =>
 		{
 			guilds.StartCoroutine(guilds.GetGuildGiftReceipts());
 			Until(() => guilds.issuedGifts.Count == 1);
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = culture;
-		}
+		});
 		Assert.True(guilds.issuedGifts[0].issued < DateTime.Now.AddDays(-2));
 	}
 

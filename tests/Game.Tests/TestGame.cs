@@ -64,6 +64,23 @@ public static class TestGame
 	}
 
 	/// <summary>
+	/// Runs the action as on a device set to that culture (e.g. "th-TH").
+	/// </summary>
+	public static void InCulture(string name, Action action)
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	/// <summary>
 	/// Frames until the condition holds (the server answers in real time).
 	/// </summary>
 	public static void Until(Func<bool> condition)
