@@ -836,26 +836,26 @@ public class GameplayScene : MonoBehaviour
 
 	/// <summary>
 	/// Fills the inventory from the loaded items: the skills screen takes the skill tree, then
-	/// the lists, the sort modes, the avatar and the screen's windows are made (Init1 to Init5).
+	/// the lists, the sort modes, the avatar and the screen's windows are made.
 	/// </summary>
 	private void InitInventory()
 	{
 		inventoryScreen.skillsScreen.gameObject.SetActive(true);
 		inventoryScreen.skillsScreen.gameObject.SetActive(false);
 		RefreshInventoryLists();
-		inventoryScreen.Init5();
+		inventoryScreen.InitWindows();
 	}
 
 	/// <summary>
-	/// Makes the inventory's lists again for the items loaded (Init1 to Init4), as after a save
-	/// replaced the game state.
+	/// Makes the inventory's lists again for the items loaded, as after a save replaced the
+	/// game state.
 	/// </summary>
 	public void RefreshInventoryLists()
 	{
-		inventoryScreen.Init1();
-		inventoryScreen.Init2();
-		inventoryScreen.Init3();
-		inventoryScreen.Init4();
+		inventoryScreen.InitWeaponsAndAvatar();
+		inventoryScreen.InitArmors();
+		inventoryScreen.InitRobots();
+		inventoryScreen.InitArtefacts();
 	}
 
 	/// <summary>

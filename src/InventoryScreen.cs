@@ -234,9 +234,9 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
         
         // Badge labels read "10" until the first UpdateTabNotifications pass, which Awake
         // schedules, writes the real counts.
-        for(int alef = 0; alef < notificationNumber.Length; alef++)
+        for(int i = 0; i < notificationNumber.Length; i++)
         {
-            notificationNumber[alef].text = "10";
+            notificationNumber[i].text = "10";
         }
 
         backButton.gameObject.SetActive(false);
@@ -268,8 +268,9 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
     }
     
     /// <summary>
-    /// Builds all lists and instantiates the unlock window, tooltip and pointer in one call. Init1
-    /// to Init5 build the same parts one at a time.
+    /// Builds all lists and instantiates the unlock window, tooltip and pointer in one call. The
+    /// InitWeaponsAndAvatar, InitArmors, InitRobots, InitArtefacts and InitWindows calls build the
+    /// same parts one at a time.
     /// </summary>
     public void Initialize() {
         InitScrollViews();
@@ -1012,8 +1013,8 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
                 return;
             }
             // Uses the first weapon entry, so the weapon list must not be empty.
-            MonoBehaviour[] stuff = weaponScrollView.GetInventoryEntries();
-            InventoryEntryEquipment entry = (InventoryEntryEquipment)stuff[0];
+            MonoBehaviour[] entries = weaponScrollView.GetInventoryEntries();
+            InventoryEntryEquipment entry = (InventoryEntryEquipment)entries[0];
 
             tutorialPointer.ShowWithMessage("BLESSINGS_TUTORIAL_2");
             
@@ -1083,8 +1084,8 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
             {
                 return;
             }
-            MonoBehaviour[] stuff = weaponScrollView.GetInventoryEntries();
-            InventoryEntryEquipment entry = (InventoryEntryEquipment)stuff[0];
+            MonoBehaviour[] entries = weaponScrollView.GetInventoryEntries();
+            InventoryEntryEquipment entry = (InventoryEntryEquipment)entries[0];
 
             tutorialPointer.ShowWithMessage("EPIC_ITEMS_TUTORIAL_2");
             
@@ -1233,26 +1234,26 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
         // the "new" marker shows when either counter for that type is nonzero. Example: 2 upgrades
         // and 1 new object show "3" with the marker, while 2 upgrades with no new flags show "2"
         // without it.
-        for(int filemanino = 0; filemanino < 4; filemanino++)
+        for(int typeIndex = 0; typeIndex < 4; typeIndex++)
         {
-            int objectsPossibleForUpgrade = InventoryManager.Instance.GetNumberOfPossibleUpgradesOfType((ItemType)filemanino) + newObjects[filemanino];
+            int objectsPossibleForUpgrade = InventoryManager.Instance.GetNumberOfPossibleUpgradesOfType((ItemType)typeIndex) + newObjects[typeIndex];
             if (objectsPossibleForUpgrade > 0)
             {
-				notificationParent[filemanino].SetActive(true);
-                notificationNumber[filemanino].text = objectsPossibleForUpgrade.ToString();
+				notificationParent[typeIndex].SetActive(true);
+                notificationNumber[typeIndex].text = objectsPossibleForUpgrade.ToString();
 
-                if(newUpgrades[filemanino] > 0 || newObjects[filemanino] > 0)
+                if(newUpgrades[typeIndex] > 0 || newObjects[typeIndex] > 0)
                 {
-                    notificationNew[filemanino].SetActive(true);
+                    notificationNew[typeIndex].SetActive(true);
                 }
                 else
                 {
-                    notificationNew[filemanino].SetActive(false);
+                    notificationNew[typeIndex].SetActive(false);
                 }
 			}
 			else
 			{
-				notificationParent [filemanino].SetActive (false);
+				notificationParent [typeIndex].SetActive (false);
 			}
         }
 
@@ -1385,7 +1386,7 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
         
         currentViewType = viewType;
 
-        sortingButton.gameObject.SetActive((int)viewType >= 0 && (int)viewType <= (int)InventoryView.Robot);
+        sortingButton.gameObject.SetActive(viewType >= InventoryView.Weapon && viewType <= InventoryView.Robot);
 
         weaponScrollView.gameObject.SetActive(viewType == InventoryView.Weapon);
         armorScrollView.gameObject.SetActive(viewType == InventoryView.Armor);
@@ -1432,13 +1433,13 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
 	/// gem.
 	/// </summary>
 	public void UpdateButtonsVisibility() {
-        GameplayScene.Instance.SetCoinsVisible(((int)currentViewType >= 0 && (int)currentViewType <= (int)InventoryView.Robot) || currentViewType == InventoryView.Store, true);
+        GameplayScene.Instance.SetCoinsVisible((currentViewType >= InventoryView.Weapon && currentViewType <= InventoryView.Robot) || currentViewType == InventoryView.Store, true);
         
         arenaCoinsRoot.SetActive(currentViewType == InventoryView.Artefact && GameManager.Instance.IsFeatureUnlocked("tournament"));
-        gemsButton.gameObject.SetActive((int)currentViewType >= 0 && (int)currentViewType <= (int)InventoryView.Robot && InventoryManager.Instance.HasGems());
+        gemsButton.gameObject.SetActive(currentViewType >= InventoryView.Weapon && currentViewType <= InventoryView.Robot && InventoryManager.Instance.HasGems());
 		headerBackground.SetActive (true);
         avatarButton.gameObject.SetActive(currentViewType == InventoryView.Stats);
-        statsButton.gameObject.SetActive((int)currentViewType >= 0 && (int)currentViewType <= (int)InventoryView.Robot);
+        statsButton.gameObject.SetActive(currentViewType >= InventoryView.Weapon && currentViewType <= InventoryView.Robot);
 	}
 
 
@@ -1516,13 +1517,13 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
         // The gems window is closed for tabs that have no gem slots.
         gemsWindow.gameObject.SetActive(false);
 		SetCurrentView(InventoryView.Artefact);
-		bool tournamentUnlocked = GameManager.Instance.IsFeatureUnlocked("tournament");
+		bool hideUnlockMessage = GameManager.Instance.IsFeatureUnlocked("tournament");
 		// The unlock message hides once the tournament is unlocked or any artefact is unlocked.
-		if (!tournamentUnlocked)
+		if (!hideUnlockMessage)
 		{
-            tournamentUnlocked = InventoryManager.Instance.AreUnlockedObjectsOfType(ItemType.Artefact);
+            hideUnlockMessage = InventoryManager.Instance.AreUnlockedObjectsOfType(ItemType.Artefact);
 		}
-        artefactUnlockMessage.gameObject.SetActive(!tournamentUnlocked);
+        artefactUnlockMessage.gameObject.SetActive(!hideUnlockMessage);
 
         if (!keepDrag)
         {
@@ -1760,7 +1761,7 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
 
 	bool keepDrag = false;
 
-    public void Init1()
+    public void InitWeaponsAndAvatar()
     {
         InitScrollView(weaponScrollView, InventoryManager.Instance.weapons);
         weaponScrollView.sorter.sortMode = InventoryManager.Instance.weaponSort;
@@ -1770,24 +1771,24 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
         avatarImage.sprite = avatar.picture;
     }
 
-    public void Init2()
+    public void InitArmors()
     {
         InitScrollView(armorScrollView, InventoryManager.Instance.armors);
         armorScrollView.sorter.sortMode = InventoryManager.Instance.armorSort;
     }
 
-    public void Init3()
+    public void InitRobots()
     {
         InitScrollView(robotScrollView, InventoryManager.Instance.robots);
         robotScrollView.sorter.sortMode = InventoryManager.Instance.robotSort;
     }
 
-    public void Init4()
+    public void InitArtefacts()
     {
         InitArtefactScrollView();
     }
 
-    public void Init5()
+    public void InitWindows()
     {
         SkillUnlockWindow unlockWindowPrefab = Resources.Load<SkillUnlockWindow>("Hud/SkillUnlock");
         skillUnlockWindow = Instantiate( unlockWindowPrefab );
@@ -2035,17 +2036,15 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
             // within 1 world unit of a tab's collect point switches to that tab.
             for (int i = 0; i < 3; i++)
             {
-                ItemType tabItemType = (ItemType)i;
-
-                if ((int)tabItemType == (int)currentViewType)
+                if (i == (int)currentViewType)
                 {
                     continue;
                 }
                 
                 Vector2 collectPosition = BonusManager.Instance.GetCollectPoint(BonusType.Object, i);
-                float distnace = Vector2.Distance(touchPosition, collectPosition);
+                float distance = Vector2.Distance(touchPosition, collectPosition);
                 
-                if (distnace < 1)
+                if (distance < 1)
                 {
                     if (dragSender != null)
                     {
@@ -2211,7 +2210,7 @@ public class InventoryScreen : MonoBehaviour, GemTouchDelegate {
             {
                 // Resumes on the first frame after the tween's completion callback sets
                 // isPreviousMoveEnded.
-                yield return new WaitUntil(() => { bool a = true; return isPreviousMoveEnded == a; });
+                yield return new WaitUntil(() => isPreviousMoveEnded);
             }
         }
         draggingGemVisual.SetActive(false);
