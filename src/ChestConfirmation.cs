@@ -35,7 +35,7 @@ public class ChestConfirmation : ConfirmationWindow
 		default:
 			cost = store.goldChestCost;
 			bundleCost = store.goldChestBundleCost;
-			bundleCount = store.goldChestChestBundleNumber;
+			bundleCount = store.goldChestBundleNumber;
 			break;
 		}
 

@@ -140,8 +140,8 @@ public class OfferWindow : ModalWindow
         BonusObject bonusObject = bonusObjects [index];
 
         if (bonusObject.bonusType == BonusType.Object) {
-            UpgradableObject object1 = (UpgradableObject)InventoryManager.Instance.GetInventoryItem (bonusObject.inventoryItemId);
-            GameplayScene.Instance.objectDetailsWindow.SetTargetObject (object1);
+            UpgradableObject upgradableObject = (UpgradableObject)InventoryManager.Instance.GetInventoryItem (bonusObject.inventoryItemId);
+            GameplayScene.Instance.objectDetailsWindow.SetTargetObject (upgradableObject);
             GameplayScene.Instance.objectDetailsWindow.Show (false);
 
             SoundManager.Instance.PlayInterfaceTapSound ();

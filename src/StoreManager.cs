@@ -37,7 +37,7 @@ public class StoreManager : IStoreListener
 	public int legendaryChestBundleNumber = 10;
 	public int goldChestCost = 100;
 	public int goldChestBundleCost = 800;
-	public int goldChestChestBundleNumber = 10;
+	public int goldChestBundleNumber = 10;
 
 	// boost bundles (credits)
 	public int autoTapBundleCost = 500;

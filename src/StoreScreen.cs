@@ -187,8 +187,7 @@ public class StoreScreen : MonoBehaviour
         UpdateBundlePanel(true);
 
         // Restores the content height recorded in Awake each time the screen opens.
-        float initialSize = originalScrollContentSize;
-        _scrollRect.content.sizeDelta = new Vector2(_scrollRect.content.sizeDelta.x, initialSize);
+        _scrollRect.content.sizeDelta = new Vector2(_scrollRect.content.sizeDelta.x, originalScrollContentSize);
 
         // strings
         UpdateStrings();
@@ -196,13 +195,13 @@ public class StoreScreen : MonoBehaviour
         // A remote attribute decides where the monthly card sits. Any value other than top or
         // middle, including the default, puts it last. This runs after the panel insertions above,
         // so top places it ahead of the bundle and the offers.
-        string dailyCreditsOwnerAttribControlGroup1 = SwrveManager.Instance.GetSwrveResourceAttribute<string>("monthlycard_position","position","bottom");
+        string monthlyCardPosition = SwrveManager.Instance.GetSwrveResourceAttribute<string>("monthlycard_position","position","bottom");
            
-        if (dailyCreditsOwnerAttribControlGroup1 == "top")
+        if (monthlyCardPosition == "top")
         {
             dailyCreditsPanel.transform.SetAsFirstSibling();
         }
-        else if (dailyCreditsOwnerAttribControlGroup1 == "middle")
+        else if (monthlyCardPosition == "middle")
         {
             dailyCreditsPanel.transform.SetSiblingIndex(creditsPanel.transform.GetSiblingIndex() - 1);
         }
@@ -219,13 +218,13 @@ public class StoreScreen : MonoBehaviour
         legendaryChestCostLabel.text = CommonUtils.FormatNumber(StoreManager.Instance.legendaryChestCost, true);
         legendaryChestBundleText.text = Locale.GetString("BUNDLE_TEXT", StoreManager.Instance.legendaryChestBundleNumber, StoreManager.Instance.legendaryChestBundleCost);
         goldChestCostLabel.text = CommonUtils.FormatNumber(StoreManager.Instance.goldChestCost, true);
-        goldChestBundleText.text = Locale.GetString("BUNDLE_TEXT", StoreManager.Instance.goldChestChestBundleNumber, StoreManager.Instance.goldChestBundleCost);
+        goldChestBundleText.text = Locale.GetString("BUNDLE_TEXT", StoreManager.Instance.goldChestBundleNumber, StoreManager.Instance.goldChestBundleCost);
     }
 
     public StorePanel LoadStorePanel(string prefabName)
     {
         StorePanel storePrefab = Resources.Load<StorePanel>("Hud/StorePanels/" + prefabName);
-        StorePanel panel = Instantiate(storePrefab, _scrollRect.content, false) as StorePanel;
+        StorePanel panel = Instantiate(storePrefab, _scrollRect.content, false);
         panel.transform.SetAsFirstSibling();
         return panel;
     }
@@ -287,7 +286,7 @@ public class StoreScreen : MonoBehaviour
         if (bundlePanel == null)
         {
             BundlePanel bundlePrefab = Resources.Load<BundlePanel>("Hud/StorePanels/Bundle");
-            bundlePanel = Instantiate(bundlePrefab, _scrollRect.content, false) as BundlePanel;
+            bundlePanel = Instantiate(bundlePrefab, _scrollRect.content, false);
             bundlePanel.transform.SetAsFirstSibling();
         }
 
@@ -339,11 +338,11 @@ public class StoreScreen : MonoBehaviour
             return;
         }
 
-        BonusObject[] boostObjects = StoreManager.Instance.GetSpecialOfferObjects(productKey);
+        BonusObject[] offerObjects = StoreManager.Instance.GetSpecialOfferObjects(productKey);
 
         for (int i = 0; i < 3; ++i) 
         {
-            BonusObject bonusObject = boostObjects[i];
+            BonusObject bonusObject = offerObjects[i];
             GraphicsManager.Instance.GetBonusSpriteForType( bonusObject.bonusType,
                                                             bonusObject.inventoryItemId,
                                                             panel.iconRoots[i], true );
@@ -560,10 +559,10 @@ public class StoreScreen : MonoBehaviour
                 }
             }
 
-            double bountyBoostBundleCost = StoreManager.Instance.GetBundleAmountForBonus(BonusType.AutoTapBoost);
+            double autoTapBundleHours = StoreManager.Instance.GetBundleAmountForBonus(BonusType.AutoTapBoost);
             // F0 rounds to whole hours: 24.0 gives 24h.
-            string bountyBoostBundleNumber = bountyBoostBundleCost.ToString("F0") + "h";
-            autoTapBoostBundleText.text = Locale.GetString("BUNDLE_TEXT", bountyBoostBundleNumber, StoreManager.Instance.autoTapBundleCost);
+            string autoTapBundleHoursText = autoTapBundleHours.ToString("F0") + "h";
+            autoTapBoostBundleText.text = Locale.GetString("BUNDLE_TEXT", autoTapBundleHoursText, StoreManager.Instance.autoTapBundleCost);
             resetAbilityTimersBundleText.text = Locale.GetString("BUNDLE_TEXT", StoreManager.Instance.GetBundleAmountForBonus(BonusType.ResetAbilityTimers), StoreManager.Instance.rechargeAbilitiesBundleCost);
             _boostsInitialized = true;
         }
@@ -1419,7 +1418,7 @@ public class StoreScreen : MonoBehaviour
                 {
                     BonusObject goldChestObject = BonusManager.Instance.NewGoldChest();
                     // The single goldChestObject is collected once per chest in the bundle.
-                    for (int i = 0; i < StoreManager.Instance.goldChestChestBundleNumber; ++i)
+                    for (int i = 0; i < StoreManager.Instance.goldChestBundleNumber; ++i)
                     {
                         BonusManager.Instance.Collect(goldChestObject, false, true);
                     }
