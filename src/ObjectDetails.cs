@@ -99,10 +99,10 @@ public class ObjectDetails : MonoBehaviour
 
 		for (int i = 0; i < 5; i++)
 		{
-			ObjectDetailsPerkItem obj = GameObject.Instantiate<ObjectDetailsPerkItem>(prefab);
-            obj.transform.SetParent(perksRoot, false);//have to specify false to respect rect transform
+			ObjectDetailsPerkItem perkItem = GameObject.Instantiate<ObjectDetailsPerkItem>(prefab);
+            perkItem.transform.SetParent(perksRoot, false);//have to specify false to respect rect transform
 
-			this.perkDetails[i] = obj;
+			this.perkDetails[i] = perkItem;
 		}
 
 		//fill bars initial values
@@ -152,16 +152,16 @@ public class ObjectDetails : MonoBehaviour
 	}
 
     /// <summary>
-    /// obj must not be null; it is dereferenced for the blessing panel and the colours. Passing the
+    /// newTarget must not be null; it is dereferenced for the blessing panel and the colours. Passing the
     /// same object again refreshes perks, set bonus, blessing and element text, but keeps the
     /// stars, sprite and description.
     /// </summary>
-    public void SetTargetObject(UpgradableObject obj)
+    public void SetTargetObject(UpgradableObject newTarget)
     {
-        bool initData = this.targetObject != obj;
+        bool initData = this.targetObject != newTarget;
 
         //set also the perks of the object
-        this.targetObject = obj;
+        this.targetObject = newTarget;
 
 
 
@@ -180,13 +180,13 @@ public class ObjectDetails : MonoBehaviour
         UpdateSetBonus();
         // Once the blessing screen closes, the element boxes and set bonus are redrawn through
         // this callback.
-        blessingPanel.Populate(obj, () =>
+        blessingPanel.Populate(newTarget, () =>
         {
             UpdateElement();
             UpdateSetBonus();
         });
         // Blessings cannot be changed on an item that is not unlocked.
-        blessingPanel.SetBlocked(!obj.IsUnlocked);
+        blessingPanel.SetBlocked(!newTarget.IsUnlocked);
 
         Color overColor;
         if (targetObject.isLegendary)
@@ -730,8 +730,8 @@ public class ObjectDetails : MonoBehaviour
     private void PerkUnlockedHandler(Notification note)
 	{
 		// Unlock notifications for objects other than the one shown are ignored.
-		UpgradableObject obj = note.sender as UpgradableObject;
-		if (obj != this.targetObject)
+		UpgradableObject senderObject = note.sender as UpgradableObject;
+		if (senderObject != this.targetObject)
             return;
         
         PerkInstance perkInstance = note.data["perkProperties"] as PerkInstance;

@@ -31,11 +31,11 @@ public class ObjectDetailsPerkItem : MonoBehaviour
     }
 
 	//exported
-    public void SetTargetObject(UpgradableObject obj, int index)
+    public void SetTargetObject(UpgradableObject target, int index)
     {
         // An index past the object's perk list hides the view and clears the target, making
         // RefreshItem and OnTouch do nothing.
-        if (index >= obj.perks.Count)
+        if (index >= target.perks.Count)
         {
             this.targetObject = null;
             this.gameObject.SetActive(false);
@@ -45,7 +45,7 @@ public class ObjectDetailsPerkItem : MonoBehaviour
         this.gameObject.SetActive(true);
         // Stays invisible until PlayShowAnimation sets the alpha to 1.
         this._canvasGroup.alpha = 0;
-        this.targetObject = obj;
+        this.targetObject = target;
         this.perkIndex = index;
         this.RefreshItem();
     }

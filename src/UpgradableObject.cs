@@ -102,20 +102,20 @@ public abstract class UpgradableObject : InventoryObject {
 	/// <summary>
 	/// Sets the blessing.
 	/// </summary>
-	/// <param name="b">The blessing.</param>
+	/// <param name="newBlessing">The blessing.</param>
 	/// <param name="sendNotification">If set to <c>true</c> send notification.</param>
-	public void SetBlessing(Blessing b,bool sendNotification = true)
+	public void SetBlessing(Blessing newBlessing,bool sendNotification = true)
 	{
 		
 		// Reference comparison. Unregistering the old blessing before the field is overwritten
 		// keeps the old one from staying registered after it is replaced. Setting null unregisters
 		// the old blessing but posts no notification.
-		bool blessingChanged = !(b == blessing);
+		bool blessingChanged = !(newBlessing == blessing);
 		if(blessing != null && blessingChanged)
 		{
 			blessing.Unregister();
 		}
-		blessing = b;
+		blessing = newBlessing;
 		// Only a blessing that is new and not null is registered and announced. Passing the same
 		// blessing again does nothing.
 		if(blessingChanged && blessing != null)
@@ -502,9 +502,9 @@ public abstract class UpgradableObject : InventoryObject {
 	{
 		for(int i = 0; i < 3; i++)
 		{
-			Gem _gem = gems[i];
-			if(_gem == null)continue;
-			if(_gem.Equals(gem))
+			Gem equippedGem = gems[i];
+			if(equippedGem == null)continue;
+			if(equippedGem.Equals(gem))
 			{
 				UnequipGemFromSlot(i);
 				return true;
@@ -761,12 +761,12 @@ public abstract class UpgradableObject : InventoryObject {
 		if(element == ElementType.None) return 0;
 		string elementStr = InventoryManager.Instance.ElementStringFromElementType(element).ToLower();
 		string skillKey = string.Format("{0}Bonus",elementStr);
-		Skill s = InventoryManager.Instance.allSkills[skillKey];
+		Skill skill = InventoryManager.Instance.allSkills[skillKey];
 		//value is in percentage
-		if(s != null)
+		if(skill != null)
 		{
 			// Stored as a percentage and returned as a fraction.
-			double val = s.value/100;
+			double val = skill.value/100;
 			return val;
 		}
 		return 0;
@@ -823,9 +823,9 @@ public abstract class UpgradableObject : InventoryObject {
             //globaly, we want the 3 items to be of the same element
             for (int i=0;i<=2;i++)
             {
-            	ItemType t = (ItemType)i;
-				UpgradableObject obj = InventoryManager.Instance.GetCurrentObjectOfType(t);
-				if(obj == null || obj.itemElement != itemElement)
+            	ItemType itemType = (ItemType)i;
+				UpgradableObject currentObject = InventoryManager.Instance.GetCurrentObjectOfType(itemType);
+				if(currentObject == null || currentObject.itemElement != itemElement)
                 {
                     value = 0;
                     break;
@@ -851,13 +851,13 @@ public abstract class UpgradableObject : InventoryObject {
 	public double GetBonusForArtefact(string artefactName)
 	{
 		if(!InventoryManager.Instance.artefactsDictionary.ContainsKey(artefactName))return 0;
-		Artefact a = InventoryManager.Instance.artefactsDictionary[artefactName];
+		Artefact artefact = InventoryManager.Instance.artefactsDictionary[artefactName];
 		
 		// Elemental artefacts give nothing in challenge mode.
-		if(ChallengeManager.Instance.challengeModeOn && a.isElementalArtefact) return 0;
+		if(ChallengeManager.Instance.challengeModeOn && artefact.isElementalArtefact) return 0;
 		
 		// CurrentValue is a percentage. 25 becomes 0.25.
-		if(a.IsUnlocked) return a.CurrentValue/100;
+		if(artefact.IsUnlocked) return artefact.CurrentValue/100;
 		
 		return 0;
 	}
@@ -871,10 +871,10 @@ public abstract class UpgradableObject : InventoryObject {
 	{
 		// A missing skill returns 1, which leaves the multipliers it is used in unchanged.
 		if(!InventoryManager.Instance.allSkills.ContainsKey(skillName))return 1;
-		Skill s = InventoryManager.Instance.allSkills[skillName];
-		if(s != null)
+		Skill skill = InventoryManager.Instance.allSkills[skillName];
+		if(skill != null)
 		{
-			return s.valueForItem(this);
+			return skill.valueForItem(this);
 		}
 		return 1;
 	}

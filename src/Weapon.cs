@@ -125,16 +125,16 @@ public class Weapon : UpgradableObject {
 		
 		//call this dependent on the element.
 		damage *= (1+ GetBonusForArtefact("all_element_artefact"));
-		string str = string.Format("{0}_artefact",InventoryManager.Instance.ElementStringFromElementType(itemElement).ToLower()
+		string artefactId = string.Format("{0}_artefact",InventoryManager.Instance.ElementStringFromElementType(itemElement).ToLower()
 		);
-		damage *= (1+ GetBonusForArtefact(str));
+		damage *= (1+ GetBonusForArtefact(artefactId));
 
 		if(secondaryElement != ElementType.None)
 		{
-			str =string.Format("{0}_artefact",InventoryManager.Instance.ElementStringFromElementType(secondaryElement).ToLower());
+			artefactId =string.Format("{0}_artefact",InventoryManager.Instance.ElementStringFromElementType(secondaryElement).ToLower());
 			// Secondary-element artefacts are scaled by the ratio. An artefact of 0.4 with ratio
 			// 0.5 adds a factor of 1.2.
-			damage *= 1+(GetBonusForArtefact(str) * SecondaryElementRatio);
+			damage *= 1+(GetBonusForArtefact(artefactId) * SecondaryElementRatio);
 		}
 		
 		//artefact boost.
@@ -143,18 +143,18 @@ public class Weapon : UpgradableObject {
 		damage *= 1 + GetBonusForArtefact("weapon_damage_artefact");
 		
 
-		string str2 = string.Format("{0}_weapon_damage_artefact", InventoryManager.Instance.ElementStringFromElementType(itemElement).ToLower());
-		damage *= 1 + GetBonusForArtefact(str2);
+		string weaponArtefactId = string.Format("{0}_weapon_damage_artefact", InventoryManager.Instance.ElementStringFromElementType(itemElement).ToLower());
+		damage *= 1 + GetBonusForArtefact(weaponArtefactId);
 
 		if (secondaryElement != ElementType.None)
 		{
-			str2 =string.Format("{0}_weapon_damage_artefact",InventoryManager.Instance.ElementStringFromElementType(secondaryElement).ToLower());
-			damage *= 1+(GetBonusForArtefact(str2) * SecondaryElementRatio);
+			weaponArtefactId =string.Format("{0}_weapon_damage_artefact",InventoryManager.Instance.ElementStringFromElementType(secondaryElement).ToLower());
+			damage *= 1+(GetBonusForArtefact(weaponArtefactId) * SecondaryElementRatio);
 		}
 
 
-		string str3 = string.Format("tier{0}_artefact", tier);
-		damage *= 1 + GetBonusForArtefact(str3);
+		string tierArtefactId = string.Format("tier{0}_artefact", tier);
+		damage *= 1 + GetBonusForArtefact(tierArtefactId);
 		
 		damage *= 1 + GetBonusForArtefact("minus_plus_dmg_artefact");
 
