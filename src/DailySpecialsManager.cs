@@ -390,7 +390,7 @@ public class DailySpecialsManager {
 			// show popup for items
 			GameplayScene.Instance.equipmentConfirmation.ShowForItem(offerBonusObject.inventoryItemId, GetOfferPrice(offerIdx), OnMoreInfoPromptResult);
 		} else {
-			GameplayScene.Instance.bonusConfirmation.ShowForBonusObject(offerBonusObject, GetOfferPrice(offerIdx), 0.0, new System.Action<bool>(OnMoreInfoPromptResult), true);
+			GameplayScene.Instance.bonusConfirmation.ShowForBonusObject(offerBonusObject, GetOfferPrice(offerIdx), 0.0, OnMoreInfoPromptResult, true);
 		}
 	}
 	
@@ -404,7 +404,7 @@ public class DailySpecialsManager {
 		bool purchaseSuccess = BuyOffer(purchaseInProgressIdx);
 		if (!purchaseSuccess) {
 			// not enough credits.
-			GameplayScene.Instance.notEnoughCredits.ShowWithDelegate(new System.Action<bool>(OnNotEnoughCreditsClosed));
+			GameplayScene.Instance.notEnoughCredits.ShowWithDelegate(OnNotEnoughCreditsClosed);
 			
 			SoundManager.Instance.PlayInterfaceErrorSound();
 		}

@@ -83,7 +83,7 @@ public class OpenChestScreen : ModalWindow
     /// The caller sets chestsToOpen before calling. openRemainingChests is carried through every
     /// chest of the run and decides what happens after the last one.
     /// </summary>
-    public void OpenChest(BonusType type, string openChestlocation, bool openRemainingChests = false)
+    public void OpenChest(BonusType type, string location, bool openRemainingChests = false)
     {
         _openRemainingChests = openRemainingChests;
         gameObject.SetActive(true);
@@ -93,7 +93,7 @@ public class OpenChestScreen : ModalWindow
         }
 
         chestType = type;
-        chestLocation = openChestlocation;
+        chestLocation = location;
         
         switch (chestType)
         {

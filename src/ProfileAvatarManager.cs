@@ -229,8 +229,7 @@ public class ProfileAvatarManager
 			{
                 // With fallback on, a null or empty id returns the armor entry for the default
                 // portrait; if that armor has no sprite, Find returns the type's default value.
-                ProfileAvatar avatar = armorAvatars.Find(x => x.id == defaultAvatar);
-				return avatar;
+                return armorAvatars.Find(x => x.id == defaultAvatar);
 			}
 
 			return defaultEntry;
@@ -259,8 +258,7 @@ public class ProfileAvatarManager
 		{
 			if(avatars[i].id == id)
 			{
-				ProfileAvatar avatar = avatars[i];
-				return avatar;
+				return avatars[i];
 			}
 		}
 		
@@ -310,24 +308,24 @@ public class ProfileAvatarManager
 	
 	public List<ProfileAvatar> GetAllAvatars()
     {
-		List<ProfileAvatar> temp = new List<ProfileAvatar>();
-		temp.AddRange(armorAvatars);
-		temp.AddRange(avatars);
-		return temp;
+		List<ProfileAvatar> allAvatars = new List<ProfileAvatar>();
+		allAvatars.AddRange(armorAvatars);
+		allAvatars.AddRange(avatars);
+		return allAvatars;
     }
 
 	public void OnObjectUnlocked(Notification n)
 	{
 		if(n.sender is UpgradableObject)
 		{
-			UpgradableObject obj = (UpgradableObject) n.sender;
+			UpgradableObject unlockedItem = (UpgradableObject) n.sender;
 			
-			if(obj.type == ItemType.Armor)
+			if(unlockedItem.type == ItemType.Armor)
 			{
 				for(int i=0; i<armorAvatars.Count; i++)
 				{
 					ProfileAvatar avatar = armorAvatars[i];
-					if(avatar.id == obj.ItemId)
+					if(avatar.id == unlockedItem.ItemId)
 					{
 						avatar.unlocked = true;
 						armorAvatars[i] = avatar;
@@ -342,14 +340,14 @@ public class ProfileAvatarManager
 	{
 		if(n.sender is UpgradableObject)
 		{
-			UpgradableObject obj = (UpgradableObject) n.sender;
+			UpgradableObject legendaryItem = (UpgradableObject) n.sender;
 			
-			if(obj.type == ItemType.Armor)
+			if(legendaryItem.type == ItemType.Armor)
 			{
 				for(int i=0; i<armorAvatars.Count; i++)
 				{
 					ProfileAvatar avatar = armorAvatars[i];
-					if(avatar.id == obj.ItemId)
+					if(avatar.id == legendaryItem.ItemId)
 					{
 						avatar.hasLegendaryFrame = true;
 						armorAvatars[i] = avatar;
@@ -369,15 +367,15 @@ public class ProfileAvatarManager
 		}
 	}
 
-	public void Unlock(BonusObject obj)
+	public void Unlock(BonusObject bonus)
 	{
-		if(obj.bonusType != BonusType.ProfilePortrait)
+		if(bonus.bonusType != BonusType.ProfilePortrait)
 		{
 			Debug.LogWarning("[ProfileAvatarManager] Cannot consume this bonus object here.");
 			return;
 		}
 		
-		string id = obj.inventoryItemId;
+		string id = bonus.inventoryItemId;
 		ProfileAvatar avatar = GetAvatar(id);
 		// GetAvatar falls back to the default portrait for unknown ids, so getting that id back is
 		// treated as "not found".

@@ -24,7 +24,7 @@ public class ProfileAvatarView : MonoBehaviour
 	{
 		GameObject template = Resources.Load<GameObject>("Hud/Profiles/ProfileAvatar");
 
-		GameObject go = (GameObject)Instantiate(template, parent);
+		GameObject go = Instantiate(template, parent);
 		RectTransform rt = go.GetComponent<RectTransform>();
 		// The tile is sized to the parent's sizeDelta, so the parent must already have its final
 		// size when Spawn is called.

@@ -28,8 +28,8 @@ public class ProfileImagePicker : ModalWindow {
     public static ProfileImagePicker Spawn(string currentNickname, string currentArmorId, UnityEngine.Events.UnityAction<string, string, Sprite> onAvatarSelected) 
     {
         GameObject wPrefab = Resources.Load <GameObject> ("Hud/Profiles/ProfileImagePicker");
-        GameObject wObj = Instantiate(wPrefab, GameplayScene.Instance.uiRoot) as GameObject;
-        ProfileImagePicker w = wObj.GetComponent<ProfileImagePicker>() as ProfileImagePicker;
+        GameObject wObj = Instantiate(wPrefab, GameplayScene.Instance.uiRoot);
+        ProfileImagePicker w = wObj.GetComponent<ProfileImagePicker>();
         w.currentNickname = currentNickname;
         w.selectedAvatarId = currentArmorId;
         w.onAvatarSelected = onAvatarSelected;
@@ -53,7 +53,7 @@ public class ProfileImagePicker : ModalWindow {
         List<ProfileAvatar> allAvatars = GraphicsManager.Instance.avatars.GetAllAvatars();
         for (int i = 0; i < allAvatars.Count; i++)
         {
-            GameObject g = Instantiate(avatarPrefab, container) as GameObject;
+            GameObject g = Instantiate(avatarPrefab, container);
             ProfileAvatarView thumb = g.GetComponent<ProfileAvatarView>();
 
             // The preselected id may match either the id field or GetID(), and either one selects

@@ -158,8 +158,7 @@ public class StatsScreen : MonoBehaviour
 
     private double GetHeroAutoAttacksPerSecond()
     {
-        double n = GameManager.Instance.currentHeroAutoAttackPerSecond;
-        return n;
+        return GameManager.Instance.currentHeroAutoAttackPerSecond;
     }
 
     /// <summary>
@@ -181,10 +180,10 @@ public class StatsScreen : MonoBehaviour
         {
             // Enum.GetValues returns values sorted by their underlying value, so when several
             // rules are active the lowest-valued element wins.
-            Array array = Enum.GetValues(typeof(ElementType));
-            for (int i = 0; i < array.Length; ++i)
+            Array elementValues = Enum.GetValues(typeof(ElementType));
+            for (int i = 0; i < elementValues.Length; ++i)
             {
-                ElementType element = (ElementType)array.GetValue(i);
+                ElementType element = (ElementType)elementValues.GetValue(i);
                 string elementString = InventoryManager.Instance.ElementStringFromElementType(element).ToLower();
                 string arenaDescCheckKey = elementString + "_items";
                 bool arenaDescContains = MultiplayerManager.Instance.IsRuleActive(arenaDescCheckKey);
@@ -204,12 +203,12 @@ public class StatsScreen : MonoBehaviour
     /// </summary>
     private double GetElementBonus(ElementType element)
     {
-        double n = 1.0;
-        n *= 1 + GetBonusForElementSkill(element);
-        n *= 1 + GetBonusForBountyElement(element);
-        n *= 1 + GetBonusForArenaElement(element);
-        n *= GetBonusForArtefactElement(element);
-        return n;
+        double multiplier = 1.0;
+        multiplier *= 1 + GetBonusForElementSkill(element);
+        multiplier *= 1 + GetBonusForBountyElement(element);
+        multiplier *= 1 + GetBonusForArenaElement(element);
+        multiplier *= GetBonusForArtefactElement(element);
+        return multiplier;
     }
 
     /// <summary>
@@ -233,8 +232,7 @@ public class StatsScreen : MonoBehaviour
         Skill elementSkill = InventoryManager.Instance.allSkills[skillId];
         if (elementSkill != null)
         {
-            double n = ((double)elementSkill.value) / 100.0;
-            return n;
+            return elementSkill.value / 100.0;
         }
 
         return 0.0;
@@ -288,11 +286,11 @@ public class StatsScreen : MonoBehaviour
 
     public double GetBonusForArtefactElement(ElementType element)
     {
-        double n = 1.0;
+        double multiplier = 1.0;
         // Challenge mode turns off artefact bonuses, leaving a neutral 1.0.
         if (ChallengeManager.Instance.challengeModeOn)
         {
-            return n;
+            return multiplier;
         }
         string elementString = InventoryManager.Instance.ElementStringFromElementType(element).ToLower();
         Artefact artefactAll = InventoryManager.Instance.artefactsDictionary["all_element_artefact"];
@@ -300,15 +298,15 @@ public class StatsScreen : MonoBehaviour
         {
             // The all-element artefact and the element artefact stack by multiplying. For example,
             // 10 and 20 give 1.1 × 1.2 = 1.32.
-            n *= (1.0 + (((double)artefactAll.CurrentValue) / 100.0));
+            multiplier *= (1.0 + (artefactAll.CurrentValue / 100.0));
         }
         string artefactId = string.Format("{0}_artefact", elementString);
         Artefact artefact = InventoryManager.Instance.artefactsDictionary[artefactId];
         if (artefact.IsUnlocked)
         {
-            n *= (1.0 + (((double)artefact.CurrentValue) / 100.0));
+            multiplier *= (1.0 + (artefact.CurrentValue / 100.0));
         }
-        return n;
+        return multiplier;
     }
 
     /// <summary>
@@ -319,23 +317,23 @@ public class StatsScreen : MonoBehaviour
     private void UpdateMedals()
     {
         int count = 0;
-        for (EventBadge badge = EventBadge.Purple; (int)badge > (int)EventBadge.DaNada; badge--)
+        for (EventBadge badge = EventBadge.Purple; badge > EventBadge.DaNada; badge--)
         {
             if (!InventoryManager.Instance.medals.ContainsKey(badge))
             {
                 continue;
             }
-            int num = InventoryManager.Instance.medals[badge];
-            if (num > 0)
+            int medalCount = InventoryManager.Instance.medals[badge];
+            if (medalCount > 0)
             {
                 Transform item = arenaBadgeContainer.GetChild(count);
                 Text text = item.Find("Count").GetComponent<Text>();
-                Image result = item.Find("Badge").GetComponent<Image>();
+                Image badgeImage = item.Find("Badge").GetComponent<Image>();
                 text.gameObject.SetActive(true);
-                result.gameObject.SetActive(true);
+                badgeImage.gameObject.SetActive(true);
                 // Concatenating with string.Empty turns the count into text.
-                text.text = num + string.Empty;
-                result.sprite = GraphicsManager.Instance.GetEventBadge(badge);
+                text.text = medalCount + string.Empty;
+                badgeImage.sprite = GraphicsManager.Instance.GetEventBadge(badge);
                 count++;
             }
         }
@@ -428,8 +426,8 @@ public class StatsScreen : MonoBehaviour
     /// Turns a multiplier into a percent bonus. For example, 1.25 gives 25, 1.0 gives 0, and values
     /// below 1 give negative percents.
     /// </summary>
-    private static double GetPercentBonusFromMultiplier(double n)
+    private static double GetPercentBonusFromMultiplier(double multiplier)
     {
-        return (n - 1.0) * 100.0;
+        return (multiplier - 1.0) * 100.0;
     }
 }
