@@ -96,18 +96,18 @@ public class GraphicsManager
 			return;
 		}
 		monsterModels = new Dictionary<string, SpineMonsterGraphicalObject>();
-		foreach (CSVData allMonsterParameter in GameManager.Instance.allMonsterParameters)
+		foreach (CSVData monsterRow in GameManager.Instance.allMonsterParameters)
 		{
-			string text = allMonsterParameter["index"];
+			string monsterIndex = monsterRow["index"];
 			// Rows with an empty index are skipped. When two rows share an index, the later row
 			// replaces the earlier one in the dictionary.
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(monsterIndex))
 			{
-				string skeletonDataName = allMonsterParameter["skeleton"];
-				string skin = allMonsterParameter["skin"];
+				string skeletonDataName = monsterRow["skeleton"];
+				string skin = monsterRow["skin"];
 				SpineMonsterGraphicalObject spineMonsterGraphicalObject = SpineMonsterGraphicalObject.CreateMonsterGraphicalObject(skeletonDataName, skin);
 				spineMonsterGraphicalObject.transform.position = GameplayScene.Instance.GetMonsterPosition();
-				monsterModels[text] = spineMonsterGraphicalObject;
+				monsterModels[monsterIndex] = spineMonsterGraphicalObject;
 			}
 		}
 	}
@@ -118,15 +118,14 @@ public class GraphicsManager
 		// GetMonsterPortrait finds one only when that name equals the monster index, or through
 		// SideLoadMonster.
 		monsterPortraits = new Dictionary<string, Texture2D>(monsterModels.Count);
-		UnityEngine.Object[] array = Resources.LoadAll("MonsterIcons");
-		UnityEngine.Object[] array2 = array;
-		foreach (UnityEngine.Object oo in array2)
+		UnityEngine.Object[] iconAssets = Resources.LoadAll("MonsterIcons");
+		foreach (UnityEngine.Object asset in iconAssets)
 		{
 			try
 			{
 				// Assets in the folder that are not Texture2D throw InvalidCastException here.
 				// They are logged and skipped. A repeated texture name keeps the last one loaded.
-				Texture2D texture2D = (Texture2D)oo;
+				Texture2D texture2D = (Texture2D)asset;
 				monsterPortraits[texture2D.name] = texture2D;
 			}
 			catch (Exception e)
@@ -145,9 +144,9 @@ public class GraphicsManager
 			Debug.LogWarning("Monster " + monsterId + " already exists. Will not load.");
 			return;
 		}
-		SpineMonsterGraphicalObject component = monsterPrefab.GetComponent<SpineMonsterGraphicalObject>();
-		SpineMonsterGraphicalObject value = SpineMonsterGraphicalObject.CreateMonsterGraphicalObject(component, skin);
-		monsterModels[monsterId] = value;
+		SpineMonsterGraphicalObject prefabModel = monsterPrefab.GetComponent<SpineMonsterGraphicalObject>();
+		SpineMonsterGraphicalObject model = SpineMonsterGraphicalObject.CreateMonsterGraphicalObject(prefabModel, skin);
+		monsterModels[monsterId] = model;
 		monsterPortraits[monsterId] = portrait;
 	}
 
@@ -736,29 +735,29 @@ public class GraphicsManager
             // skeletonIndex picks which hero skeleton holds the gun art. The attachment is looked
             // up in its "GUN" slot.
             HeroGraphicalObject heroGraphicalObject = GameManager.Instance.hero.heroGraphicalObjects[((Weapon)targetObject).skeletonIndex];
-            Spine.Skeleton spineSkeleton = ((SpineGraphicalObject)(object)heroGraphicalObject).GetSpineSkeleton();
-            string text = ((Weapon)targetObject).modelName;
+            Spine.Skeleton spineSkeleton = heroGraphicalObject.GetSpineSkeleton();
+            string attachmentName = ((Weapon)targetObject).modelName;
             if (targetObject.isLegendary || forceLegendaryAppearence)
             {
                 // Legendary art is the model name plus "2", e.g. "rifle" becomes "rifle2". A
                 // missing attachment makes the "as" cast yield a null Region.
-                text += "2";
+                attachmentName += "2";
             }
-            spineRegionUIRenderer.Region = spineSkeleton.GetAttachment("GUN", text) as Spine.RegionAttachment;
+            spineRegionUIRenderer.Region = spineSkeleton.GetAttachment("GUN", attachmentName) as Spine.RegionAttachment;
             // Both ratios compare the parent's size with the renderer's size once the region is
             // assigned, and the smaller one wins so the whole gun fits. Tier 1 shrinks the height
             // ratio to 80% first. For example, ratios 2 and 1.5 become 2 and 1.2, giving a scale
             // of 1.2.
-            float num = parentTransform.sizeDelta.x / spineRegionUIRenderer.rectTransform.sizeDelta.x;
-            float num2 = parentTransform.sizeDelta.y / spineRegionUIRenderer.rectTransform.sizeDelta.y;
+            float widthRatio = parentTransform.sizeDelta.x / spineRegionUIRenderer.rectTransform.sizeDelta.x;
+            float heightRatio = parentTransform.sizeDelta.y / spineRegionUIRenderer.rectTransform.sizeDelta.y;
             switch (targetObject.tier)
             {
                 case 1:
-                    num2 = num2 * 0.8f;
+                    heightRatio = heightRatio * 0.8f;
                     break;
             }
                             
-            spineRegionUIRenderer.rectTransform.localScale = Vector3.one * Mathf.Min(num, num2);
+            spineRegionUIRenderer.rectTransform.localScale = Vector3.one * Mathf.Min(widthRatio, heightRatio);
             graphic = spineRegionUIRenderer;
         }
         else if (targetObject.type == ItemType.Armor)
@@ -770,9 +769,9 @@ public class GraphicsManager
             // Without it, the scale is a fixed 1.1 whatever the parent size.
             if (fitInParent)
             {
-                float num = parentTransform.sizeDelta.x / image.rectTransform.sizeDelta.x;
-                float num2 = parentTransform.sizeDelta.y / image.rectTransform.sizeDelta.y;
-                image.rectTransform.localScale = Vector3.one * Mathf.Min(num, num2);
+                float widthRatio = parentTransform.sizeDelta.x / image.rectTransform.sizeDelta.x;
+                float heightRatio = parentTransform.sizeDelta.y / image.rectTransform.sizeDelta.y;
+                image.rectTransform.localScale = Vector3.one * Mathf.Min(widthRatio, heightRatio);
                 image.preserveAspect = true;
             }
             else
@@ -784,25 +783,25 @@ public class GraphicsManager
         else if (targetObject.type == ItemType.Robot)
         {
             // Pets keep their native sprite size and are not fitted to the parent.
-            Image image2 = gameObject.AddComponent<Image>();
-            image2.sprite = GetPetSprite(((Robot)targetObject).modelName);
-            image2.SetNativeSize();
-            image2.preserveAspect = true;
-            graphic = image2;
+            Image petImage = gameObject.AddComponent<Image>();
+            petImage.sprite = GetPetSprite(((Robot)targetObject).modelName);
+            petImage.SetNativeSize();
+            petImage.preserveAspect = true;
+            graphic = petImage;
         }
         else if (targetObject.type == ItemType.Artefact)
         {
-            Image image3 = gameObject.AddComponent<Image>();
-            image3.sprite = GetArtefactSprite(targetObject.iconFileName);
+            Image artefactImage = gameObject.AddComponent<Image>();
+            artefactImage.sprite = GetArtefactSprite(targetObject.iconFileName);
             // SetNativeSize replaces this size only when a sprite was found. Otherwise the ratios
             // below are both 1. A 240x160 sprite in a 120x120 parent scales by 0.5.
-            image3.rectTransform.sizeDelta = parentTransform.sizeDelta;
-            image3.SetNativeSize();
-            float num = parentTransform.sizeDelta.x / image3.rectTransform.sizeDelta.x;
-            float num2 = parentTransform.sizeDelta.y / image3.rectTransform.sizeDelta.y;
-            image3.rectTransform.localScale = Vector3.one * Mathf.Min(num, num2);
-            image3.preserveAspect = true;
-            graphic = image3;
+            artefactImage.rectTransform.sizeDelta = parentTransform.sizeDelta;
+            artefactImage.SetNativeSize();
+            float widthRatio = parentTransform.sizeDelta.x / artefactImage.rectTransform.sizeDelta.x;
+            float heightRatio = parentTransform.sizeDelta.y / artefactImage.rectTransform.sizeDelta.y;
+            artefactImage.rectTransform.localScale = Vector3.one * Mathf.Min(widthRatio, heightRatio);
+            artefactImage.preserveAspect = true;
+            graphic = artefactImage;
         }
         if (graphic != null)
         {
@@ -887,31 +886,29 @@ public class GraphicsManager
 	public Rect GetSafeArea()
 	{
 		float x = 0f;
-		float num = 1f;
-		float num2 = Screen.width;
-		float num3 = Screen.height;
+		float y = 1f;
+		float width = Screen.width;
+		float height = Screen.height;
 		if (Cheats.Instance.iPhoneXMode)
 		{
 			x = 0f;
-			num = 102f;
-			num3 = 2202f;
-			num2 = 1125f;
+			y = 102f;
+			height = 2202f;
+			width = 1125f;
 		}
-		return new Rect(x, num, num2, num3);
+		return new Rect(x, y, width, height);
 	}
 
 	public float GetSafeAreaYDiff()
 	{
 		Rect safeArea = GetSafeArea();
-		float result = (float)Screen.height - safeArea.height;
-		return result;
+		return Screen.height - safeArea.height;
 	}
 
 	public float GetSafeAreaYDiffBottom()
 	{
 		Rect safeArea = GetSafeArea();
-		float result = (float)Screen.height - safeArea.height - safeArea.y;
-		return result;
+		return Screen.height - safeArea.height - safeArea.y;
 	}
 
 	public void CheckSafeAreaTop(GameObject gameObject)
@@ -930,12 +927,12 @@ public class GraphicsManager
 			return newsfeedImages[textureAddress];
 		}
 		// The address is appended with no separator added.
-		string text = NewsManager.LocalImagePath + textureAddress;
-		if (!File.Exists(text))
+		string filePath = NewsManager.LocalImagePath + textureAddress;
+		if (!File.Exists(filePath))
 		{
 			return null;
 		}
-		byte[] data = File.ReadAllBytes(text);
+		byte[] data = File.ReadAllBytes(filePath);
 		// LoadImage resizes this 1x1 placeholder to the decoded image's size.
 		Texture2D texture2D = new Texture2D(1, 1, TextureFormat.RGBA32, false);
 		texture2D.LoadImage(data);
@@ -945,18 +942,18 @@ public class GraphicsManager
 
 	public Texture2D SaveLocalNewsfeedImage(string textureAddress, byte[] imageData)
 	{
-		string text = NewsManager.LocalImagePath + textureAddress;
+		string filePath = NewsManager.LocalImagePath + textureAddress;
 		// Non-null data overwrites the file and the cached texture. Null deletes both and returns
 		// null, and File.Delete does not fail on a file that is absent.
 		if (imageData != null)
 		{
-			File.WriteAllBytes(text, imageData);
+			File.WriteAllBytes(filePath, imageData);
 			Texture2D texture2D = new Texture2D(1, 1, TextureFormat.RGBA32, false);
 			texture2D.LoadImage(imageData);
 			newsfeedImages[textureAddress] = texture2D;
 			return texture2D;
 		}
-		File.Delete(text);
+		File.Delete(filePath);
 		newsfeedImages.Remove(textureAddress);
 		return null;
 	}
