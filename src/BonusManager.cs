@@ -143,7 +143,7 @@ public class BonusManager
             for (int i = 1; i <= 3; ++i)
             {
                 string typeKey = string.Format("drop{0}Type", i);
-                string valueKey1 = string.Format("drop{0}Value", i);
+                string valueKey = string.Format("drop{0}Value", i);
 
                 BonusType bType = BonusTypeFromBonusString(chestEntry[typeKey]);
 
@@ -153,7 +153,7 @@ public class BonusManager
                     case BonusType.Object:
                     case BonusType.Artefact:
                         // Store gear item as an ID.
-                        valueObj = chestEntry[valueKey1];
+                        valueObj = chestEntry[valueKey];
                         break;
 
                     // The amount is left null here and computed when the chest opens.
@@ -165,7 +165,7 @@ public class BonusManager
 
                     case BonusType.Gem:
                         // Store gem tier and type.
-                        valueObj = InventoryManager.GemTypeFromGemString(chestEntry[valueKey1]);
+                        valueObj = InventoryManager.GemTypeFromGemString(chestEntry[valueKey]);
                         break;
 
                     default:
@@ -242,12 +242,12 @@ public class BonusManager
             if (GameManager.Instance.alienAdsEnabled && GameManager.Instance.IsFeatureUnlocked("startAds") && GameManager.Instance.currentGameMode != GameMode.SpecialEvent && GameManager.Instance.currentGameMode != GameMode.BossChallenge &&
                 !adShownLastTime)
             {
-                bool isAdvailable = true;
+                bool isAdAvailable = true;
                 // In test runs an ad counts as available, and permanent ad skip from VIP bypasses
                 // availability.
                 if (!Cheats.Instance.testRun)
-                    isAdvailable = AdManager.Instance.IsAdAvailable;
-                if (isAdvailable || VipManager.Instance.SkipAdsPermanent())
+                    isAdAvailable = AdManager.Instance.IsAdAvailable;
+                if (isAdAvailable || VipManager.Instance.SkipAdsPermanent())
                 {
                     adShown = true;
                     if (GameManager.Instance.currentGameMode == GameMode.Tournament)
@@ -943,7 +943,7 @@ public class BonusManager
                 }
 
                 if (gemId != null) {
-                    for (int num = 0; num < bonusObject.bonusNumber; num++)
+                    for (int i = 0; i < bonusObject.bonusNumber; i++)
                         InventoryManager.Instance.collectInventoryObject(gemId);
                 }
                 break;
@@ -982,8 +982,7 @@ public class BonusManager
                 for (int i = 0; i < bonusObject.bonusNumber; ++i)
                 {
                     // Collect gold from the gold chest.
-                    BonusObject b = NewGoldChest();
-                    Collect(b);
+                    Collect(NewGoldChest());
                 }
                 break;
 
@@ -1315,20 +1314,20 @@ public class BonusManager
                 break;
 
             case BonusType.Object:
-                UpgradableObject thingObject = null;
+                UpgradableObject equipment = null;
                 if (forcedTierForNextObject > 0)
                 {
-                    thingObject = InventoryManager.Instance.GetRandomEquipmentOfTierAndType(forcedTierForNextObject, forceObjectType);
+                    equipment = InventoryManager.Instance.GetRandomEquipmentOfTierAndType(forcedTierForNextObject, forceObjectType);
                     // The forced tier is used once and cleared even when no item matched.
                     forcedTierForNextObject = 0;
                 }
                 else
                 {
-                    thingObject = InventoryManager.Instance.GetRandomEquipment();
+                    equipment = InventoryManager.Instance.GetRandomEquipment();
                 }
-                if (thingObject != null)
+                if (equipment != null)
                 {
-                    bonusObject.inventoryItemId = thingObject.ItemId;
+                    bonusObject.inventoryItemId = equipment.ItemId;
                     bonusObject.bonusNumber = 1;
                 }
                 else
@@ -1630,9 +1629,9 @@ public class BonusManager
             if (chestDrop == BonusType.Invalid)
                 continue;
 
-            BonusObject goldBonus = GetRandomBonusObjectOfType(chestDrop, BonusType.FreeChest);
+            BonusObject bonus = GetRandomBonusObjectOfType(chestDrop, BonusType.FreeChest);
 
-            chest.chestItems.Add(goldBonus);
+            chest.chestItems.Add(bonus);
         }
 
         // Spending the free chest clears availability and resets the date to its "no timer" value.
@@ -1717,8 +1716,8 @@ public class BonusManager
             if (chestDrop == BonusType.Invalid)
                 continue;
 
-            BonusObject goldBonus = GetRandomBonusObjectOfType(chestDrop, arenaChestTier);
-            chest.chestItems.Add(goldBonus);
+            BonusObject chestBonus = GetRandomBonusObjectOfType(chestDrop, arenaChestTier);
+            chest.chestItems.Add(chestBonus);
         }
 
         return chest;
