@@ -62,7 +62,7 @@ public class CheatsWindow : MonoBehaviour
         {
             // Clones are made while the template is still active, so they stay visible after the
             // template is hidden below.
-            Button button = Instantiate(saveButton) as Button;
+            Button button = Instantiate(saveButton);
             button.transform.Find("Text").GetComponent<Text>().text = save;
             button.transform.SetParent(saveButton.transform.parent, false);
             // The foreach variable is fresh on each pass, so each button's lambda loads its own
@@ -540,13 +540,13 @@ public class CheatsWindow : MonoBehaviour
         }
         else
         {
-            var model = Cheats.Instance.arenaModelIndex;
+            var modelIndex = Cheats.Instance.arenaModelIndex;
 
             // Only indices above zero are looked up by name. Zero shows "default (0)".
-            if (model > 0)
+            if (modelIndex > 0)
             {
-                string modelName = MultiplayerManager.Instance.GetTournamentModelForIndex(model);
-                arenaModelLabel.text = String.Format("{0} ({1})", modelName, model);
+                string modelName = MultiplayerManager.Instance.GetTournamentModelForIndex(modelIndex);
+                arenaModelLabel.text = String.Format("{0} ({1})", modelName, modelIndex);
             }
             else
             {
@@ -708,9 +708,9 @@ public class CheatsWindow : MonoBehaviour
     {
         // The rule is found by its label text, so the label must still hold the key that
         // UpdateChallengeParams wrote. paramIndex must be a valid index into challengeRules.
-        double previousValue = ChallengeManager.Instance.GetValueForRule(challengeRules[paramIndex].text);
-        previousValue += 1;
-        ChallengeManager.Instance.SetValueForRule(challengeRules[paramIndex].text, previousValue);
+        double ruleValue = ChallengeManager.Instance.GetValueForRule(challengeRules[paramIndex].text);
+        ruleValue += 1;
+        ChallengeManager.Instance.SetValueForRule(challengeRules[paramIndex].text, ruleValue);
         UpdateChallengeParams();
         // Replays a running boss challenge so the changed rule takes effect.
         if (GameManager.Instance.currentGameMode == GameMode.BossChallenge)
@@ -721,14 +721,14 @@ public class CheatsWindow : MonoBehaviour
 
     public void OnChallengeParamDecrease(int paramIndex)
     {
-        double previousValue = ChallengeManager.Instance.GetValueForRule(challengeRules[paramIndex].text);
-        previousValue -= 1;
+        double ruleValue = ChallengeManager.Instance.GetValueForRule(challengeRules[paramIndex].text);
+        ruleValue -= 1;
         // Rule values do not go below zero. Increases have no upper bound.
-        if (previousValue < 0)
+        if (ruleValue < 0)
         {
-            previousValue = 0;
+            ruleValue = 0;
         }
-        ChallengeManager.Instance.SetValueForRule(challengeRules[paramIndex].text, previousValue);
+        ChallengeManager.Instance.SetValueForRule(challengeRules[paramIndex].text, ruleValue);
         UpdateChallengeParams();
         if (GameManager.Instance.currentGameMode == GameMode.BossChallenge)
         {

@@ -41,14 +41,14 @@ public class FirebaseCloudSave : ICloudSaveProvider
             if (e is InitializationException)
             {
                 InitializationException ie = (InitializationException)e;
-                DependencyStatus dependencyStatuse = Firebase.FirebaseApp.CheckDependencies();
-                log = "[FirebaseCloudSave] InitializationException: " + ie.InitResult + " DependencyStatus: " + dependencyStatuse;
+                DependencyStatus dependencyStatus = Firebase.FirebaseApp.CheckDependencies();
+                log = "[FirebaseCloudSave] InitializationException: " + ie.InitResult + " DependencyStatus: " + dependencyStatus;
             }
             else
             {
                 log = "[FirebaseCloudSave] Exception: " + e.ToString();
             }
-            GameAnalyticsSDK.Events.GA_Debug.HandleLog(log, e.StackTrace.ToString(), LogType.Exception);
+            GameAnalyticsSDK.Events.GA_Debug.HandleLog(log, e.StackTrace, LogType.Exception);
 
             return false;
         }

@@ -198,12 +198,12 @@ public class SettingsWindow : ModalWindow {
 	
 	public void OnNewsButton() {
 		SoundManager.Instance.PlayInterfaceTapSound();
-		GameObject story = Resources.Load<GameObject>("Hud/News/NewsPanel");
-		GameObject instance = GameObject.Instantiate(story) as GameObject;
+		GameObject newsPanelPrefab = Resources.Load<GameObject>("Hud/News/NewsPanel");
+		GameObject instance = GameObject.Instantiate(newsPanelPrefab);
 		instance.transform.SetParent(GameplayScene.Instance.uiRoot, false);
-		NewsView b = instance.GetComponent<NewsView>();
-		b.source = NewsView.Source.Settings;
-		b.Populate(NewsManager.Instance);
+		NewsView newsView = instance.GetComponent<NewsView>();
+		newsView.source = NewsView.Source.Settings;
+		newsView.Populate(NewsManager.Instance);
 	}
 	
 	public void OnSoundButton() {
