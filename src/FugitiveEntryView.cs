@@ -92,18 +92,18 @@ public class FugitiveEntryView : MonoBehaviour
                 box.sprite = MissionManager.Instance.sprites["box 3"];
 
                 string monsterColor = "<color=#" + ColorUtility.ToHtmlStringRGB(weekEnd) + ">";
-                string monsterName = Locale.GetString("HP_FUGITIVE").ToUpper();
-                monsterName += "</color>";
+                string monsterHeading = Locale.GetString("HP_FUGITIVE").ToUpper();
+                monsterHeading += "</color>";
                 string monsterNameFinal = "<color=white>" + monsterNameLocalized + "</color>";
 
-                monsterLabel.text = monsterColor + monsterName + "\n" + monsterNameFinal;
+                monsterLabel.text = monsterColor + monsterHeading + "\n" + monsterNameFinal;
 
                 rewardPlaceholder.color = weekEnd;
                 string rewardColor = "<color=#" + ColorUtility.ToHtmlStringRGB(weekEnd) + ">";
-                string rewardName = Locale.GetString("GUILD_BATTLE_REWARD_SHORT_2").ToUpper();
-                rewardName += "</color>";
+                string rewardHeading = Locale.GetString("GUILD_BATTLE_REWARD_SHORT_2").ToUpper();
+                rewardHeading += "</color>";
                 string rewardNameFinal = "<color=white>" + rewardLocalized + "</color>";
-                rewardLabel.text = rewardColor + rewardName + "\n" + rewardNameFinal;
+                rewardLabel.text = rewardColor + rewardHeading + "\n" + rewardNameFinal;
             }
             else
             {
@@ -130,18 +130,18 @@ public class FugitiveEntryView : MonoBehaviour
             monsterPortrait.texture = monsterPortraitTexture;
 
             string monsterColor = "<color=#" + ColorUtility.ToHtmlStringRGB(pending) + ">";
-            string monsterName = Locale.GetString("HP_FUGITIVE").ToUpper();
-            monsterName += "</color>";
+            string monsterHeading = Locale.GetString("HP_FUGITIVE").ToUpper();
+            monsterHeading += "</color>";
             string monsterNameFinal = "<color=black>" + monsterNameLocalized + "</color>";
 
-            monsterLabel.text = monsterColor + monsterName + "\n" + monsterNameFinal;
+            monsterLabel.text = monsterColor + monsterHeading + "\n" + monsterNameFinal;
 
             rewardPlaceholder.color = pending;
             string rewardColor = "<color=#" + ColorUtility.ToHtmlStringRGB(pending) + ">";
-            string rewardName = Locale.GetString("GUILD_BATTLE_REWARD_SHORT_2").ToUpper();
-            rewardName += "</color>";
+            string rewardHeading = Locale.GetString("GUILD_BATTLE_REWARD_SHORT_2").ToUpper();
+            rewardHeading += "</color>";
             string rewardNameFinal = "<color=black>" + rewardLocalized + "</color>";
-            rewardLabel.text = rewardColor + rewardName + "\n" + rewardNameFinal;
+            rewardLabel.text = rewardColor + rewardHeading + "\n" + rewardNameFinal;
 
             DateTime date = FugitiveManager.Instance.nextEventDate;
             // While the next event is still ahead the button stays disabled and Update turns its

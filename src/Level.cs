@@ -162,11 +162,11 @@ private	List<int> monsterLevels;
 	}
 	
 	public int GenerateMonsterLevel(int monsterIndex){
-		int newLevel = this.location.monsterLevel;
+		int monsterLevel = this.location.monsterLevel;
 		if (GameManager.Instance.currentGameMode == GameMode.Tournament){
-			newLevel = 1;
+			monsterLevel = 1;
 		}
-		return newLevel;
+		return monsterLevel;
 	}
 	
 	//generates a list of monsters according to the restrictions
@@ -192,16 +192,15 @@ private	List<int> monsterLevels;
 			
 			for (int i = 0; i < loopLength; i++)
 			{
-				List<Monster> monstersList = possibleMonsters;
-				int index = Random.Range(0, monstersList.Count);
+				int index = Random.Range(0, possibleMonsters.Count);
 				
 				//ensure that we don't select the same monster consecutive
-				if (monstersList.Count > 1 && i > 0){		
+				if (possibleMonsters.Count > 1 && i > 0){		
 					while(index == previousIdx){
-						index = Random.Range(0, monstersList.Count);
+						index = Random.Range(0, possibleMonsters.Count);
 					}
 				}
-				monsters.Add(monstersList[index]);
+				monsters.Add(possibleMonsters[index]);
 				monsterLevels.Add(GenerateMonsterLevel(i));
 				previousIdx = index;
 			}
