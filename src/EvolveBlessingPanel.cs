@@ -87,14 +87,14 @@ public class EvolveBlessingPanel : MonoBehaviour
 	}
 
 
-	private void PopulateThumb(GameObject obj, BlessingData data, BlessingData.Type type)
+	private void PopulateThumb(GameObject thumb, BlessingData data, BlessingData.Type type)
 	{
-		Image background = obj.transform.Find("Background").GetComponent<Image>();
-		Image icon = obj.transform.Find("Icon").GetComponent<Image>();
-		Button button = obj.GetComponent<Button>();
+		Image background = thumb.transform.Find("Background").GetComponent<Image>();
+		Image icon = thumb.transform.Find("Icon").GetComponent<Image>();
+		Button thumbButton = thumb.GetComponent<Button>();
 
-		GameObject locked = obj.transform.Find("Locked").gameObject;
-		Text level = locked.transform.Find("Text").GetComponent<Text>();
+		GameObject locked = thumb.transform.Find("Locked").gameObject;
+		Text unlockStageText = locked.transform.Find("Text").GetComponent<Text>();
 
 		background.sprite = Blessing.GetSprite(type, data.permanent);
 
@@ -103,25 +103,25 @@ public class EvolveBlessingPanel : MonoBehaviour
 		icon.sprite = graphics.GetSkillSprite(skillFileName, true);
 
 		// The thumb is shown again at each evolution: only this blessing's tap stays.
-		button.onClick.RemoveAllListeners();
-		button.onClick.AddListener(() =>
+		thumbButton.onClick.RemoveAllListeners();
+		thumbButton.onClick.AddListener(() =>
 		{
 			Blessing blessing = new Blessing(data, type);
-			ShowTooltip(blessing, obj.transform);
+			ShowTooltip(blessing, thumb.transform);
 		});
 
 		// A locked thumb shows the stage at which the blessing unlocks.
 		if (!data.IsUnlocked())
 		{
 			locked.SetActive(true);
-			level.text = Locale.GetString("STAGE_NB", data.unlockStage);
+			unlockStageText.text = Locale.GetString("STAGE_NB", data.unlockStage);
 		}
 		else
 		{
 			locked.SetActive(false);
 		}
 
-		obj.SetActive(true);
+		thumb.SetActive(true);
 	}
 
 

@@ -30,12 +30,12 @@ public class EvolveRewardsWindow : ModalWindow
 
 	public void InitRewardEntries()
 	{
-		var rewardsLoad = Resources.Load<EvolutionRewardsPanel>(@"Hud/EvolutionRewardsPanel");
+		var panelPrefab = Resources.Load<EvolutionRewardsPanel>(@"Hud/EvolutionRewardsPanel");
 		// Panels get tiers 1..N and each is moved first, so tier N ends on top and tier 1 at the
 		// bottom.
 		for (int i = 0; i < GameManager.Instance.GetEvolutionRewardsTierNumber(); i++)
 		{
-			EvolutionRewardsPanel newRewardPanel = Instantiate(rewardsLoad);
+			EvolutionRewardsPanel newRewardPanel = Instantiate(panelPrefab);
 			rewardEntries.Add(newRewardPanel);
 			newRewardPanel.tier = i + 1;
 			newRewardPanel.transform.SetParent(rewardsParent.transform, false);

@@ -11,10 +11,10 @@ public class RecoverSkillPointsConfirmation : ConfirmationWindow {
     public void Show(Action<bool> handler)
     {
         // Spent points are total minus unspent, e.g. 12 total and 5 unspent gives 7.
-        int totalPoints = (int)(InventoryManager.Instance.GetTotalNumberOfSkillPoints() - InventoryManager.Instance.skillPoints);
-        recoverCost = InventoryManager.Instance.GetResetSkillPointsCost(totalPoints);
+        int spentPoints = InventoryManager.Instance.GetTotalNumberOfSkillPoints() - InventoryManager.Instance.skillPoints;
+        recoverCost = InventoryManager.Instance.GetResetSkillPointsCost(spentPoints);
 
-        pointsToRecover.text = Locale.GetString("POINTS_TO_RECOVER", totalPoints).ToUpper();
+        pointsToRecover.text = Locale.GetString("POINTS_TO_RECOVER", spentPoints).ToUpper();
         priceLabel.text = string.Format("{0}", recoverCost);
         // Only colours the price; confirming is still left to the handler.
         if (InventoryManager.Instance.totalCredits < recoverCost) {

@@ -14,42 +14,41 @@ public class SkillDescription : MonoBehaviour {
 	public Button unlockForPointsBtn;
 	public Text unlockForPointsLabel;
 
-	private SkillTreeEntry skill;
+	private SkillTreeEntry skillEntry;
 
-	public void showForSkill(SkillTreeEntry skillInstance, Vector3 point) {
-		if(gameObject.activeInHierarchy && skillInstance == skill) {
+	public void showForSkill(SkillTreeEntry entry, Vector3 point) {
+		if(gameObject.activeInHierarchy && entry == skillEntry) {
 			Hide ();
 			return;
 		}
-		skill = skillInstance;
+		skillEntry = entry;
 
 		// With a null skill, the texts keep their previous content but the popup is still
 		// positioned and shown.
-		if(skill != null) {
-			skillName.text = Locale.GetString(skill.skill.skillName).ToUpper();
-			skillDescription.text = CommonUtils.GetDescriptionForSkillTreeEntry(skill);
-			if(skill.skill.isSkillBonusValue) {
+		if(skillEntry != null) {
+			skillName.text = Locale.GetString(skillEntry.skill.skillName).ToUpper();
+			skillDescription.text = CommonUtils.GetDescriptionForSkillTreeEntry(skillEntry);
+			if(skillEntry.skill.isSkillBonusValue) {
 				skillRequirement.gameObject.SetActive(true);
 				skillRequirement.text = Locale.GetString("DOES_NOT_APPLY_ARENA");
 				unlockForPoints.SetActive(false);
-			} else if(skill.pointsToUnlock <= InventoryManager.Instance.skillPointsAssigned[(int)skill.skillType]) {
+			} else if(skillEntry.pointsToUnlock <= InventoryManager.Instance.skillPointsAssigned[(int)skillEntry.skillType]) {
 				skillRequirement.gameObject.SetActive(true);
 				skillRequirement.text = Locale.GetString("ACTIVE");
 				unlockForPoints.SetActive(false);
 			} else {
-				string item = Locale.GetString("TAP_DMG");
-				if(skill.skillType == SkillType.Defense) {
-					item = Locale.GetString("LIFE");
-				} else if(skill.skillType == SkillType.AutoAttack) {
-					item = Locale.GetString("MINION_DMG");
+				string statName = Locale.GetString("TAP_DMG");
+				if(skillEntry.skillType == SkillType.Defense) {
+					statName = Locale.GetString("LIFE");
+				} else if(skillEntry.skillType == SkillType.AutoAttack) {
+					statName = Locale.GetString("MINION_DMG");
 				}
 				// For example, a threshold of 10 with 7 points assigned leaves 3 missing. If the
 				// player holds only 2 free points, the requirement text is shown; otherwise the
 				// unlock button is.
-				int pointsMissing = skill.pointsToUnlock - InventoryManager.Instance.skillPointsAssigned[(int)skill.skillType];
+				int pointsMissing = skillEntry.pointsToUnlock - InventoryManager.Instance.skillPointsAssigned[(int)skillEntry.skillType];
 				if(pointsMissing > InventoryManager.Instance.skillPoints) {
-					item = ((pointsMissing == 1)?Locale.GetString("SKILL_UNLOCK_CONDITION_1", pointsMissing, item) : Locale.GetString("SKILL_UNLOCK_CONDITION", pointsMissing, item));
-					skillRequirement.text = item;
+					skillRequirement.text = ((pointsMissing == 1)?Locale.GetString("SKILL_UNLOCK_CONDITION_1", pointsMissing, statName) : Locale.GetString("SKILL_UNLOCK_CONDITION", pointsMissing, statName));
 					skillRequirement.gameObject.SetActive(true);
 					unlockForPoints.SetActive(false);
 				} else {
@@ -79,8 +78,7 @@ public class SkillDescription : MonoBehaviour {
 			GameplayScene.Instance.confirmationWindow.ShowWithTitle(Locale.GetString("CHALLENGE_RESTRICTION"), message, true);
 			return;
 		}
-		SkillType type = skill.skillType;
-		int pointsMissing = skill.pointsToUnlock - InventoryManager.Instance.skillPointsAssigned[(int)skill.skillType];
+		int pointsMissing = skillEntry.pointsToUnlock - InventoryManager.Instance.skillPointsAssigned[(int)skillEntry.skillType];
 		if(pointsMissing > InventoryManager.Instance.skillPoints) {
 			Debug.LogWarning("[SkillDescription] Not enough skill points.");
 			return;
@@ -89,12 +87,12 @@ public class SkillDescription : MonoBehaviour {
 		// SkillsScreen add-point handler so its checks, label and tutorial notification run. For
 		// example, with 3 missing, 2 are moved here and 1 through the handler.
 		InventoryManager.Instance.skillPoints -= pointsMissing - 1;
-		InventoryManager.Instance.skillPointsAssigned[(int)skill.skillType] += pointsMissing - 1;
-		if(skill.skillType == SkillType.Attack) {
+		InventoryManager.Instance.skillPointsAssigned[(int)skillEntry.skillType] += pointsMissing - 1;
+		if(skillEntry.skillType == SkillType.Attack) {
 			InventoryScreen.Instance.skillsScreen.OnAddAttackPoint();
-		} else if(skill.skillType == SkillType.Defense) {
+		} else if(skillEntry.skillType == SkillType.Defense) {
 			InventoryScreen.Instance.skillsScreen.OnAddDefensePoint();
-		} else if(skill.skillType == SkillType.AutoAttack) {
+		} else if(skillEntry.skillType == SkillType.AutoAttack) {
 			InventoryScreen.Instance.skillsScreen.OnAddAutoAttackPoint();
 		}
 		Hide ();

@@ -83,13 +83,13 @@ public class Skill : InventoryObject {
                 //Bonuses are always %
                 double multipliedBonusValue = 1;
                 if (this.ItemId.Equals(SkillType.Defense.ToString())) {
-                    int defensePoints = (int)InventoryManager.Instance.skillPointsAssigned[(int)(SkillType.Defense)];
+                    int defensePoints = InventoryManager.Instance.skillPointsAssigned[(int)SkillType.Defense];
                     for (int i = 0; i < defensePoints; ++i) {
                         multipliedBonusValue *= 1 + GameManager.Instance.skillPointIncrease;
                     }
                 }
                 else {
-                    int attackPoints = (int)(InventoryManager.Instance.skillPointsAssigned[(int)SkillType.Attack] + InventoryManager.Instance.skillPointsAssigned[(int)SkillType.Health]);
+                    int attackPoints = InventoryManager.Instance.skillPointsAssigned[(int)SkillType.Attack] + InventoryManager.Instance.skillPointsAssigned[(int)SkillType.Health];
                     for (int i = 0; i < attackPoints; ++i) {
                         multipliedBonusValue *= 1 + GameManager.Instance.skillPointIncrease;
                     }

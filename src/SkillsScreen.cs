@@ -74,7 +74,6 @@ public class SkillsScreen : MonoBehaviour {
 	private void LoadSkillItems() {
 		skillItems = new List<SkillItem>();
 		SkillItem prefab = Resources.Load<SkillItem>("Hud/SkillItem");
-		GameObject rullerInstance = rullerPrefab;
 		Transform container = scrollRect.content;
 
 		// The row count comes from branch 0. A longer branch would make the row index below
@@ -82,19 +81,19 @@ public class SkillsScreen : MonoBehaviour {
 		int barsCount = InventoryManager.Instance.skillTree[0].Count;
 		bars = new Transform[barsCount];
 		// Adds an empty row with 250 top padding before the bars and another empty row after them.
-		GameObject paddingEmpty = Instantiate(rullerEmptyPrefab) as GameObject;
+		GameObject paddingEmpty = Instantiate(rullerEmptyPrefab);
 		paddingEmpty.transform.SetParent(container, false);
 		HorizontalLayoutGroup layout = paddingEmpty.GetComponent<HorizontalLayoutGroup>();
 		layout.padding.top = 250;
 		
 
 		for(int i = 0; i < barsCount; ++i) {
-			GameObject bar = Instantiate(rullerInstance) as GameObject;
+			GameObject bar = Instantiate(rullerPrefab);
 			bar.transform.SetParent(container, false);
 			bars[i] = bar.transform;
 		}
 
-		paddingEmpty = Instantiate(rullerEmptyPrefab) as GameObject;
+		paddingEmpty = Instantiate(rullerEmptyPrefab);
 		paddingEmpty.transform.SetParent(container, false);
 
 		for(int i = 0; i < 3; ++i) {
@@ -102,7 +101,7 @@ public class SkillsScreen : MonoBehaviour {
 			int count = 0;
 			
 			foreach(SkillTreeEntry entry in skillArray) {
-				SkillItem instance = Instantiate(prefab) as SkillItem;
+				SkillItem instance = Instantiate(prefab);
 				// The first entry goes into the last row. For example, with 10 rows, entry 0 lands
 				// in bars[9], so tiers stack upwards.
 				instance.transform.SetParent(bars[bars.Length - count - 1], false);
