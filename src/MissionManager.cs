@@ -149,9 +149,9 @@ public class MissionManager
 		}
 		// Progress covers only the span between the two unlock levels, e.g. previous 10, next 20,
 		// level 15 gives 0.5.
-		float myprogress = displayLevel - previousMission.unlockLevel;
+		float progress = displayLevel - previousMission.unlockLevel;
 		float total = currentMission.unlockLevel - previousMission.unlockLevel;
-		return myprogress / total;
+		return progress / total;
 	}
 
 
