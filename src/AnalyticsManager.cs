@@ -97,10 +97,10 @@ public class AnalyticsManager
             { "arena_world",  MultiplayerManager.Instance.GetMaxUnlockedArenaTierIndex() + 1 },
             { "skill_points", new List<int>
                 {
-                    (int)InventoryManager.Instance.skillPointsAssigned[0], 
-                    (int)InventoryManager.Instance.skillPointsAssigned[1], 
-                    (int)InventoryManager.Instance.skillPointsAssigned[2], 
-                    (int)InventoryManager.Instance.skillPoints
+                    InventoryManager.Instance.skillPointsAssigned[0], 
+                    InventoryManager.Instance.skillPointsAssigned[1], 
+                    InventoryManager.Instance.skillPointsAssigned[2], 
+                    InventoryManager.Instance.skillPoints
                 }
             },
             { "trophy", MultiplayerManager.Instance.arenaPoints.ToString() },
@@ -458,8 +458,8 @@ public class AnalyticsManager
             string json = details["json"] as string;
             // The amount sent is price times 100, truncated to an int. The item type is always
             // "CreditsPack" and the cart is always "Store".
-            int priceMicros = (int)(product.price * 100);
-            GameAnalytics.NewBusinessEventGooglePlay(product.currency, priceMicros, "CreditsPack", product.id, "Store", json, signature);
+            int priceCents = (int)(product.price * 100);
+            GameAnalytics.NewBusinessEventGooglePlay(product.currency, priceCents, "CreditsPack", product.id, "Store", json, signature);
             Debug.Log(String.Format("AnalyticsManager GameAnalytics NewBusinessEventGooglePlay currency: {0}, price: {1}, product.id: {2}", product.currency, product.price, product.id));
         }
         catch (Exception e)

@@ -357,7 +357,7 @@ public class ChallengeManager
     /// </summary>
     public bool IsElementChallengeRuleActive(ElementType element, ItemType type)
     {
-        const string DETECTION_REGEX = "{0}_{1}";
+        const string DETECTION_FORMAT = "{0}_{1}";
         ChallengeModel currentChallenge = activeChallenge != null ? activeChallenge : this.currentChallenge;
 
         if (currentChallenge == null || currentChallenge.challengeRules == null)
@@ -366,7 +366,7 @@ public class ChallengeManager
             return false;
         }
 
-        string detection = string.Format(DETECTION_REGEX, InventoryManager.Instance.ElementStringFromElementType(element), InventoryManager.Instance.GetItemStringTypeFromType(type)).ToLower();
+        string detection = string.Format(DETECTION_FORMAT, InventoryManager.Instance.ElementStringFromElementType(element), InventoryManager.Instance.GetItemStringTypeFromType(type)).ToLower();
 
         foreach (string k in currentChallenge.challengeRules.Keys)
         {

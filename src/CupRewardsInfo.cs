@@ -20,7 +20,7 @@ public class CupRewardsInfo : BaseGuildPopup
     public static CupRewardsInfo Spawn()
     {
         GameObject prefab = Resources.Load<GameObject>("Hud/Guilds/Challenge/CupRewardsInfo");
-        GameObject newGO = GameObject.Instantiate(prefab, GameplayScene.Instance.uiRoot) as GameObject;
+        GameObject newGO = GameObject.Instantiate(prefab, GameplayScene.Instance.uiRoot);
         return newGO.GetComponent<CupRewardsInfo>();
     }
 
@@ -131,7 +131,7 @@ public class CupRewardsInfo : BaseGuildPopup
         for (int i = 0; i < ChallengeManager.Instance.currentBossHunt.currentCupContributions.Count && i < 3; i++)
         {
             GuildMember member = ChallengeManager.Instance.currentBossHunt.currentCupContributions[i];
-            GameObject newContributionThumbGO = Instantiate(contributionThumbPrefab, contributionsContainer) as GameObject;
+            GameObject newContributionThumbGO = Instantiate(contributionThumbPrefab, contributionsContainer);
             GuildMemberThumb contributeThumb = newContributionThumbGO.GetComponent<GuildMemberThumb>();
             contributeThumb.Populate(member);
         }
