@@ -48,8 +48,8 @@ public class ChatScreen : IGuildSubScreen {
             loadMoreBtn.gameObject.SetActive(false);
         }
 
-        var tranform = transform.Find("NewMessage/Scaler/ProfileAvatar").GetComponent<RectTransform>();
-        playerAvatar = ProfileAvatarView.Spawn(tranform);
+        var avatarTransform = transform.Find("NewMessage/Scaler/ProfileAvatar").GetComponent<RectTransform>();
+        playerAvatar = ProfileAvatarView.Spawn(avatarTransform);
         playerAvatar.Populate(GameManager.Instance.avatarId);
         playerAvatar.button.onClick.AddListener(OnProfilePressed);
         playerAvatar.button.enabled = true;
@@ -91,7 +91,7 @@ public class ChatScreen : IGuildSubScreen {
     }
 
     void OnNewMessage(IChatElement newMsg) {
-        var go = SpawnEntry(newMsg);
+        SpawnEntry(newMsg);
 
         // While an older page is being fetched, the loading image stays and the button stays
         // hidden until OnPreviousMessagesLoaded runs.
@@ -357,8 +357,8 @@ public class ChatScreen : IGuildSubScreen {
     /// </summary>
     GameObject CreateActionBox(string text, string action, UnityAction callback, bool autoAddAsPinned = true) {
         var go = GameObject.Instantiate<GameObject>(actionPrefab, msgContainer);
-        var th = go.transform.Find("Label").GetComponent<Text>();
-        th.text = text;
+        var labelText = go.transform.Find("Label").GetComponent<Text>();
+        labelText.text = text;
 
         var button = go.transform.Find("SeeButton").GetComponent<Button>();
         if(callback != null) {

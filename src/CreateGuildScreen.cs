@@ -106,8 +106,7 @@ public class CreateGuildScreen : BaseGuildPopup {
     }
 
     public void OnAction() {
-        var body = guildName.text;
-        if(Crosstales.BWF.BWFManager.GetAll(body, Crosstales.BWF.Model.ManagerMask.BadWord, new string[] { }).Count > 0) {
+        if(Crosstales.BWF.BWFManager.GetAll(guildName.text, Crosstales.BWF.Model.ManagerMask.BadWord, new string[] { }).Count > 0) {
             var errorTitle = Locale.GetString("GUILD_ERROR_NAUGHTY_TITLE");
             var errorMessage = Locale.GetString("GUILD_ERROR_NAUGHTY");
             GameplayScene.Instance.confirmationWindow.ShowWithTitle(errorTitle, errorMessage);

@@ -283,7 +283,7 @@ public class GuildInfoPanel : BaseGuildPopup
             {
                 GuildHudStack.ClearAllPopups();
 
-                GuildScreen newScreen = GuildScreen.Spawn(joinedGuild);
+                GuildScreen.Spawn(joinedGuild);
             }
             else
             {

@@ -11,8 +11,8 @@ public class GuildKickedPopup : ModalWindow
 	
 	public static GuildKickedPopup Spawn(string oldGuild) 
 	{
-		GameObject g = Resources.Load<GameObject>("Hud/Guilds/Misc/GuildKickedPopup");
-        GameObject popup = Instantiate<GameObject>(g, (Transform)GameplayScene.Instance.uiRoot);
+		GameObject prefab = Resources.Load<GameObject>("Hud/Guilds/Misc/GuildKickedPopup");
+        GameObject popup = Instantiate<GameObject>(prefab, GameplayScene.Instance.uiRoot);
 
         GuildKickedPopup kickedPopup = popup.GetComponent<GuildKickedPopup>();
         kickedPopup.textContents.text = Locale.GetString("GUILD_MESSAGE_KICKED_CONTENT", new object[] { oldGuild });

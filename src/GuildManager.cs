@@ -367,10 +367,10 @@ public class GuildManager : MonoBehaviour
                             else
                             {
                                 // Guild exists but is different than the active one -> refresh active guild
-                                Guild gu = new Guild();
-                                gu.FromJSON(response["guild"]);
-                                gu.Initialize();
-                                SetActiveGuild(gu);
+                                Guild newGuild = new Guild();
+                                newGuild.FromJSON(response["guild"]);
+                                newGuild.Initialize();
+                                SetActiveGuild(newGuild);
                                 // Reopens the guild screen on the new guild only if one is
                                 // currently shown.
                                 if( GuildScreen.Instance != null )
@@ -1616,19 +1616,19 @@ public class GuildManager : MonoBehaviour
             for (int i = 0; i < receipts.Count; i++)
             {
                 JsonData receipt = receipts[i];
-                long price_id = 0L;
+                long giftId = 0L;
                 if (receipt["id"].IsDouble)
                 {
-                    price_id = (long)((double)receipt["id"]);
+                    giftId = (long)((double)receipt["id"]);
                 }
                 else
                 {
-                    price_id = (int)receipt["id"];
+                    giftId = (int)receipt["id"];
                 }
                 bool found = false;
                 for (int j = 0; j < issuedGifts.Count; j++)
                 {
-                    if (issuedGifts[j].giftId == price_id)
+                    if (issuedGifts[j].giftId == giftId)
                     {
                         found = true;
                         break;
@@ -1664,7 +1664,7 @@ public class GuildManager : MonoBehaviour
                         entry.issued = DateTime.Now;
                     }
                     entry.price = itemPrice;
-                    entry.giftId = price_id;
+                    entry.giftId = giftId;
                     Instance.issuedGifts.Add(entry);
                 }
             }

@@ -10,8 +10,8 @@ public class GuildPreScreen : BaseGuildPopup {
     public static GuildPreScreen Spawn() {
         var prefab = Resources.Load<GameObject>("Hud/Guilds/GuildPreScreen");
         var go = GameObject.Instantiate<GameObject>(prefab, GameplayScene.Instance.uiRoot);
-        var csc = go.GetComponent<GuildPreScreen>();
-        return csc;
+        var screen = go.GetComponent<GuildPreScreen>();
+        return screen;
     }
 
 
