@@ -644,7 +644,7 @@ public class CheatsWindow : MonoBehaviour
     public void OnTournamentReset()
     {
         MultiplayerManager.Instance.currentTournament = null;
-        MultiplayerManager.Instance.lastestTournamentCloseDate = new DateTime();
+        MultiplayerManager.Instance.latestTournamentCloseDate = new DateTime();
         // Written to disk at once so the cleared tournament also holds after a restart.
         GameStateManager.Instance.SaveToFile(false);
     }

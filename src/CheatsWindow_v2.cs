@@ -582,7 +582,7 @@ public class CheatsWindow_v2 : MonoBehaviour {
 
     public void OnTournamentReset() {
         MultiplayerManager.Instance.currentTournament = null;
-        MultiplayerManager.Instance.lastestTournamentCloseDate = default(DateTime);
+        MultiplayerManager.Instance.latestTournamentCloseDate = default(DateTime);
         // The cleared tournament is written to disk immediately.
         GameStateManager.Instance.SaveToFile(false);
     }

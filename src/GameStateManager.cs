@@ -427,7 +427,7 @@ public class GameStateManager
 		save["arenaPoints"] = (double)arena.arenaPoints;
 		save["arenaWins"] = IntList(arena.arenaTiers.ConvertAll(x => x.nbWins).ToArray());
 		save["arenaLastCollected"] = arena.lastCollectedTournamentID ?? "";
-		save["arenaCloseDate"] = arena.lastestTournamentCloseDate.ToBinary().ToString();
+		save["arenaCloseDate"] = arena.latestTournamentCloseDate.ToBinary().ToString();
 		save["arenaTournament"] = arena.SaveTournament();
 		JsonData medals = new JsonData();
 		medals.SetJsonType(JsonType.Object);
@@ -718,7 +718,7 @@ public class GameStateManager
 		arena.currentArenaIndex = arena.GetMaxUnlockedArenaTierIndex();
 		string lastCollected = Read(save, "arenaLastCollected", "");
 		arena.lastCollectedTournamentID = lastCollected.Length > 0 ? lastCollected : null;
-		arena.lastestTournamentCloseDate = DateTime.FromBinary(long.Parse(Read(save, "arenaCloseDate", "0")));
+		arena.latestTournamentCloseDate = DateTime.FromBinary(long.Parse(Read(save, "arenaCloseDate", "0")));
 		arena.currentTournament = null;
 		arena.savedTournament = save.Keys.Contains("arenaTournament") && save["arenaTournament"].Keys.Contains("id") ? save["arenaTournament"] : null;
 		inventory.medals.Clear();

@@ -41,7 +41,7 @@ public class MultiplayerManager
 	public List<ArenaReward> arenaRewards = new List<ArenaReward>();
 	public int currentArenaIndex;
 	public long arenaPoints;
-	public DateTime lastestTournamentCloseDate;
+	public DateTime latestTournamentCloseDate;
 	public bool forceRefresh;
 
 	/// <summary>

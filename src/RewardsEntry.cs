@@ -148,8 +148,8 @@ public class RewardsEntry : MonoBehaviour
 			}
 
 			int index = MultiplayerManager.Instance.currentArenaIndex;
-			ArenaTier startArenaTier = MultiplayerManager.Instance.arenaTiers[index];
-			InventoryObject invObject = InventoryManager.Instance.GetInventoryItem(startArenaTier.currentExclusiveItem);
+			ArenaTier currentArenaTier = MultiplayerManager.Instance.arenaTiers[index];
+			InventoryObject invObject = InventoryManager.Instance.GetInventoryItem(currentArenaTier.currentExclusiveItem);
 			if (invObject != null)
 			{
 				GraphicsManager.Instance.GetGraphicalRepresentationOfInventoryObject(invObject, prizePlaceholder, false, true, false);

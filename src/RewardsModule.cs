@@ -19,8 +19,8 @@ public class RewardsModule : MonoBehaviour
 	public void InitRewardEntries(int nbRewardEntries, bool bigEntries = false)
 	{
 		rewardEntries = new List<RewardsEntry>();
-		var prefab = (RewardsEntry) null;
-		var exclusivePrefab = (RewardsEntry) null;
+		RewardsEntry prefab = null;
+		RewardsEntry exclusivePrefab = null;
 		if (bigEntries)
 		{
 			prefab = Resources.Load<RewardsEntry>("Hud/RewardsEntryBig");
@@ -33,7 +33,7 @@ public class RewardsModule : MonoBehaviour
 
 		for (int i = 0; i < nbRewardEntries; ++i)
 		{
-			var newEntry = (RewardsEntry) null;
+			RewardsEntry newEntry = null;
 			if (i == 0)
 			{
 				if (exclusivePrefab != null)
@@ -77,13 +77,13 @@ public class RewardsModule : MonoBehaviour
 
 		int rewardId = MultiplayerManager.Instance.GetRewardsTierForRank(rank);
 		int k = 0;
-		bool specialIndex = false;
+		bool rankPastAllTiers = false;
 
 		// A tier equal to the tier count means the rank is past every tier. No row then matches
 		// rewardId, so no current-rank marker is shown.
 		if (rewardId == nbRewardEntries)
 		{
-			specialIndex = true;
+			rankPastAllTiers = true;
 		}
 		
 		if (points != null)
@@ -107,7 +107,7 @@ public class RewardsModule : MonoBehaviour
 			// rewardId 10, tiers 0 and 7-9.
 			if (showCurrentRank && rewardId > 3)
 			{
-				if (specialIndex)
+				if (rankPastAllTiers)
 				{
 					if (i > 0 && i < (rewardId - 3))
 					{

@@ -215,7 +215,7 @@ public class Tournament
 		if (arenaReward != null)
 		{
 			int arenaPoints = arenaReward.arenaPoints;
-			MultiplayerManager.Instance.arenaPoints = MultiplayerManager.Instance.arenaPoints + (long)arenaPoints;
+			MultiplayerManager.Instance.arenaPoints = MultiplayerManager.Instance.arenaPoints + arenaPoints;
 		}
 		
 		AnalyticsManager.Instance.SendTournamentFinishedEvent();
@@ -224,7 +224,7 @@ public class Tournament
 		if (Cheats.Instance.arenaEndRank < 0)
 		{
 			// The stored close date is 60 seconds before endDate.
-			MultiplayerManager.Instance.lastestTournamentCloseDate = endDate.AddSeconds(-60);
+			MultiplayerManager.Instance.latestTournamentCloseDate = endDate.AddSeconds(-60);
 		}
 
 		rewardCollected = true;
@@ -343,7 +343,7 @@ public class Tournament
 			{
 				if (a.score == b.score)	//If both scores are the same, move rightful user to the top of tier
 				{
-					if ((object)a == (object)b)
+					if (a == b)
 						return 0;
 					
 					if (a.userID.Equals(MultiplayerManager.Instance.userID))
