@@ -29,11 +29,11 @@ public class DLCMonsterLoader {
         string extension = components[components.Length - 1];
 
         if (extension == "prefab") { // This is our actual prefab
-            GameObject obj = bundle.LoadAsset<GameObject>(pathInBundle);
+            GameObject prefab = bundle.LoadAsset<GameObject>(pathInBundle);
 
-            if (obj != null) {
+            if (prefab != null) {
                 // Keyed by the text before the first dot: "goblin.prefab" is stored as "goblin".
-                prefabs[components[0]] = obj;
+                prefabs[components[0]] = prefab;
             }
         } else if (name == "monsterstoc.txt") {
             TextAsset monsterAsset = bundle.LoadAsset<TextAsset>(pathInBundle);
@@ -67,17 +67,15 @@ public class DLCMonsterLoader {
             string skelName = tableOfContents[i]["skeleton"];
             string skinName = tableOfContents[i]["skin"];
 
-            string trimmedMonsterPath = index;
-
             // A monster is registered only if both a prefab and a portrait match its index value.
-            if (!prefabs.ContainsKey(trimmedMonsterPath) || !portraits.ContainsKey(trimmedMonsterPath)) {
-                Debug.LogWarning("[DLCMonsterLoader] " + trimmedMonsterPath + " is missing components.");
+            if (!prefabs.ContainsKey(index) || !portraits.ContainsKey(index)) {
+                Debug.LogWarning("[DLCMonsterLoader] " + index + " is missing components.");
                 continue;
             }
 
             // This monster is valid
             GameManager.Instance.allMonsterParameters.Add(tableOfContents[i]);
-            GraphicsManager.Instance.SideLoadMonster(prefabs[trimmedMonsterPath], index, skelName, skinName, portraits[trimmedMonsterPath]);
+            GraphicsManager.Instance.SideLoadMonster(prefabs[index], index, skelName, skinName, portraits[index]);
         }
 
         // Append locales

@@ -23,8 +23,8 @@ public class EventTierReward : MonoBehaviour {
 			}
 			else {
 				rewardContainer.GetChild(i).gameObject.SetActive(true);
-				var eventReward = rewardContainer.GetChild(i).GetComponent<EventRewardView>();
-				eventReward.Set(reward.rewards[i]);
+				var rewardView = rewardContainer.GetChild(i).GetComponent<EventRewardView>();
+				rewardView.Set(reward.rewards[i]);
 			}
 		}
 

@@ -262,11 +262,10 @@ public class NewsManager : MonoBehaviour
 					// Stale items are collected first and removed afterward, since removing inside
 					// this index loop would skip the next entry.
 					for (int i = 0; i < news.Count; ++i) {
-						NewsItem existingItem = incomingList.Find(x => x.id == news[i].id);
+						NewsItem incomingItem = incomingList.Find(x => x.id == news[i].id);
 
-						if (existingItem == null) {
-							NewsItem toDelete = news[i];
-							localToRemove.Add(toDelete);
+						if (incomingItem == null) {
+							localToRemove.Add(news[i]);
 						}
 					}
 
